@@ -1,0 +1,24 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Newtonsoft.Json;
+
+namespace AppMobile.Models
+{
+	/// <summary>
+	/// Role with access flags and an enabled switch.
+	/// </summary>
+	public class Rol
+	{
+		public int ID_Role { get; set; }
+		public string Role_Desc { get; set; }
+		public bool WebAccess { get; set; }
+		public bool MobileAccess { get; set; }
+		public bool Enabled { get; set; }
+
+		public Rol()
+		{
+		}
+	}
+}
