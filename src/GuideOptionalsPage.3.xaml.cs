@@ -1,8 +1,6 @@
-using AppMobile.Components;
 using AppMobile.Models;
 using AppMobile.Models.dao;
 using AppMobile.RestWebService;
-using AppMobile.Resources;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -5,10 +5,7 @@ using System;
 using AppMobile.RestWebService;
 using AppMobile.Models.dao;
 using Xamarin.Forms;
-using AppMobile.SQLite;
-using AppMobile.Models.Tables;
 using System.Linq;
-using AppMobile.helpers;
 using Acr.UserDialogs;
 
 namespace AppMobile

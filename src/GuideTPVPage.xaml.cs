@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using AppMobile.Models;
 using AppMobile.Models.dao;
-using AppMobile.Models.dao.CreditCardTypes;
+using static AppMobile.Models.dao.CreditCardTypes;
 using AppMobile.RestWebService;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -8,7 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 using Newtonsoft.Json;
-using AppMobile.Models.dao.RolTypes;
+using static AppMobile.Models.dao.RolTypes;
 using Acr.UserDialogs;
 
 namespace AppMobile

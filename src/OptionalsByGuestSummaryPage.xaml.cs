@@ -11,7 +11,7 @@ using AppMobile.Models;
 using Newtonsoft.Json;
 using AppMobile.RestWebService;
 using System.Collections.ObjectModel;
-using AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.ExchangeRate;
 using Acr.UserDialogs;
 
 namespace AppMobile

@@ -1,9 +1,7 @@
 using Acr.UserDialogs;
 using AppMobile.Models;
 using AppMobile.Models.dao;
-using AppMobile.Models.PopUps;
 using AppMobile.RestWebService;
-using AppMobile.Resx;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using System;

@@ -14,7 +14,48 @@ namespace AppMobile
 {
     public partial class VoucherMealsViewPage : TabbedPage
     {
+        Contact contact;
+        VouchersBody finalVoucher;
+        bool canSendAnyVoucher;
+        IRestWebApiService service;
+        bool checkRes;
+        string pageError = "vouchersMealsView";
+        List<VoucherGuests> lOriginalGuests = new List<VoucherGuests>();
+        List<VoucherGuestsAux> lGuests = new List<VoucherGuestsAux>();
+
+        public VoucherMealsViewPage(Contact contact, VouchersBody finalVoucher, bool canSendAnyVoucher, IRestWebApiService service) : this()
+        {
+            this.contact = contact;
+            this.finalVoucher = finalVoucher;
+            this.canSendAnyVoucher = canSendAnyVoucher;
+            this.service = service;
+            GuestsListView.ItemTemplate = GuestCellTemplate;
+        }
+
         #region Metodos LoadData
+
+        /// <summary>
+        /// Reloads the guests behind a loading dialog and shows them, filtered by any text still
+        /// in the search bar. lGuests starts empty on each load, so guests are not listed twice.
+        /// </summary>
+        async Task loadVoucherCallTask()
+        {
+            IProgressDialog loading = UserDialogs.Instance.Loading("Loading guests...");
+            try
+            {
+                lGuests = new List<VoucherGuestsAux>();
+                await loadVoucherTask();
+                GuestsListView.ItemsSource = string.IsNullOrWhiteSpace(searchBar.Text) ? lGuests : UpdateListCounter(searchGuests());
+            }
+            catch (Exception ex)
+            {
+                checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, ex, contact);
+            }
+            finally
+            {
+                loading.Hide();
+            }
+        }
 
         async Task loadVoucherTask()
         {
@@ -369,6 +410,50 @@ namespace AppMobile
             catch (Exception ex)
             {
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, ex, contact);
+            }
+        }
+
+        /// <summary>
+        /// Fills the Resume tab from the voucher: reference, service, confirmation, definitive and
+        /// sent state, one grid row per age range (guests and maximum) and a last row for staff.
+        /// </summary>
+        static class VoucherSummary
+        {
+            public static void SetTotals(VoucherMealsViewPage page)
+            {
+                VouchersBody v = page.finalVoucher;
+                page.lblRef.Text = v.ID_Voucher.ToString();
+                page.lblRequestedService.Text = v.Short_Description;
+                page.lblServiceDate.Text = v.Service_Date.ToString("yyyy-MM-dd HH:mm");
+                page.lblConfirmationNumber.Text = string.IsNullOrEmpty(v.confirmation_number) ? "-" : v.confirmation_number;
+                page.lblIsDefinitive.Text = v.is_Definitive ? "Yes" : "No";
+                page.lblIsSent.Text = v.isSentText;
+                page.lblSentTo.Text = string.IsNullOrEmpty(v.Sent_To_Full_Name) ? v.sentToEmailText : v.Sent_To_Full_Name + " (" + v.sentToEmailText + ")";
+                page.lblSentDate.Text = v.sentDateText;
+                page.lySentTo.IsVisible = page.lySentDate.IsVisible = v.Sent_Email;
+
+                // Row 0 holds the headers; the rows below are built again on every call.
+                Grid grid = page.gridVoucher;
+                foreach (View old in grid.Children.Where(c => Grid.GetRow(c) > 0).ToList())
+                    grid.Children.Remove(old);
+                while (grid.RowDefinitions.Count > 1)
+                    grid.RowDefinitions.RemoveAt(1);
+
+                int row = 0;
+                foreach (Tuple<int, int, int, int> range in v.lAgeRanges ?? new List<Tuple<int, int, int, int>>())
+                {
+                    // An upper age of 99 is the adult range, as in the voucher list.
+                    string ages = range.Item2 == 99 ? "Adults" : range.Item1 + " to " + range.Item2 + " years";
+                    AddRow(grid, ++row, ages, range.Item3.ToString(), range.Item4.ToString());
+                }
+                AddRow(grid, ++row, "Staff", v.Num_Staff.ToString(), v.Num_Staff.ToString());
+            }
+
+            static void AddRow(Grid grid, int row, params string[] texts)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(25) });
+                for (int column = 0; column < texts.Length; column++)
+                    grid.Children.Add(new Label { Text = texts[column], TextColor = Color.Black, HorizontalTextAlignment = TextAlignment.Center, BackgroundColor = column == 0 ? Color.Aqua : Color.Transparent }, column, row);
             }
         }
 

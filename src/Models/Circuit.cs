@@ -1,4 +1,4 @@
-using AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.ExchangeRate;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;

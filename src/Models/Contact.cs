@@ -1,5 +1,5 @@
 using AppMobile.Models.dao;
-using AppMobile.Models.dao.RolTypes;
+using static AppMobile.Models.dao.RolTypes;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,5 @@
 using AppMobile.Models.dao;
-using AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.ExchangeRate;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http;

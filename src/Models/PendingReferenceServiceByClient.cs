@@ -1,4 +1,4 @@
-using AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.ExchangeRate;
 using System;
 using System.Linq;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-using AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.ExchangeRate;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http;

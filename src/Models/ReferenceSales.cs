@@ -1,7 +1,7 @@
-using AppMobile.Models.dao.CreditCardTypes;
-using AppMobile.Models.dao.ExchangeRate;
-using AppMobile.Models.dao.PaymentTypes;
-using AppMobile.Models.dao.SaleTypes;
+using static AppMobile.Models.dao.CreditCardTypes;
+using static AppMobile.Models.dao.ExchangeRate;
+using static AppMobile.Models.dao.PaymentTypes;
+using static AppMobile.Models.dao.SaleTypes;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,4 @@
 using Acr.UserDialogs;
-using AppMobile.Popups;
-using AppMobile.Restclient;
-using AppMobile.ViewModels;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.ObjectModel;

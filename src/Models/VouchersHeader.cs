@@ -1,5 +1,3 @@
-using AppMobile.Restclient;
-using AppMobile.ViewModels;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -262,12 +262,6 @@ namespace AppMobile.RestWebService
 
         #endregion
 
-        public class GuestAux
-        {
-            public int idGuest { get; set; }
-            public string guestName { get; set; }
-        }
-
         /// <summary>
         /// Obtener los hoteles y clientes de un guia de los tours que tiene ese día
         /// </summary>

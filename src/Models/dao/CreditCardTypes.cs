@@ -1,5 +1,3 @@
-using AppMobile.Restclient;
-using AppMobile.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 

@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using AppMobile.Restclient;
-using AppMobile.ViewModels;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;

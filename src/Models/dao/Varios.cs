@@ -123,6 +123,15 @@ namespace AppMobile.Models.dao
         }
 
         /// <summary>
+        /// Form for calls made without a contact at hand: errors are reported under IDContact -1.
+        /// </summary>
+        public bool CheckResponse(string error, string page, string webServiceName, Page invokerPage,
+            [CallerMemberName] string methodName = null, [CallerFilePath] string filePath = null)
+        {
+            return CheckResponse(error, page, webServiceName, invokerPage, null, new Contact { IDContact = -1 }, null, methodName, filePath);
+        }
+
+        /// <summary>
         /// Returns true when the response is an error, after reporting it and queuing an alert;
         /// returns false only when the checked message's second item is "ok". methodName and
         /// filePath are filled in by the compiler from the calling member and source file.

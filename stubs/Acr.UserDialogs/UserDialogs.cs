@@ -1,0 +1,109 @@
+// Stand-in for the Acr.UserDialogs package (platform loading dialogs and toasts), written from the app's calls.
+// There is no platform here: the dialogs are state that a host (the phone stand-in) reads and shows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Acr.UserDialogs
+{
+    public enum MaskType { None, Clear, Black, Gradient }
+
+    public interface IProgressDialog : IDisposable
+    {
+        string Title { get; set; }
+        MaskType? MaskType { get; }
+        bool IsShowing { get; }
+        void Show();
+        void Hide();
+    }
+
+    public interface IUserDialogs
+    {
+        void ShowLoading(string title = null, MaskType? maskType = null);
+        void HideLoading();
+        IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
+        void Toast(string title, TimeSpan? dismissTimer = null);
+    }
+
+    public static class UserDialogs
+    {
+        /// <summary>The dialogs of the app; a host reads their state through <see cref="HostUserDialogs"/>.</summary>
+        public static IUserDialogs Instance { get; set; } = new HostUserDialogs();
+    }
+
+    /// <summary>Keeps the shown loading dialogs and the toasts for a host to read.</summary>
+    public class HostUserDialogs : IUserDialogs
+    {
+        readonly object gate = new object();
+        readonly List<ProgressDialog> shown = new List<ProgressDialog>();
+        readonly List<string> toasts = new List<string>();
+        ProgressDialog loading;
+
+        /// <summary>Raised whenever the loading state changes or a toast is added.</summary>
+        public event EventHandler Changed;
+
+        /// <summary>True while any loading dialog is shown.</summary>
+        public bool IsLoading { get { lock (gate) return shown.Count > 0; } }
+        /// <summary>Title of the loading dialog on top (the last shown), or null.</summary>
+        public string LoadingTitle { get { lock (gate) return shown.Count > 0 ? shown[shown.Count - 1].Title : null; } }
+        /// <summary>Titles of all shown loading dialogs, oldest first.</summary>
+        public IList<string> LoadingTitles { get { lock (gate) return shown.Select(d => d.Title).ToList(); } }
+        /// <summary>Every toast shown so far, oldest first.</summary>
+        public IList<string> Toasts { get { lock (gate) return toasts.ToList(); } }
+
+        public void ClearToasts() { lock (gate) toasts.Clear(); Changed?.Invoke(this, EventArgs.Empty); }
+
+        public void ShowLoading(string title = null, MaskType? maskType = null)
+        {
+            lock (gate)
+            {
+                if (loading == null || !loading.IsShowing) loading = new ProgressDialog(this, title, maskType);
+                else { loading.Title = title; loading.MaskType = maskType; }
+            }
+            loading.Show();
+        }
+
+        public void HideLoading()
+        {
+            ProgressDialog d;
+            lock (gate) d = loading;
+            d?.Hide();
+        }
+
+        public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
+        {
+            var d = new ProgressDialog(this, title, maskType);
+            if (show) d.Show();
+            return d;
+        }
+
+        public void Toast(string title, TimeSpan? dismissTimer = null)
+        {
+            lock (gate) toasts.Add(title);
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        void SetShown(ProgressDialog d, bool show)
+        {
+            bool changed;
+            lock (gate)
+            {
+                changed = show ? !shown.Contains(d) : shown.Remove(d);
+                if (changed && show) shown.Add(d);
+            }
+            if (changed || show) Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        class ProgressDialog : IProgressDialog
+        {
+            readonly HostUserDialogs owner;
+            public ProgressDialog(HostUserDialogs owner, string title, MaskType? maskType) { this.owner = owner; Title = title; MaskType = maskType; }
+            public string Title { get; set; }
+            public MaskType? MaskType { get; set; }
+            public bool IsShowing { get; private set; }
+            public void Show() { IsShowing = true; owner.SetShown(this, true); }
+            public void Hide() { IsShowing = false; owner.SetShown(this, false); }
+            public void Dispose() => Hide();
+        }
+    }
+}
