@@ -1,0 +1,11 @@
+// Stand-in for the maker's data model db.dm_dw_rydm (one row of table dm_dw_rydm): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class dm_dw_rydm
+    {
+        public string xm { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the maker's data model db.dm_jswk_zsktag (one row of table dm_jswk_zsktag): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class dm_jswk_zsktag
+    {
+        public string cjczyxm { get; set; }
+        public DateTime cjrq { get; set; }
+        public string tagid { get; set; }
+        public string zsid { get; set; }
+        public int zt { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the maker's data model db.sj_et_slsc (one row of table sj_et_slsc): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class sj_et_slsc
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the maker's data model db.sj_etbj_bb_ets (one row of table sj_etbj_bb_ets): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class sj_etbj_bb_ets
+    {
+
+    }
+}

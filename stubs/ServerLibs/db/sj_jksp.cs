@@ -1,0 +1,17 @@
+// Stand-in for the maker's data model db.sj_jksp (one row of table sj_jksp): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class sj_jksp
+    {
+        public bool bh { get; set; }
+        public bool bhxg { get; set; }
+        public string cjczyxm { get; set; }
+        public DateTime cjrq { get; set; }
+        public DateTime fbsj { get; set; }
+        public string spid { get; set; }
+        public int zt { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the maker's data model db.sj_ss_sp_sw (one row of table sj_ss_sp_sw): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class sj_ss_sp_sw
+    {
+        public DateTime cjrq { get; set; }
+        public string mxid { get; set; }
+        public string spid { get; set; }
+        public int zt { get; set; }
+    }
+}

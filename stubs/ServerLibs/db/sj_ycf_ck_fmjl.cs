@@ -1,0 +1,11 @@
+// Stand-in for the maker's data model db.sj_ycf_ck_fmjl (one row of table sj_ycf_ck_fmjl): the properties the server handlers use,
+// typed as their uses show (object where no use shows the type). Other pieces of the class go in other files.
+using System;
+
+namespace db
+{
+    public partial class sj_ycf_ck_fmjl
+    {
+        public DateTime fmrq { get; set; }
+    }
+}
