@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AppMobile.Tests
+{
+    /// <summary>The backend stand-in, started once per test run on a free loopback port with its own data file.</summary>
+    public sealed class Backend : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder log = new StringBuilder();
+        public string Url { get; }
+
+        public Backend()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "AppMobile.sln"))) dir = dir.Parent;
+            string config = AppContext.BaseDirectory.Contains($"{Path.DirectorySeparatorChar}Release{Path.DirectorySeparatorChar}") ? "Release" : "Debug";
+            string dll = Path.Combine(dir.FullName, "stubs", "BackendApi", "bin", config, "net10.0", "BackendApi.dll");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = $"http://127.0.0.1:{port}/";
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.GetDirectoryName(dll), RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { dll, "--urls", Url }) start.ArgumentList.Add(a);
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            for (var until = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(200))
+            {
+                try { using (new TcpClient("127.0.0.1", port)) return; }
+                catch (SocketException) when (DateTime.UtcNow < until && !process.HasExited) { }
+                catch (SocketException) { throw new InvalidOperationException($"BackendApi did not start at {Url}:\n{Log}"); }
+            }
+        }
+
+        public string Log { get { lock (log) return log.ToString(); } }
+
+        public void Dispose()
+        {
+            if (!process.HasExited) process.Kill(true);
+            process.Dispose();
+        }
+    }
+
+    [CollectionDefinition("phone")]
+    public class PhoneCollection : ICollectionFixture<Backend> { }
+}
