@@ -13,6 +13,9 @@ if [ "${SKIP_BUILD:-0}" != 1 ]; then
   dotnet build "$ROOT/AppMobile.Server.csproj" -nologo -v q
 fi
 
+# the folders AMS_Zsk saves uploads into (chat and diary files, knowledge-base articles and pictures), served below
+mkdir -p "$ROOT"/upload/{lt,rz}/{img,audio,video} "$ROOT"/zsk/{art,pic}
+
 RUN="$(mktemp -d "${TMPDIR:-/tmp}/appmobile-server.XXXXXX")"
 mkdir -p "$RUN/tmp"
 FCGI_PID=""
@@ -48,6 +51,8 @@ http {
       fastcgi_param PATH_INFO "";
       fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
     }
+    location /upload/ { }
+    location /zsk/ { }
     location / { return 404; }
   }
 }

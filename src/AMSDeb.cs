@@ -321,7 +321,7 @@ namespace AppMobile
                     string fhx = string.Empty;
                     if (!string.IsNullOrEmpty(locSBTB.ToString()))
                     {
-                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), out fhx))
+                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), ref fhx))
                         {
                             strCode = "200";
                             strMsg += "提交成功";
@@ -808,7 +808,7 @@ namespace AppMobile
                     string fhx = string.Empty;
                     if (string.IsNullOrEmpty(locSBTB.ToString()) == false)
                     {
-                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), out fhx))
+                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), ref fhx))
                         {
                             strCode = "200";
                             strMsg += "提交成功";
@@ -1265,7 +1265,7 @@ namespace AppMobile
                         if (string.IsNullOrEmpty(locSBTB.ToString()) == false)
                         {
                             //---开启事务修改儿童档案 
-                            if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), out fhx))
+                            if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), ref fhx))
                             {
                                 strCode = "200";
                                 strMsg += "提交成功";
@@ -1467,7 +1467,7 @@ namespace AppMobile
 
                     if (string.IsNullOrEmpty(locSBTB.ToString()) == false)
                     {
-                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), out fhx))
+                        if (DbHelper.ExecuteSqlTran(locSBTB.ToString(), ref fhx))
                         {
                             strCode = "200";
                             strMsg += "提交成功";

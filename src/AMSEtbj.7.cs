@@ -432,15 +432,6 @@ namespace AppMobile
             return JString.AppCallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
-        /// <summary>
-        /// Doubles each single quote so the value stays inside a T-SQL string literal. Null is
-        /// passed through as null.
-        /// </summary>
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
     }
 
 }

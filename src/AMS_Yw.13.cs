@@ -94,14 +94,6 @@ namespace AppMobile
         #endregion
 
         #region 计划新增、解除推送
-        public class objYqzl
-        {
-            public string hkdz_dqid { get; set; }
-            public string jtzz_dqid { get; set; }
-            public string dyb { get; set; }
-            public string dybid { get; set; }
-            public string name { get; set; }
-        }
         private void AppPushYqgl(Object _objYq)
         {
             objYqzl obj = (objYqzl)_objYq;

@@ -302,29 +302,6 @@ namespace AppMobile
         }
 
         [DataContract]
-        private class objGwgl
-        {
-            [DataMember]
-            public string hkdz_dqid { get; set; }
-            [DataMember]
-            public string jtzz_dqid { get; set; }
-            [DataMember]
-            public string dyb { get; set; }
-            [DataMember]
-            public string dybid { get; set; }
-            [DataMember]
-            public string name { get; set; }
-            [DataMember]
-            public bool rgszjb { get; set; }
-            [DataMember]
-            public byte rgjb { get; set; }
-            [DataMember]
-            public byte gljb { get; set; }
-            [DataMember]
-            public string gwjbmc { get; set; }
-        }
-
-        [DataContract]
         private class objGwzz
         {
             [DataMember]

@@ -17,16 +17,6 @@ namespace AppMobile
     public partial class AMS_Yw
     {
         /// <summary>
-        /// Each single quote becomes four because the built filter is itself embedded inside a
-        /// quoted SQL string literal. One level of unquoting leaves two quotes, and the inner query
-        /// reads those as one literal quote. Example: O'Neil becomes O''''Neil here.
-        /// </summary>
-        private static string EscapeWhereValue(string value)
-        {
-            return value == null ? value : value.Replace("'", "''''");
-        }
-
-        /// <summary>
         /// Lists high-risk cases that are still active (zt=0 on both tables), newest by jbzl.cjrq
         /// first, one page at a time. Every optional request field adds one more AND condition.
         /// </summary>

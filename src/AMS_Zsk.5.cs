@@ -37,8 +37,8 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(lx))
                     strMsg += "图片应用类型不能为空；";
                 //图片存储路径
-                string importUrl = @"lt\";
-                    importUrl += @"img\";
+                string importUrl = "lt/";
+                    importUrl += "img/";
 
                 string getUrl1 = getRootUrl() + "lt/img/";
                 

@@ -10,11 +10,6 @@ namespace AppMobile
 {
     public partial class AMS_Zsk
     {
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
-
         /// <summary>
         /// 执业码针对儿童进行的交流互动
         /// </summary>

@@ -15,11 +15,6 @@ namespace AppMobile
 {
     public partial class AMS_Zsk
     {
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public string msgWorkertoWorker()
         {                        
            string arealink = string.Empty;

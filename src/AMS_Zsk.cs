@@ -101,11 +101,11 @@ namespace AppMobile
             dm_xtsz tsxx_ts_hkz = bDmxtsz.GetModel("0204_036", _configDqid);
             dm_xtsz tsxx_ts_jtzz = bDmxtsz.GetModel("0204_037", _configDqid);
 
-            if (tsxx_ts_hkz.dqz == "True" || tsxx_ts_hkz.dqz == "true")
+            if (tsxx_ts_hkz?.dqz == "True" || tsxx_ts_hkz?.dqz == "true")
             {
                 _ts_hkz = true;
             }
-            if (tsxx_ts_jtzz.dqz == "True" || tsxx_ts_jtzz.dqz == "true")
+            if (tsxx_ts_jtzz?.dqz == "True" || tsxx_ts_jtzz?.dqz == "true")
             {
                 _ts_jtzz = true;
             }
@@ -722,7 +722,7 @@ namespace AppMobile
                 string fileName = ermcorde;
 
                 string wzurl = getZskRootUrl() + wjlx + "/" + lj + "/";
-                string folderPath = getZskCurrMedir() + wjlx + "\\" + lj.Replace("/", "\\") + "\\";
+                string folderPath = getZskCurrMedir() + wjlx + "/" + lj + "/";
                 #endregion
 
                 #region 3参数解析
@@ -795,10 +795,6 @@ namespace AppMobile
         }
         #endregion
         #region "私有方法
-        private static string EscapeSqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         #endregion
     }
 }

@@ -11,5 +11,6 @@ namespace db
         public int gl_jb { get; set; }
         public string mc { get; set; }
         public string yyjb { get; set; }
+        public bool gl { get; set; }
     }
 }

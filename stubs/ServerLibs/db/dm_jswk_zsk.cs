@@ -14,5 +14,21 @@ namespace db
         public DateTime last_modified { get; set; }
         public string zsid { get; set; }
         public int zt { get; set; }
+        public string lbid { get; set; }
+        public int xh { get; set; }
+        public string bt { get; set; }
+        public string dy { get; set; }
+        public string tps { get; set; }
+        public string bj { get; set; }
+        public string lj_dir { get; set; }
+        public string lj_url { get; set; }
+        public string wz_dir { get; set; }
+        public string wz_url { get; set; }
+        public string img_url { get; set; }
+        public string img1 { get; set; }
+        public string img2 { get; set; }
+        public string img3 { get; set; }
+        public string wjm { get; set; }
+        public string jj { get; set; }
     }
 }

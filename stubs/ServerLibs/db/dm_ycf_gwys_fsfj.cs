@@ -11,5 +11,6 @@ namespace db
         public string mc { get; set; }
         public string yshc_dm { get; set; }
         public bool zx { get; set; }
+        public string jb { get; set; }
     }
 }

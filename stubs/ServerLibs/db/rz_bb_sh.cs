@@ -11,5 +11,6 @@ namespace db
         public bool sh { get; set; }
         public string sh_fs { get; set; }
         public DateTime sh_rq { get; set; }
+        public string sjid { get; set; }
     }
 }

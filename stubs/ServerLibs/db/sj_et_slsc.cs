@@ -6,6 +6,9 @@ namespace db
 {
     public partial class sj_et_slsc
     {
-
+        public string scid { get; set; }
+        public string dyb { get; set; }
+        public string dybid { get; set; }
+        public int zt { get; set; }
     }
 }

@@ -6,6 +6,9 @@ namespace db
 {
     public partial class sj_etbj_bb_ets
     {
-
+        public string sjid { get; set; }
+        public string dqid { get; set; }
+        public string yf { get; set; }
+        public int zt { get; set; }
     }
 }

@@ -18,5 +18,6 @@ namespace db
         public short yl { get; set; }
         public decimal yl_d { get; set; }
         public int zt { get; set; }
+        public string jl { get; set; }
     }
 }

@@ -6,5 +6,12 @@ namespace db
 {
     public partial class sj_etbj_zzcp_ddstmx
     {
+        public string mxid { get; set; }
+        public string cpid { get; set; }
+        public string dybid { get; set; }
+        public string lbdm { get; set; }
+        public string xmmc { get; set; }
+        public string jgdm { get; set; }
+        public string jl { get; set; }
     }
 }

@@ -13,5 +13,18 @@ namespace db
         public DateTime fbsj { get; set; }
         public string spid { get; set; }
         public int zt { get; set; }
+        public string yljg { get; set; }
+        public bool grfb { get; set; }
+        public byte kjx { get; set; }
+        public string bt { get; set; }
+        public string lrjj { get; set; }
+        public string wjlj { get; set; }
+        public string wjm { get; set; }
+        public int wjcd { get; set; }
+        public string cover_img_lj { get; set; }
+        public string cover_img_wjm { get; set; }
+        public string fbrid { get; set; }
+        public string fbr_grid { get; set; }
+        public string fbr_xm { get; set; }
     }
 }

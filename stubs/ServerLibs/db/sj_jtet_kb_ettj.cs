@@ -6,6 +6,20 @@ namespace db
 {
     public partial class sj_jtet_kb_ettj
     {
-
+        public string sjid { get; set; }
+        public string etid { get; set; }
+        public string yeyid { get; set; }
+        public string dwid { get; set; }
+        public string jcdwid { get; set; }
+        public string jcdwmc { get; set; }
+        public string xm { get; set; }
+        public string xb { get; set; }
+        public string lxdh { get; set; }
+        public DateTime csrq { get; set; }
+        public DateTime tjrq { get; set; }
+        public int yl { get; set; }
+        public int nl { get; set; }
+        public string sznl { get; set; }
+        public DateTime last_modified { get; set; }
     }
 }

@@ -6,6 +6,18 @@ namespace db
 {
     public partial class sj_jtet_tzjc
     {
-
+        public string jcid { get; set; }
+        public string etid { get; set; }
+        public string dwid { get; set; }
+        public string jcdwid { get; set; }
+        public string jcdwmc { get; set; }
+        public string xm { get; set; }
+        public string xb { get; set; }
+        public DateTime csrq { get; set; }
+        public DateTime jcsj { get; set; }
+        public int yl { get; set; }
+        public int nl { get; set; }
+        public string sznl { get; set; }
+        public DateTime last_modified { get; set; }
     }
 }

@@ -13,5 +13,16 @@ namespace db
         public string dwid { get; set; }
         public string spid { get; set; }
         public int zt { get; set; }
+        public string rqid { get; set; }
+        public string mc { get; set; }
+        public string ts { get; set; }
+        public string sm { get; set; }
+        public string zy { get; set; }
+        public string cover_img { get; set; }
+        public string sc { get; set; }
+        public string gl { get; set; }
+        public string fbrid { get; set; }
+        public string fbr_grid { get; set; }
+        public string fbr_xm { get; set; }
     }
 }

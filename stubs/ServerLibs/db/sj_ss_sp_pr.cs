@@ -10,5 +10,9 @@ namespace db
         public string mxid { get; set; }
         public string spid { get; set; }
         public int zt { get; set; }
+        public int sx { get; set; }
+        public string lb { get; set; }
+        public string lr { get; set; }
+        public string bz { get; set; }
     }
 }

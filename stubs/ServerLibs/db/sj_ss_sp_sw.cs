@@ -10,5 +10,11 @@ namespace db
         public string mxid { get; set; }
         public string spid { get; set; }
         public int zt { get; set; }
+        public int sx { get; set; }
+        public string mc { get; set; }
+        public decimal sl { get; set; }
+        public string dw { get; set; }
+        public string sl_mx { get; set; }
+        public string bz { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace db
         public bool yd { get; set; }
         public string yd_model { get; set; }
         public DateTime ydsj { get; set; }
+        public string sjid { get; set; }
     }
 }

@@ -9,5 +9,11 @@ namespace db
         public bool zg { get; set; }
         public DateTime zgsj { get; set; }
         public string zgsm { get; set; }
+        public string gwycfysid { get; set; }
+        public string gwycfid { get; set; }
+        public string ycfid { get; set; }
+        public string ysid { get; set; }
+        public string dwid { get; set; }
+        public byte zt { get; set; }
     }
 }

@@ -24,5 +24,6 @@ namespace db
         public string sw_djdwmc { get; set; }
         public string sw_swdd { get; set; }
         public string sw_yy { get; set; }
+        public string ycfid { get; set; }
     }
 }

@@ -1,13 +1,13 @@
 // Ours, for the dbll/dbsql stand-ins: builds the SQL text of a model row (INSERT / UPDATE / insert-or-update / DELETE)
 // from the model's properties, values written as escaped T-SQL literals (the maker's API hands SQL text to
-// DbHelper.ExecuteSqlTran), and reads a model back with a parameterised SELECT (null when no row comes back).
+// DbHelper.ExecuteSqlTran), and reads a model back with a parameterised SELECT (null when no row comes back); also the
+// operator rows the look-ups give and an archive's completeness rate.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using JDBGeneral;
 
 namespace dbll
@@ -85,6 +85,34 @@ namespace dbll
             if (v is Enum) return Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture);
             if (v is IFormattable) return ((IFormattable)v).ToString(null, CultureInfo.InvariantCulture);
             return "N'" + v.ToString().Replace("'", "''") + "'";
+        }
+
+        // Operator, staff name and unit, the columns the callers read from the rows.
+        internal static string CzySelect(string where)
+        {
+            string dm = DbHelper._DataBaseDm + ".dbo.";
+            return "select distinct czy.czyid,rydm.xm,dwdm.dwid,dwdm.mc,dwdm.mc as dwmc from " + dm + "dm_qxgl_czy czy inner join " + dm + "dm_dw_rydm rydm on czy.ryid=rydm.ryid inner join "
+                + dm + "dm_dwdm dwdm on rydm.dwid=dwdm.dwid where czy.zt=0 and czy.ty=0 and " + where;
+        }
+
+        internal static bool Fill(string sql, Dictionary<string, object> ps, ref DataTable dt)
+        {
+            dt = DbHelper.Query(sql, ps).Tables[0];
+            return dt.Rows.Count > 0;
+        }
+
+        /// <summary>The filled share of a record's properties in percent (two decimals): the archive's completeness rate.</summary>
+        internal static decimal Completeness(params object[] models)
+        {
+            int all = 0, filled = 0;
+            foreach (object m in models.Where(m => m != null))
+                foreach (PropertyInfo p in m.GetType().GetProperties().Where(p => p.Name != "zlwzl"))
+                {
+                    object v = p.GetValue(m, null);
+                    all++;
+                    if (v != null && !(v is string && ((string)v).Length == 0) && !(v is DateTime && (DateTime)v == DateTime.MinValue)) filled++;
+                }
+            return all == 0 ? 0m : Math.Round(filled * 100m / all, 2);
         }
     }
 }

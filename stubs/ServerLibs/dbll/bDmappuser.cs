@@ -11,5 +11,8 @@ namespace dbll
         public static dm_app_user GetModel(string userid) { return ModelSql.Get<dm_app_user>(Table, "userid", userid); }
         public static string AddSql(dm_app_user model) { return ModelSql.Insert(Table, model); }
         public static string UpdateSql(dm_app_user model) { return ModelSql.Update(Table, model, "userid"); }
+
+        /// <summary>Writes the row; false when nothing was written.</summary>
+        public static bool Update(dm_app_user model) { return DbHelper.ExecuteSql(UpdateSql(model)) > 0; }
     }
 }

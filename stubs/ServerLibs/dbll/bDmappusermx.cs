@@ -13,5 +13,10 @@ namespace dbll
         public static string UpdateSql(dm_app_user_mx model) { return ModelSql.Update(Table, model, "mxid"); }
         public static string InsertUpdateSqlForValue(dm_app_user_mx model) { return ModelSql.InsertUpdate(Table, model, "mxid"); }
         public static string Delete(string mxid) { return ModelSql.Delete(Table, "mxid", mxid); }
+
+        /// <summary>Writes the row; false when nothing was written.</summary>
+        public static bool Add(dm_app_user_mx model) { return DbHelper.ExecuteSql(AddSql(model)) > 0; }
+        /// <summary>Writes the row; false when nothing was written.</summary>
+        public static bool Update(dm_app_user_mx model) { return DbHelper.ExecuteSql(UpdateSql(model)) > 0; }
     }
 }

@@ -10,5 +10,7 @@ namespace dbll
 
         public static sj_ycf_jbzl GetModel(string ycfid) { return ModelSql.Get<sj_ycf_jbzl>(Table, "ycfid", ycfid); }
         public static string UpdateSql(sj_ycf_jbzl model) { return ModelSql.Update(Table, model, "ycfid"); }
+
+        public static sj_ycf_jbzl GetModel(string ycfid, string dataBaseName) { return ModelSql.Get<sj_ycf_jbzl>(dataBaseName + ".dbo.sj_ycf_jbzl", "ycfid", ycfid); }
     }
 }

@@ -10,5 +10,8 @@ namespace dbll
 
         public static sj_yqgl_jbzl GetModel(string ycfid) { return ModelSql.Get<sj_yqgl_jbzl>(Table, "ycfid", ycfid); }
         public static string AddSql(sj_yqgl_jbzl model) { return ModelSql.Insert(Table, model); }
+        public static string UpdateSql(sj_yqgl_jbzl model) { return ModelSql.Update(Table, model, "ycfid"); }
+        public static void Add(sj_yqgl_jbzl model) { DbHelper.ExecuteSql(AddSql(model)); }
+        public static void Update(sj_yqgl_jbzl model) { DbHelper.ExecuteSql(UpdateSql(model)); }
     }
 }

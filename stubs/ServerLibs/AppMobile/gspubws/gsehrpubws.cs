@@ -12,5 +12,12 @@ namespace AppMobile.gspubws
             Console.Error.WriteLine("gsehrpubws.StrToPassword: no remote service is configured; the password is used as given");
             return mm;
         }
+
+        /// <summary>The remote service turns a stored (encrypted) phone number back into the number; without it the text stays as stored.</summary>
+        public string DencTel(string lxdh)
+        {
+            Console.Error.WriteLine("gsehrpubws.DencTel: no remote service is configured; the phone number is used as stored");
+            return lxdh;
+        }
     }
 }
