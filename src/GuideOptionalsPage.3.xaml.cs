@@ -22,13 +22,9 @@ namespace AppMobile
         {
             try
             {
-                // Busy-waits until flagEndPrimaryThread is set, so this must run off the UI
-                // thread, and it blocks forever if the flag is never raised.
-                while (true)
-                {
-                    if (flagEndPrimaryThread)
-                        break;
-                }
+                // Waits until flagEndPrimaryThread is set, so this must run off the UI thread; the
+                // flag is re-read on each turn and the wait gives up after 10 seconds if it is never raised.
+                System.Threading.SpinWait.SpinUntil(() => flagEndPrimaryThread, 10000);
                 // Resets the flag so the next call waits again for the next signal.
                 flagEndPrimaryThread = false;
                 listGOBP = new List<GuideOptionalByProduct>();

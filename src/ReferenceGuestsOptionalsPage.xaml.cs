@@ -315,13 +315,17 @@ namespace AppMobile
 				foreach (var opt in auxConfirmList) {
 					foreach (var cl in opt) {
 						// Prices are matched by guest and product; a guest with no matching row
-						// keeps its previous price fields.
+						// keeps its previous price fields, and the first optional left without a
+						// price becomes keyWord, named in the no_price alert.
 						var p = aux.Find (x => x.idGuest == cl.IdGuest && x.idProduct == cl.IdProduct);
 						if (p != null) {
 							cl.ProductPrice = p.price.ToString ();
 							cl.GuideCommission = p.guideCommission.ToString ();
 							cl.DriverCommission = p.driverCommission.ToString ();
 							cl.Price = "Price: " + p.finalPrice;
+						} else if (string.IsNullOrEmpty (keyWord)) {
+							keyWord = opt.ShortDescription;
+							new Varios (service).CheckResponse ("no_price", pageError, "GetOptionalsPrices", this, null, contact, keyWord);
 						}
 					}
 				}

@@ -501,9 +501,13 @@ namespace BackendApi
 
         static (int Provider, int Bag, DateTime Day, Guest G) Bag(Store st, Req r)
         {
-            int bag = r.Need("idBag");
-            var g = st.D.Bookings.SelectMany(b => b.Guests).FirstOrDefault(x => x.IdBag == bag) ?? throw new Refused("bag " + bag + " does not belong to any guest");
-            return (r.Need("idProvider"), bag, Day(r.S("date")).Date, g);
+            int bag = r.Need("idBag"), prov = r.Need("idProvider"); var day = Day(r.S("date")).Date;
+            var b = st.D.Bookings.FirstOrDefault(x => bag > 0 && x.Guests.Any(g => g.IdBag == bag)) ?? throw new Refused("bag " + bag + " does not belong to any guest");
+            // A bag is recorded only at a hotel where its guest's departure stays that night.
+            var dep = st.Departure(b.ID_Departure); int n = (day - dep.Start).Days;
+            if (!dep.Hotels.Any(h => h.ID_Provider == prov && h.FromDay <= n && n <= h.ToDay))
+                throw new Refused("bag " + bag + " is not at " + st.ProviderDesc(prov) + " on " + day.ToString("yyyy-MM-dd", Inv));
+            return (prov, bag, day, b.Guests.First(g => g.IdBag == bag));
         }
 
         /// <summary>The guide's optional sales by the search body: paid ones (sold, by sale day) or ones still awaiting

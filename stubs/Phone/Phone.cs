@@ -47,7 +47,7 @@ namespace AppMobile.Phone
                     Device.SetIdiom(TargetIdiom.Phone);
                     DependencyService.Register<ISystemResourcesProvider, SystemResources>();
                     DependencyService.RegisterSingleton<ILocalVersion>(installed);
-                    var subscriber = new object();
+                    var subscriber = main; // kept alive: MessagingCenter holds its subscribers weakly, a collected one gets no alerts
                     MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) => active?.dialogs.Add(a));
                     MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) => active?.dialogs.Add(a));
                     MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (p, a) => active?.dialogs.Add(a));
@@ -117,7 +117,7 @@ namespace AppMobile.Phone
                 case "tab": Run(() => Tab(name)); break;
                 case "back": Run(Back); break;
                 case "scan": Run(() => Scan((name + " " + text).Trim())); break;
-                default: throw new PhoneException("Commands: type <name> <text>, tap <name>, pick <name> <i>, select <name> <i>, date <name> <yyyy-MM-dd>, toggle <name>, search <name> <text>, tab <i>, back, scan <text>, quit.");
+                default: throw new PhoneException("Commands: type <name> <text>, tap <name>, tap <list> <group#>|[row#], pick <name> <i>, select <name> <i>, date <name> <yyyy-MM-dd>, toggle <name>, search <name> <text>, tab <i>, back, scan <text>, quit.");
             }
         }
 
@@ -128,7 +128,8 @@ namespace AppMobile.Phone
             main.Post(_ => action(), null);
             while (true)
             {
-                main.Pump(() => Dialog != null || main.Pending <= idle, StepTimeout);
+                // The page on top is drawn (platform-enabled) at once, so an alert it raises while loading shows up.
+                main.Pump(() => { Enable(Page); return Dialog != null || main.Pending <= idle; }, StepTimeout);
                 var page = Page;
                 var app = Application.Current?.MainPage;
                 if (page == shown) return;
@@ -203,6 +204,12 @@ namespace AppMobile.Phone
                 case Button b: b.SendClicked(); return;
                 case ImageButton ib: ib.SendClicked(); return;
                 case ToolbarItem t: ((IMenuItemController)t).Activate(); return;
+                case ListView list when arg != null && arg.StartsWith("["):
+                    // tap <list> [i]: the tappable view (an icon) in row i, rows counted through all groups
+                    ITemplatedItemsList<Cell> all = list.TemplatedItems;
+                    var rows = list.IsGroupingEnabled ? Enumerable.Range(0, all.Count).SelectMany(g => all.GetGroup(g)).ToList() : all.ToList();
+                    if (!(rows[Index(arg.Trim('[', ']'), rows.Count)] is ViewCell row && TapOn(row.View))) throw new PhoneException("That row takes no tap.");
+                    return;
                 case ListView list:
                     ITemplatedItemsList<Cell> groups = list.TemplatedItems;
                     var header = groups.GetGroup(Index(arg, groups.Count)).HeaderContent;
