@@ -46,6 +46,31 @@ namespace AppMobile.Tests
 
         public string Log { get { lock (log) return log.ToString(); } }
 
+        /// <summary>The app started on a new phone stand-in against this backend.</summary>
+        public Phone.Phone Launch(string version = "1.0.0")
+        {
+            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", Url);
+            var phone = new Phone.Phone(version);
+            phone.Start();
+            return phone;
+        }
+
+        /// <summary>Types the user name and password on the login page and taps Login.</summary>
+        public static void LogIn(Phone.Phone phone, string user, string password)
+        {
+            phone.Do("type UserName " + user);
+            phone.Do("type Password " + password);
+            phone.Do("tap btnLogin");
+        }
+
+        /// <summary>The app started and logged in as <paramref name="user"/> (the menu, or the terms for a user who has not accepted them).</summary>
+        public Phone.Phone LogIn(string user = "lmartin", string password = "guide1")
+        {
+            var phone = Launch();
+            LogIn(phone, user, password);
+            return phone;
+        }
+
         public void Dispose()
         {
             if (!process.HasExited) process.Kill(true);

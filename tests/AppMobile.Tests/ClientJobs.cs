@@ -13,50 +13,34 @@ namespace AppMobile.Tests
     [Collection("phone")]
     public class ClientJobs
     {
-        const string CurrentVersion = "1.0.0";
         readonly Backend backend;
 
         public ClientJobs(Backend backend) { this.backend = backend; }
-
-        Phone.Phone Launch(string version = CurrentVersion)
-        {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone(version);
-            phone.Start();
-            return phone;
-        }
-
-        static void LogIn(Phone.Phone phone, string user, string password)
-        {
-            phone.Do("type UserName " + user);
-            phone.Do("type Password " + password);
-            phone.Do("tap btnLogin");
-        }
 
         static AlertArguments Alert(Phone.Phone phone) => Assert.IsType<AlertArguments>(phone.Dialog);
 
         [Fact]
         public void VersionCheck_outdated_blocks_login_current_lets_it_go_on()
         {
-            var phone = Launch("0.9.0");
+            var phone = backend.Launch("0.9.0");
             Assert.Equal("Update required!", Alert(phone).Title);
             phone.Do("Download");
             Assert.Contains(phone.Opened, u => u.EndsWith("app.apk"));
-            LogIn(phone, "lmartin", "guide1");
+            Backend.LogIn(phone, "lmartin", "guide1");
             Assert.Equal("Update required!", Alert(phone).Title);
             phone.Do("Download");
             Assert.IsType<LoginPage>(phone.Page);
 
-            phone = Launch();
+            phone = backend.Launch();
             Assert.Null(phone.Dialog);
-            LogIn(phone, "lmartin", "guide1");
+            Backend.LogIn(phone, "lmartin", "guide1");
             Assert.IsType<MenuPage>(phone.Page);
         }
 
         [Fact]
         public void LogIn_needs_both_fields_rejects_a_wrong_password_and_opens_the_menu()
         {
-            var phone = Launch();
+            var phone = backend.Launch();
             var login = phone.Find<Button>("btnLogin");
             phone.Do("type UserName lmartin");
             phone.Do("type Password    ");
@@ -78,8 +62,7 @@ namespace AppMobile.Tests
         [Fact]
         public void Terms_cancel_returns_to_login_accept_is_recorded_and_opens_the_menu()
         {
-            var phone = Launch();
-            LogIn(phone, "pgirard", "guide2");
+            var phone = backend.LogIn("pgirard", "guide2");
             Assert.IsType<PopUpTerms>(Assert.Single(phone.Popups));
             phone.Do("tap btnNotAccept");
             Assert.Empty(phone.Popups);
@@ -91,8 +74,7 @@ namespace AppMobile.Tests
             Assert.Empty(phone.Popups);
             Assert.IsType<MenuPage>(phone.Page);
 
-            phone = Launch();
-            LogIn(phone, "pgirard", "guide2");
+            phone = backend.LogIn("pgirard", "guide2");
             Assert.Empty(phone.Popups);
             Assert.IsType<MenuPage>(phone.Page);
         }
@@ -100,8 +82,7 @@ namespace AppMobile.Tests
         [Fact]
         public void Menu_each_button_opens_its_page()
         {
-            var phone = Launch();
-            LogIn(phone, "lmartin", "guide1");
+            var phone = backend.LogIn("lmartin", "guide1");
             var pages = new (string button, Type page)[]
             {
                 ("btGuestsSellOptionals", typeof(ReferencesGuestsByDatePage)), ("PENDING PAYMENTS", typeof(PendingReferencesSelect)),
@@ -123,7 +104,7 @@ namespace AppMobile.Tests
         [Fact]
         public void CheckResponse_alerts_error_keywords_and_passes_other_replies()
         {
-            var phone = Launch();
+            var phone = backend.Launch();
             var page = phone.Page;
             var varios = new Varios(new RestWebApiService(backend.Url));
             var contact = new Contact { IDContact = -1, NickName = "tester" };

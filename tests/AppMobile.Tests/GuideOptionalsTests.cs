@@ -39,12 +39,7 @@ namespace AppMobile.Tests
                 Sell(840, 1, null, (13, 6));
                 sold = true;
             }
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            phone.Do("type UserName lmartin");
-            phone.Do("type Password guide1");
-            phone.Do("tap btnLogin");
+            var phone = backend.LogIn();
             phone.Do("tap GUIDE OPTIONALS");
             Assert.IsType<GuideOptionalsPage>(phone.Page);
             Assert.Null(phone.Dialog);

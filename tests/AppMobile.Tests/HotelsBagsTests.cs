@@ -22,10 +22,8 @@ namespace AppMobile.Tests
         /// <summary>HotelsPage on day T+days.</summary>
         Phone.Phone Hotels(int days)
         {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            foreach (var line in new[] { "type UserName lmartin", "type Password guide1", "tap btnLogin", "tap SCAN BAGS", "date datePicker " + T.AddDays(days).ToString("yyyy-MM-dd") }) phone.Do(line);
+            var phone = backend.LogIn();
+            foreach (var line in new[] { "tap SCAN BAGS", "date datePicker " + T.AddDays(days).ToString("yyyy-MM-dd") }) phone.Do(line);
             Assert.IsType<HotelsPage>(phone.Page);
             return phone;
         }

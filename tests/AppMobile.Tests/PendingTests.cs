@@ -34,10 +34,8 @@ namespace AppMobile.Tests
 
         Phone.Phone PendingList()
         {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            foreach (var line in new[] { "type UserName lmartin", "type Password guide1", "tap btnLogin", "tap PENDING PAYMENTS" }) phone.Do(line);
+            var phone = backend.LogIn();
+            phone.Do("tap PENDING PAYMENTS");
             Assert.IsType<PendingReferencesSelect>(phone.Page);
             return phone;
         }

@@ -25,12 +25,7 @@ namespace AppMobile.Tests
 
         Phone.Phone LogIn(string user = "scosta", string password = "guide3")
         {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            phone.Do("type UserName " + user);
-            phone.Do("type Password " + password);
-            phone.Do("tap btnLogin");
+            var phone = backend.LogIn(user, password);
             phone.Do("tap btGuestsSellOptionals");
             return phone;
         }

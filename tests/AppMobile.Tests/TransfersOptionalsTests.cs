@@ -19,10 +19,8 @@ namespace AppMobile.Tests
 
         Phone.Phone Open(string menuButton)
         {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            foreach (var line in new[] { "type UserName lmartin", "type Password guide1", "tap btnLogin", "tap " + menuButton }) phone.Do(line);
+            var phone = backend.LogIn();
+            phone.Do("tap " + menuButton);
             Assert.Null(phone.Dialog);
             return phone;
         }

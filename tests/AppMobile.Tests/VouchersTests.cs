@@ -22,10 +22,8 @@ namespace AppMobile.Tests
         /// <summary>Logs lmartin in and chooses Toronto, Maple Leaf Restaurant, the lunch and service date number <paramref name="date"/>.</summary>
         Phone.Phone Choose(int date)
         {
-            Environment.SetEnvironmentVariable("APPMOBILE_API_URL", backend.Url);
-            var phone = new Phone.Phone("1.0.0");
-            phone.Start();
-            foreach (var line in new[] { "type UserName lmartin", "type Password guide1", "tap btnLogin", "tap btVouchers", "pick pCities 1",
+            var phone = backend.LogIn();
+            foreach (var line in new[] { "tap btVouchers", "pick pCities 1",
                 "pick pProviders 1", "pick pProducts 1", "pick pServiceDates " + date })
                 phone.Do(line);
             return phone;
