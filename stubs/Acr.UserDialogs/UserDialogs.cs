@@ -39,19 +39,14 @@ namespace Acr.UserDialogs
         readonly List<string> toasts = new List<string>();
         ProgressDialog loading;
 
-        /// <summary>Raised whenever the loading state changes or a toast is added.</summary>
-        public event EventHandler Changed;
-
         /// <summary>True while any loading dialog is shown.</summary>
         public bool IsLoading { get { lock (gate) return shown.Count > 0; } }
         /// <summary>Title of the loading dialog on top (the last shown), or null.</summary>
         public string LoadingTitle { get { lock (gate) return shown.Count > 0 ? shown[shown.Count - 1].Title : null; } }
-        /// <summary>Titles of all shown loading dialogs, oldest first.</summary>
-        public IList<string> LoadingTitles { get { lock (gate) return shown.Select(d => d.Title).ToList(); } }
         /// <summary>Every toast shown so far, oldest first.</summary>
         public IList<string> Toasts { get { lock (gate) return toasts.ToList(); } }
 
-        public void ClearToasts() { lock (gate) toasts.Clear(); Changed?.Invoke(this, EventArgs.Empty); }
+        public void ClearToasts() { lock (gate) toasts.Clear(); }
 
         public void ShowLoading(string title = null, MaskType? maskType = null)
         {
@@ -80,18 +75,15 @@ namespace Acr.UserDialogs
         public void Toast(string title, TimeSpan? dismissTimer = null)
         {
             lock (gate) toasts.Add(title);
-            Changed?.Invoke(this, EventArgs.Empty);
         }
 
         void SetShown(ProgressDialog d, bool show)
         {
-            bool changed;
             lock (gate)
             {
-                changed = show ? !shown.Contains(d) : shown.Remove(d);
-                if (changed && show) shown.Add(d);
+                if (!show) shown.Remove(d);
+                else if (!shown.Contains(d)) shown.Add(d);
             }
-            if (changed || show) Changed?.Invoke(this, EventArgs.Empty);
         }
 
         class ProgressDialog : IProgressDialog

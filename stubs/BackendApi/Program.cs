@@ -488,7 +488,8 @@ namespace BackendApi
         static int ParseOr(string s, int other) => int.TryParse(s, out int v) ? v : other;
         static string RoomType(int id) => id switch { 1 => "Single", 2 => "Double", 3 => "Triple", 4 => "Quadruple", _ => "Room" };
         static string PayDesc(int? id) => id switch { 1 => "Cash", 2 => "Guide TPV", 3 => "Credit Card", _ => "" };
-        static string GuestName(Store st, int id) { var g = st.GuestOf(id).G; return g == null ? "" : g.FirstName + " " + g.LastName; }
+        static string GuestName(Store st, int id) => FullName(st.GuestOf(id).G);
+        static string FullName(Guest g) => g == null ? "" : g.FirstName + " " + g.LastName;
         static void Mail(Store st, string to, string subject, string body)
         {
             string mail = "To: " + to + "\nSubject: " + subject + "\n\n" + body;
@@ -541,10 +542,10 @@ namespace BackendApi
 
         static object SvcRow(Store st, Sale s, Service v)
         {
-            var g = st.GuestOf(v.ID_Guest).G; var card = st.D.CardTypes.FirstOrDefault(c => c.ID_Card_Type == s.CardType);
+            var g = st.GuestOf(v.ID_Guest).G; var card = st.CardOf(s.CardType);
             return new
             {
-                s.ID_Reference, v.ID_Product, st.Product(v.ID_Product).Short_Description, First_Name = g?.FirstName ?? "", Last_Name = g?.LastName ?? "", Full_Name = GuestName(st, v.ID_Guest), v.Age, Is_Infant = v.Age < 2,
+                s.ID_Reference, v.ID_Product, st.Product(v.ID_Product).Short_Description, First_Name = g?.FirstName ?? "", Last_Name = g?.LastName ?? "", Full_Name = FullName(g), v.Age, Is_Infant = v.Age < 2,
                 Price = Store.Money(v.Price), Guide_Commission_At_Reference_Currency = Store.Money(v.Guide), Driver_Commission_At_Reference_Currency = Store.Money(v.Driver), ID_Currency = s.Currency,
                 Currency_Short = st.CurrencyShort(s.Currency), ID_Payment_Type = s.PaymentType, Payment_Type_Desc = PayDesc(s.PaymentType), ID_Card_Type = s.CardType, Card_Type_Code = card?.Card_Type_Code ?? "", Card_Type_Desc = card?.Card_Type_Desc ?? ""
             };
@@ -552,10 +553,10 @@ namespace BackendApi
 
         static object SoldRow(Store st, Sale s, Service v)
         {
-            var g = st.GuestOf(v.ID_Guest).G; var card = st.D.CardTypes.FirstOrDefault(c => c.ID_Card_Type == s.CardType);
+            var g = st.GuestOf(v.ID_Guest).G; var card = st.CardOf(s.CardType);
             return new
             {
-                IdReference = s.ID_Reference, ShortDescription = st.Product(v.ID_Product).Short_Description, FirstName = g?.FirstName ?? "", LastName = g?.LastName ?? "", FullName = GuestName(st, v.ID_Guest),
+                IdReference = s.ID_Reference, ShortDescription = st.Product(v.ID_Product).Short_Description, FirstName = g?.FirstName ?? "", LastName = g?.LastName ?? "", FullName = FullName(g),
                 Price = Store.Money(v.Price), GuideCommission = Store.Money(v.Guide), IDCurrency = s.Currency, CurrencyShort = st.CurrencyShort(s.Currency), IdPaymentType = s.PaymentType ?? 0,
                 PaymentTypeDesc = PayDesc(s.PaymentType), IdCardType = s.CardType, CardTypeCode = card?.Card_Type_Code ?? "", CardTypeDesc = card?.Card_Type_Desc ?? ""
             };
@@ -563,7 +564,7 @@ namespace BackendApi
 
         static object DepRow(Store st, Departure dep, int idRef, string parent, int idProduct, IEnumerable<Guest> guests, int createdBy, int? cardType)
         {
-            var p = st.Product(idProduct); var dp = dep.Products.FirstOrDefault(x => x.ID_Product == idProduct); var card = st.D.CardTypes.FirstOrDefault(c => c.ID_Card_Type == cardType);
+            var p = st.Product(idProduct); var dp = dep.Products.FirstOrDefault(x => x.ID_Product == idProduct); var card = st.CardOf(cardType);
             return new
             {
                 ID_Reference = idRef, id_reference_parent = parent, p.ID_Product, p.Short_Description, p.ID_Product_Type, Service_Date = dep.Start.AddDays(dp?.Day_From ?? 0), full_name = Store.Names(guests),

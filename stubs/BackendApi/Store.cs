@@ -91,6 +91,7 @@ namespace BackendApi
         public Sale SaleOf(int id) => Sales.FirstOrDefault(s => s.ID_Reference == id) ?? throw new Refused("reference " + id + " not found");
         public (Booking B, Guest G) GuestOf(int id) => D.Bookings.SelectMany(b => b.Guests.Select(g => (b, g))).FirstOrDefault(x => x.g.ID_Guest == id);
         public string CurrencyShort(int id) => D.Currencies.FirstOrDefault(c => c.ID == id)?.Short ?? throw new Refused("currency " + id + " not found");
+        public CardType CardOf(int? id) => D.CardTypes.FirstOrDefault(c => c.ID_Card_Type == id);
         public string CountryDesc(int? id) => D.Countries.FirstOrDefault(c => c.IDCountry == id)?.CountryDesc ?? "";
         public string ProviderDesc(int id) => D.Providers.FirstOrDefault(p => p.ID_Provider == id)?.Provider_Desc ?? "";
         public int NextReferenceId() => Math.Max(D.Bookings.Max(b => b.ID_Reference), Sales.Count == 0 ? 7000 : Sales.Max(s => s.ID_Reference)) + 1;
@@ -148,7 +149,7 @@ namespace BackendApi
             int? card = null;
             if (paymentType == 2)
             {
-                if (!int.TryParse(cardType, out int c) || D.CardTypes.All(t => t.ID_Card_Type != c)) throw new Refused("emptyCreditCardType");
+                if (!int.TryParse(cardType, out int c) || CardOf(c) == null) throw new Refused("emptyCreditCardType");
                 card = c;
             }
             s.PaymentType = paymentType; s.CardType = card; s.IdCountry = idCountry;

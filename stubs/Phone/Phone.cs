@@ -206,9 +206,8 @@ namespace AppMobile.Phone
                 case ToolbarItem t: ((IMenuItemController)t).Activate(); return;
                 case ListView list when arg != null && arg.StartsWith("["):
                     // tap <list> [i]: the tappable view (an icon) in row i, rows counted through all groups
-                    ITemplatedItemsList<Cell> all = list.TemplatedItems;
-                    var rows = list.IsGroupingEnabled ? Enumerable.Range(0, all.Count).SelectMany(g => all.GetGroup(g)).ToList() : all.ToList();
-                    if (!(rows[Index(arg.Trim('[', ']'), rows.Count)] is ViewCell row && TapOn(row.View))) throw new PhoneException("That row takes no tap.");
+                    var rows = Rows(list);
+                    if (!(rows[Index(arg.Trim('[', ']'), rows.Count)].cell is ViewCell row && TapOn(row.View))) throw new PhoneException("That row takes no tap.");
                     return;
                 case ListView list:
                     ITemplatedItemsList<Cell> groups = list.TemplatedItems;
@@ -227,18 +226,21 @@ namespace AppMobile.Phone
             return taps.x != null;
         }
 
+        /// <summary>The rows of a list, counted through all groups: each with its group and its index in that group.</summary>
+        static List<(int group, int index, Cell cell)> Rows(ListView list)
+        {
+            ITemplatedItemsList<Cell> items = list.TemplatedItems;
+            if (!list.IsGroupingEnabled) return items.Select((cell, i) => (0, i, cell)).ToList();
+            return Enumerable.Range(0, items.Count).SelectMany(g => items.GetGroup(g).Select((cell, i) => (g, i, cell))).ToList();
+        }
+
         /// <summary>Taps item i of a list (items counted through all groups).</summary>
         static void Select(ListView list, string arg)
         {
-            ITemplatedItemsList<Cell> items = list.TemplatedItems;
-            if (!list.IsGroupingEnabled) { int i = Index(arg, items.Count); list.NotifyRowTapped(i, items[i]); return; }
-            int n = Index(arg, Enumerable.Range(0, items.Count).Sum(g => items.GetGroup(g).Count));
-            for (int g = 0; ; g++)
-            {
-                var group = items.GetGroup(g);
-                if (n < group.Count) { list.NotifyRowTapped(g, n, group[n]); return; }
-                n -= group.Count;
-            }
+            var rows = Rows(list);
+            var row = rows[Index(arg, rows.Count)];
+            if (list.IsGroupingEnabled) list.NotifyRowTapped(row.group, row.index, row.cell);
+            else list.NotifyRowTapped(row.index, row.cell);
         }
 
         void Tab(string arg)

@@ -85,14 +85,6 @@ namespace Rg.Plugins.Popup.Pages
 
         /// <summary>A tap outside the popup's content; true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => true;
-
-        /// <summary>Called by a host when the background is tapped: closes the popup when the page allows it.</summary>
-        public async Task<bool> SendBackgroundClicked()
-        {
-            if (!OnBackgroundClicked()) return false;
-            await PopupNavigation.RemovePageAsync(this);
-            return true;
-        }
     }
 }
 
@@ -107,8 +99,6 @@ namespace Rg.Plugins.Popup.Services
 
         /// <summary>Raised after a popup was pushed (Appearing already sent).</summary>
         public static event EventHandler<PopupPage> Pushed;
-        /// <summary>Raised after a popup was removed (Disappearing already sent).</summary>
-        public static event EventHandler<PopupPage> Popped;
 
         public static async Task PushAsync(PopupPage page, bool animate = true)
         {
@@ -143,7 +133,6 @@ namespace Rg.Plugins.Popup.Services
             }
             if (animate && page.Animation != null) await page.Animation.Disappearing(page.Content, page);
             page.SendDisappearing();
-            Popped?.Invoke(null, page);
         }
     }
 }
