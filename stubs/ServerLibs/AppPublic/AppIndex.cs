@@ -23,11 +23,9 @@ namespace AppPublic
     {
         private static readonly string[] Grades = { "A", "B", "C", "D" };
         private static readonly string[] GwjbNames = { "轻度高危", "中度高危", "重度高危", "极重度高危" };
-        private HttpContext Context;
 
         public AppIndex(HttpContext c)
         {
-            Context = c;
         }
 
         /// <summary>The known factors among those sent (unknown codes left out, no factor twice); codes: their codes, comma-separated.</summary>
@@ -115,7 +113,7 @@ namespace AppPublic
         }
 
         /// <summary>Factors per grade A..D, then all of them.</summary>
-        internal static byte[] Count(List<dm_ycf_gwys_fsfj> list)
+        private static byte[] Count(List<dm_ycf_gwys_fsfj> list)
         {
             byte[] n = new byte[5];
             foreach (dm_ycf_gwys_fsfj f in list)
@@ -127,19 +125,19 @@ namespace AppPublic
             return n;
         }
 
-        internal static string Gwjb(byte[] n)
+        private static string Gwjb(byte[] n)
         {
             for (int g = 3; g >= 0; g--) if (n[g] > 0) return GwjbNames[g];
             return n[4] > 0 ? GwjbNames[0] : string.Empty;
         }
 
-        internal static byte Gljb(byte[] n)
+        private static byte Gljb(byte[] n)
         {
             for (int g = 3; g >= 0; g--) if (n[g] > 0) return (byte)(5 - g);
             return 5;
         }
 
-        internal static string GljbName(byte gljb)
+        private static string GljbName(byte gljb)
         {
             switch (gljb) { case 2: return "省级"; case 3: return "市级"; case 4: return "县级"; default: return "乡级"; }
         }

@@ -41,7 +41,7 @@ namespace Etcommfunc
         private static double HeightKey(double sg) { return Math.Round(sg * 2, MidpointRounding.AwayFromZero) / 2; }
 
         /// <summary>The SD score: the value placed linearly between the standard's points (beyond ±3SD by the last step).</summary>
-        public static double Zscore(double v, double[] sd)
+        private static double Zscore(double v, double[] sd)
         {
             int i = 0;
             while (i < 5 && v > sd[i + 1]) i++;
@@ -50,7 +50,7 @@ namespace Etcommfunc
         }
 
         /// <summary>The five grades of the deviation method: 下 below -2SD, 中下 to -1SD, 中 to +1SD, 中上 to +2SD, 上 above.</summary>
-        public static string Grade5(double v, double[] sd)
+        private static string Grade5(double v, double[] sd)
         {
             if (v < sd[1]) return "下";
             if (v < sd[2]) return "中下";
@@ -60,7 +60,7 @@ namespace Etcommfunc
         }
 
         /// <summary>The percentile band of an SD score (P3, P10, P25, P50, P75, P90, P97).</summary>
-        public static string Percentile(double z)
+        private static string Percentile(double z)
         {
             double[] cut = { -1.881, -1.282, -0.674, 0, 0.674, 1.282, 1.881 };
             string[] name = { "P3", "P10", "P25", "P50", "P75", "P90", "P97" };
@@ -133,9 +133,8 @@ namespace Etcommfunc
         /// <summary>The standard a unit evaluates by (column fypjbz of its dm_dwdm row, by name); the Chinese standard when it names none.</summary>
         public static Kind_fypjbz getPjbz_fordwid(string dataBaseDm, string dwid)
         {
-            DataTable dt = DbHelper.Query("select top 1 fypjbz from " + dataBaseDm + ".dbo.dm_dwdm where dwid=@dwid",
-                new Dictionary<string, object> { { "@dwid", dwid ?? string.Empty } }).Tables[0];
-            return getPjbz_forstrname(dt.Rows.Count == 0 ? null : Convert.ToString(dt.Rows[0][0]));
+            return getPjbz_forstrname(Convert.ToString(DbHelper.GetSingle("select top 1 fypjbz from " + dataBaseDm + ".dbo.dm_dwdm where dwid=@dwid",
+                new Dictionary<string, object> { { "@dwid", dwid ?? string.Empty } })));
         }
 
         /// <summary>The standard a name gives: WHO新修订生长标准 when it names WHO, else 中国0到7岁.</summary>

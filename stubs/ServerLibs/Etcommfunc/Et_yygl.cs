@@ -2,7 +2,6 @@
 // child-care database): the appointment number and the checks before one is written.
 using System;
 using System.Collections.Generic;
-using System.Data;
 using db;
 using JDBGeneral;
 
@@ -12,8 +11,7 @@ namespace Etcommfunc
     {
         private static int Count(string where, Dictionary<string, object> ps)
         {
-            DataTable dt = DbHelper.Query("select count(*) from " + DbHelper._DataBaseEtbj + ".dbo.sj_ty_jcyy where zt=0 and " + where, ps).Tables[0];
-            return dt.Rows.Count == 0 ? 0 : Convert.ToInt32(dt.Rows[0][0]);
+            return Convert.ToInt32(DbHelper.GetSingle("select count(*) from " + DbHelper._DataBaseEtbj + ".dbo.sj_ty_jcyy where zt=0 and " + where, ps) ?? 0);
         }
 
         /// <summary>The appointment number: unit, service day (yyyyMMdd), half day and the place in that half day's queue (001, 002, ...).</summary>

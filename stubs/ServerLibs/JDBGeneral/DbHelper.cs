@@ -41,7 +41,7 @@ namespace JDBGeneral
             return ds;
         }
 
-        /// <summary>A query whose values travel as parameters (@name), used by dbll.</summary>
+        /// <summary>A query whose values travel as parameters (@name), used by the other stand-ins.</summary>
         internal static DataSet Query(string sql, IDictionary<string, object> parameters)
         {
             return Query(sql);
@@ -51,6 +51,13 @@ namespace JDBGeneral
         public static object GetSingle(string sql)
         {
             return null;
+        }
+
+        /// <summary>The same for a query whose values travel as parameters.</summary>
+        internal static object GetSingle(string sql, IDictionary<string, object> parameters)
+        {
+            DataTable dt = Query(sql, parameters).Tables[0];
+            return dt.Rows.Count == 0 ? null : dt.Rows[0][0];
         }
 
         public static int ExecuteSql(string sql)
@@ -93,7 +100,9 @@ namespace JDBGeneral
         /// <summary>The structure (columns, no rows) of what the query returns.</summary>
         public static DataTable getTableStruct(string sql)
         {
-            return Query(sql).Tables[0].Clone();
+            DataTable schema;
+            Query(sql, out schema);
+            return schema;
         }
 
         private static void Log(string sql)

@@ -33,13 +33,11 @@ namespace JDBGeneral
         /// <summary>The same, with the structure (columns, no rows) of the page in v.</summary>
         public static DataSet JGetDataSet(string tj, string table, string colums, int index, int eindex, string ly, string strgz, string strWhere, out DataTable v)
         {
-            DataSet ds = JGetDataSet(tj, table, colums, index, eindex, ly, strgz, strWhere);
-            v = ds.Tables[0].Clone();
-            return ds;
+            return DbHelper.Query(PageSql(tj, table, colums, index, eindex, ly, strgz, strWhere), out v);
         }
 
         /// <summary>The SQL text of a page: rows index..eindex (1-based, as the handlers count) ordered by ly strgz, and their count.</summary>
-        public static string PageSql(string tj, string table, string colums, int index, int eindex, string ly, string strgz, string strWhere)
+        private static string PageSql(string tj, string table, string colums, int index, int eindex, string ly, string strgz, string strWhere)
         {
             string from = " from " + table + " where 1=1 " + strWhere;
             return "exec('select * from (select row_number() over(order by " + ly + " " + strgz + ") as rownum," + colums + from

@@ -8,6 +8,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using eroStandComm;
 using JDBGeneral;
 
 namespace dbll
@@ -79,8 +80,7 @@ namespace dbll
         public static string Value(object v)
         {
             if (v == null || v is DBNull) return "NULL";
-            if (v is string) return "N'" + ((string)v).Replace("'", "''") + "'";
-            if (v is DateTime) return (DateTime)v == DateTime.MinValue ? "NULL" : "'" + ((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
+            if (v is DateTime) return (DateTime)v == DefaultValue.DefaultValueForNullDate ? "NULL" : "'" + ((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
             if (v is bool) return (bool)v ? "1" : "0";
             if (v is Enum) return Convert.ToInt64(v).ToString(CultureInfo.InvariantCulture);
             if (v is IFormattable) return ((IFormattable)v).ToString(null, CultureInfo.InvariantCulture);
@@ -90,9 +90,15 @@ namespace dbll
         // Operator, staff name and unit, the columns the callers read from the rows.
         internal static string CzySelect(string where)
         {
+            return CzySelect("distinct czy.czyid,rydm.xm,dwdm.dwid,dwdm.mc,dwdm.mc as dwmc", "", where);
+        }
+
+        // The live operators (czy) joined with their staff member (rydm), unit (dwdm) and the joins given: the columns asked for.
+        internal static string CzySelect(string columns, string joins, string where)
+        {
             string dm = DbHelper._DataBaseDm + ".dbo.";
-            return "select distinct czy.czyid,rydm.xm,dwdm.dwid,dwdm.mc,dwdm.mc as dwmc from " + dm + "dm_qxgl_czy czy inner join " + dm + "dm_dw_rydm rydm on czy.ryid=rydm.ryid inner join "
-                + dm + "dm_dwdm dwdm on rydm.dwid=dwdm.dwid where czy.zt=0 and czy.ty=0 and " + where;
+            return "select " + columns + " from " + dm + "dm_qxgl_czy czy inner join " + dm + "dm_dw_rydm rydm on czy.ryid=rydm.ryid inner join "
+                + dm + "dm_dwdm dwdm on rydm.dwid=dwdm.dwid" + joins + " where czy.zt=0 and czy.ty=0 and " + where;
         }
 
         internal static bool Fill(string sql, Dictionary<string, object> ps, ref DataTable dt)
@@ -110,7 +116,7 @@ namespace dbll
                 {
                     object v = p.GetValue(m, null);
                     all++;
-                    if (v != null && !(v is string && ((string)v).Length == 0) && !(v is DateTime && (DateTime)v == DateTime.MinValue)) filled++;
+                    if (v != null && !(v is string && ((string)v).Length == 0) && !(v is DateTime && (DateTime)v == DefaultValue.DefaultValueForNullDate)) filled++;
                 }
             return all == 0 ? 0m : Math.Round(filled * 100m / all, 2);
         }

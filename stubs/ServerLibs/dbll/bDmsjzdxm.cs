@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using db;
 using JDBGeneral;
+using JGeneral;
 
 namespace dbll
 {
@@ -13,7 +14,7 @@ namespace dbll
         /// <summary>The names of the dictionary items whose codes are listed (comma-separated) in codes, joined by commas.</summary>
         public static string GetMuSjzdZdxmMc(string codes)
         {
-            string[] dms = (codes ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] dms = JString.SplitString(codes, ",");
             if (dms.Length == 0) return string.Empty;
             Dictionary<string, object> ps = new Dictionary<string, object>();
             for (int i = 0; i < dms.Length; i++) ps["@p" + i] = dms[i].Trim();

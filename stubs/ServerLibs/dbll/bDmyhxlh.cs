@@ -3,8 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data;
-using System.Linq;
 using db;
 using JDBGeneral;
 
@@ -19,8 +17,7 @@ namespace dbll
         /// <summary>The region the operator's unit is registered for; the server's region (web.config xzdqid, else 530100) when there is no record.</summary>
         public static string GetReDqid(loginCzy Czy)
         {
-            object dqid = Czy == null ? null : DbHelper.Query("select top 1 dqid from " + Table + " where dwid=@dwid", new Dictionary<string, object> { { "@dwid", Czy.dwid ?? "" } })
-                .Tables[0].Rows.Cast<DataRow>().Select(r => r[0]).FirstOrDefault();
+            object dqid = Czy == null ? null : DbHelper.GetSingle("select top 1 dqid from " + Table + " where dwid=@dwid", new Dictionary<string, object> { { "@dwid", Czy.dwid ?? "" } });
             string config = ConfigurationManager.AppSettings["xzdqid"];
             return dqid != null && !(dqid is DBNull) ? dqid.ToString() : string.IsNullOrEmpty(config) ? "530100" : config;
         }

@@ -19,7 +19,7 @@ namespace dbll
 
         internal static string Contacts(string where)
         {
-            return ModelSql.CzySelect(where).Replace("select distinct czy.czyid,rydm.xm,dwdm.dwid,dwdm.mc,dwdm.mc as dwmc ", "select czy.czyid as js_czyid,rydm.xm as js_czyxm,dwdm.dwid as js_dwid,dwdm.mc as js_dwmc ");
+            return ModelSql.CzySelect("czy.czyid as js_czyid,rydm.xm as js_czyxm,dwdm.dwid as js_dwid,dwdm.mc as js_dwmc", "", where);
         }
     }
 }

@@ -12,10 +12,8 @@ namespace dbll
     {
         private static string Select(string where)
         {
-            string dm = DbHelper._DataBaseDm + ".dbo.";
-            return "select top 1 czy.czyid,czy.czyjb,rydm.xm,dwdm.dwid,dwdm.mc,xzdq.dqid,xzdq.xzdqid from " + dm + "dm_qxgl_czy czy inner join "
-                + dm + "dm_dw_rydm rydm on czy.ryid=rydm.ryid inner join " + dm + "dm_dwdm dwdm on rydm.dwid=dwdm.dwid inner join "
-                + dm + "dm_xzdq xzdq on dwdm.dqid=xzdq.dqid where czy.zt=0 and czy.ty=0 and " + where;
+            return ModelSql.CzySelect("top 1 czy.czyid,czy.czyjb,rydm.xm,dwdm.dwid,dwdm.mc,xzdq.dqid,xzdq.xzdqid",
+                " inner join " + DbHelper._DataBaseDm + ".dbo.dm_xzdq xzdq on dwdm.dqid=xzdq.dqid", where);
         }
 
         private static loginCzy Read(string sql, Dictionary<string, object> ps)
