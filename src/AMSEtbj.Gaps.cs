@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 
 namespace AppMobile
 {
@@ -32,24 +34,17 @@ namespace AppMobile
         /// </summary>
         private void jxgl_setfield_etywsj(string id, string rsField, string bzField, string jeField, DataTable target, DataTable src)
         {
+            // 分组列：src 与 target 都有、又不是人数/标准/金额的列
+            List<DataColumn> keys = src.Columns.Cast<DataColumn>().Where(c => c.ColumnName != rsField && c.ColumnName != bzField
+                && c.ColumnName != jeField && target.Columns.Contains(c.ColumnName)).ToList();
             foreach (DataRow sr in src.Rows)
             {
-                DataRow row = null;
-                foreach (DataRow tr in target.Rows)
-                {
-                    bool same = true;
-                    foreach (DataColumn c in src.Columns)
-                        if (c.ColumnName != rsField && c.ColumnName != bzField && c.ColumnName != jeField && target.Columns.Contains(c.ColumnName)
-                            && !Equals(Convert.ToString(tr[c.ColumnName]), Convert.ToString(sr[c])))
-                            same = false;
-                    if (same) { row = tr; break; }
-                }
+                DataRow row = target.Rows.Cast<DataRow>().FirstOrDefault(tr => keys.All(c => Convert.ToString(tr[c.ColumnName]) == Convert.ToString(sr[c])));
                 if (row == null)
                 {
                     row = target.NewRow();
-                    foreach (DataColumn c in src.Columns)
-                        if (target.Columns.Contains(c.ColumnName) && c.ColumnName != rsField && c.ColumnName != bzField && c.ColumnName != jeField)
-                            row[c.ColumnName] = sr[c];
+                    foreach (DataColumn c in keys)
+                        row[c.ColumnName] = sr[c];
                     if (target.Columns.Contains("sjid")) row["sjid"] = id;
                     target.Rows.Add(row);
                 }
