@@ -10,18 +10,11 @@ namespace AppMobile
 {
     public partial class App : Application
     {
-        /// <summary>
-        /// The travel backend's address: APPMOBILE_API_URL, else the one on this machine.
-        /// </summary>
-        public static string DefaultApiUrl =>
-            Environment.GetEnvironmentVariable("APPMOBILE_API_URL") ?? "http://127.0.0.1:5080/";
-
-        public App() : this(DefaultApiUrl) { }
-
-        public App(string apiUrl)
+        public App()
         {
             InitializeComponent();
-            MainPage = new LoginPage(new RestWebApiService(apiUrl));
+            // The travel backend's address: APPMOBILE_API_URL, else the one on this machine.
+            MainPage = new LoginPage(new RestWebApiService(Environment.GetEnvironmentVariable("APPMOBILE_API_URL") ?? "http://127.0.0.1:5080/"));
         }
     }
 }

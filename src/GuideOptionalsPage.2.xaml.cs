@@ -459,6 +459,10 @@ namespace AppMobile
                         lblTotalUSD.Text = auxTotalUSD + "+" + auxTotalUSDComm + "=" + totalUSD;
                     }
 
+                    // Rows and columns an earlier range hid show again before this range hides its own.
+                    rowCash.Height = rowVisa.Height = rowMaster.Height = rowAmex.Height = 25;
+                    colCAD.Width = colUSD.Width = new GridLength(60, GridUnitType.Star);
+
                     //Establecemos las filas
                     if (totalCashCAD == 0 && totalCashUSD == 0)
                     {

@@ -23,8 +23,8 @@ namespace AppMobile
             try
             {
                 // Waits until flagEndPrimaryThread is set, so this must run off the UI thread; the
-                // flag is re-read on each turn and the wait gives up after 10 seconds if it is never raised.
-                System.Threading.SpinWait.SpinUntil(() => flagEndPrimaryThread, 10000);
+                // flag is re-read on each turn and the wait blocks forever if it is never raised.
+                System.Threading.SpinWait.SpinUntil(() => flagEndPrimaryThread);
                 // Resets the flag so the next call waits again for the next signal.
                 flagEndPrimaryThread = false;
                 listGOBP = new List<GuideOptionalByProduct>();

@@ -193,9 +193,11 @@ namespace AppMobile
             }
         }
 
-        public void OnDateChangedTo(object sender, DateChangedEventArgs args)
+        public async void OnDateChangedTo(object sender, DateChangedEventArgs args)
         {
-
+            // A new end date searches the new range; the first search is OnAppearing's.
+            if (!flagFirstTime)
+                await taskGetOptionals();
         }
 
         private async void OnButtonMailClicked(object sender, EventArgs args)

@@ -414,8 +414,8 @@ namespace AppMobile
         }
 
         /// <summary>
-        /// Fills the Resume tab from the voucher: reference, service, confirmation, definitive and
-        /// sent state, one grid row per age range (guests and maximum) and a last row for staff.
+        /// Fills the Resume tab from the voucher: reference, service, confirmation and sent
+        /// state, one grid row per age range (guests and maximum) and a last row for staff.
         /// </summary>
         static class VoucherSummary
         {
@@ -424,9 +424,7 @@ namespace AppMobile
                 VouchersBody v = page.finalVoucher;
                 page.lblRef.Text = v.ID_Voucher.ToString();
                 page.lblRequestedService.Text = v.Short_Description;
-                page.lblServiceDate.Text = v.Service_Date.ToString("yyyy-MM-dd HH:mm");
                 page.lblConfirmationNumber.Text = string.IsNullOrEmpty(v.confirmation_number) ? "-" : v.confirmation_number;
-                page.lblIsDefinitive.Text = v.is_Definitive ? "Yes" : "No";
                 page.lblIsSent.Text = v.isSentText;
                 page.lblSentTo.Text = string.IsNullOrEmpty(v.Sent_To_Full_Name) ? v.sentToEmailText : v.Sent_To_Full_Name + " (" + v.sentToEmailText + ")";
                 page.lblSentDate.Text = v.sentDateText;

@@ -11,7 +11,6 @@ namespace Acr.UserDialogs
     public interface IProgressDialog : IDisposable
     {
         string Title { get; set; }
-        MaskType? MaskType { get; }
         bool IsShowing { get; }
         void Show();
         void Hide();
@@ -52,8 +51,8 @@ namespace Acr.UserDialogs
         {
             lock (gate)
             {
-                if (loading == null || !loading.IsShowing) loading = new ProgressDialog(this, title, maskType);
-                else { loading.Title = title; loading.MaskType = maskType; }
+                if (loading == null || !loading.IsShowing) loading = new ProgressDialog(this, title);
+                else loading.Title = title;
             }
             loading.Show();
         }
@@ -67,7 +66,7 @@ namespace Acr.UserDialogs
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
-            var d = new ProgressDialog(this, title, maskType);
+            var d = new ProgressDialog(this, title);
             if (show) d.Show();
             return d;
         }
@@ -89,9 +88,8 @@ namespace Acr.UserDialogs
         class ProgressDialog : IProgressDialog
         {
             readonly HostUserDialogs owner;
-            public ProgressDialog(HostUserDialogs owner, string title, MaskType? maskType) { this.owner = owner; Title = title; MaskType = maskType; }
+            public ProgressDialog(HostUserDialogs owner, string title) { this.owner = owner; Title = title; }
             public string Title { get; set; }
-            public MaskType? MaskType { get; set; }
             public bool IsShowing { get; private set; }
             public void Show() { IsShowing = true; owner.SetShown(this, true); }
             public void Hide() { IsShowing = false; owner.SetShown(this, false); }

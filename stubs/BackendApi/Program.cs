@@ -126,7 +126,8 @@ namespace BackendApi
             // ---- system, login, contact -----------------------------------------------------------------------
             Post("/api/system/getConfiguration", r =>
             {
-                static Version V(string s) => Version.TryParse(s != null && !s.Contains('.') ? s + ".0" : s, out var v) ? v : null;
+                // A part a version leaves out counts as 0, so "1.0" is "1.0.0".
+                static Version V(string s) => Version.TryParse(s != null && !s.Contains('.') ? s + ".0" : s, out var v) ? new Version(v.Major, v.Minor, Math.Max(v.Build, 0), Math.Max(v.Revision, 0)) : null;
                 var local = V(r.S("appLocalVersion"));
                 if (local == null || local < V(d.MinAppVersion))
                     return "A new version (" + d.MinAppVersion + ") of the app is available: please upgrade the installed version " + (r.S("appLocalVersion") ?? "") + ".";

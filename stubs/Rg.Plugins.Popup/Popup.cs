@@ -17,63 +17,18 @@ namespace Rg.Plugins.Popup.Enums
 
 namespace Rg.Plugins.Popup.Animations
 {
-    public interface IPopupAnimation
+    /// <summary>How a popup's content scales and moves in and out; a renderer plays it, so here it only holds what the app sets.</summary>
+    public class ScaleAnimation
     {
-        void Preparing(View content, PopupPage page);
-        Task Appearing(View content, PopupPage page);
-        Task Disappearing(View content, PopupPage page);
-    }
-
-    /// <summary>Scales (and moves, when the page has a size) the popup's content in and out.</summary>
-    public class ScaleAnimation : IPopupAnimation
-    {
-        public MoveAnimationOptions PositionIn { get; set; } = MoveAnimationOptions.Center;
-        public MoveAnimationOptions PositionOut { get; set; } = MoveAnimationOptions.Center;
-        public double ScaleIn { get; set; } = 0.8;
-        public double ScaleOut { get; set; } = 0.8;
-        public uint DurationIn { get; set; } = 200;
-        public uint DurationOut { get; set; } = 200;
-        public Easing EasingIn { get; set; } = Easing.SinOut;
-        public Easing EasingOut { get; set; } = Easing.SinIn;
-        public bool HasBackgroundAnimation { get; set; } = true;
-
-        public void Preparing(View content, PopupPage page)
-        {
-            if (HasBackgroundAnimation) page.Opacity = 0;
-            if (content == null) return;
-            content.Scale = ScaleIn;
-            content.TranslationY = Offset(PositionIn, page.Height);
-        }
-
-        public Task Appearing(View content, PopupPage page)
-        {
-            var tasks = new List<Task>();
-            if (HasBackgroundAnimation) tasks.Add(page.FadeTo(1, DurationIn, EasingIn));
-            if (content != null)
-            {
-                tasks.Add(content.ScaleTo(1, DurationIn, EasingIn));
-                tasks.Add(content.TranslateTo(0, 0, DurationIn, EasingIn));
-            }
-            return Task.WhenAll(tasks);
-        }
-
-        public Task Disappearing(View content, PopupPage page)
-        {
-            var tasks = new List<Task>();
-            if (HasBackgroundAnimation) tasks.Add(page.FadeTo(0, DurationOut, EasingOut));
-            if (content != null)
-            {
-                tasks.Add(content.ScaleTo(ScaleOut, DurationOut, EasingOut));
-                tasks.Add(content.TranslateTo(0, Offset(PositionOut, page.Height), DurationOut, EasingOut));
-            }
-            return Task.WhenAll(tasks);
-        }
-
-        static double Offset(MoveAnimationOptions position, double height)
-        {
-            if (height <= 0) return 0;
-            return position == MoveAnimationOptions.Top ? -height : position == MoveAnimationOptions.Bottom ? height : 0;
-        }
+        public MoveAnimationOptions PositionIn { get; set; }
+        public MoveAnimationOptions PositionOut { get; set; }
+        public double ScaleIn { get; set; }
+        public double ScaleOut { get; set; }
+        public uint DurationIn { get; set; }
+        public uint DurationOut { get; set; }
+        public Easing EasingIn { get; set; }
+        public Easing EasingOut { get; set; }
+        public bool HasBackgroundAnimation { get; set; }
     }
 }
 
@@ -81,7 +36,7 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
-        public IPopupAnimation Animation { get; set; } = new ScaleAnimation();
+        public ScaleAnimation Animation { get; set; }
 
         /// <summary>A tap outside the popup's content; true closes the popup.</summary>
         protected virtual bool OnBackgroundClicked() => true;
@@ -100,7 +55,7 @@ namespace Rg.Plugins.Popup.Services
         /// <summary>Raised after a popup was pushed (Appearing already sent).</summary>
         public static event EventHandler<PopupPage> Pushed;
 
-        public static async Task PushAsync(PopupPage page, bool animate = true)
+        public static Task PushAsync(PopupPage page, bool animate = true)
         {
             if (page == null) throw new ArgumentNullException(nameof(page));
             lock (stack)
@@ -108,10 +63,9 @@ namespace Rg.Plugins.Popup.Services
                 if (stack.Contains(page)) throw new InvalidOperationException("The page has already been pushed.");
                 stack.Add(page);
             }
-            if (animate) page.Animation?.Preparing(page.Content, page);
             page.SendAppearing();
             Pushed?.Invoke(null, page);
-            if (animate && page.Animation != null) await page.Animation.Appearing(page.Content, page);
+            return Task.CompletedTask;
         }
 
         public static Task PopAsync(bool animate = true)
@@ -125,14 +79,14 @@ namespace Rg.Plugins.Popup.Services
             return RemovePageAsync(page, animate);
         }
 
-        public static async Task RemovePageAsync(PopupPage page, bool animate = true)
+        public static Task RemovePageAsync(PopupPage page, bool animate = true)
         {
             lock (stack)
             {
                 if (!stack.Remove(page)) throw new InvalidOperationException("The page is not on the popup stack.");
             }
-            if (animate && page.Animation != null) await page.Animation.Disappearing(page.Content, page);
             page.SendDisappearing();
+            return Task.CompletedTask;
         }
     }
 }

@@ -71,6 +71,14 @@ namespace AppMobile.Tests
             return phone;
         }
 
+        /// <summary>The app logged in as <paramref name="user"/>, with the menu's <paramref name="menuButton"/> tapped.</summary>
+        public Phone.Phone Open(string menuButton, string user = "lmartin", string password = "guide1")
+        {
+            var phone = LogIn(user, password);
+            phone.Do("tap " + menuButton);
+            return phone;
+        }
+
         public void Dispose()
         {
             if (!process.HasExited) process.Kill(true);

@@ -31,7 +31,7 @@ namespace AppMobile.Tests
             phone.Do("Download");
             Assert.IsType<LoginPage>(phone.Page);
 
-            phone = backend.Launch();
+            phone = backend.Launch("1.0");   // the minimum 1.0.0, its last part left out
             Assert.Null(phone.Dialog);
             Backend.LogIn(phone, "lmartin", "guide1");
             Assert.IsType<MenuPage>(phone.Page);

@@ -39,8 +39,7 @@ namespace AppMobile.Tests
                 Sell(840, 1, null, (13, 6));
                 sold = true;
             }
-            var phone = backend.LogIn();
-            phone.Do("tap GUIDE OPTIONALS");
+            var phone = backend.Open("GUIDE OPTIONALS");
             Assert.IsType<GuideOptionalsPage>(phone.Page);
             Assert.Null(phone.Dialog);
             Assert.Null(phone.Loading);
@@ -176,6 +175,29 @@ namespace AppMobile.Tests
             }
             Assert.Equal(new[] { phone.Find<Label>("lblTotalCAD").Text, phone.Find<Label>("lblTotalUSD").Text }, cells.Last().Skip(1).Where(t => t != ""));
             Assert.Contains("TPV(American Express)\nTPV(MasterCard)", cells[products.IndexOf("Thousand Islands Cruise")][1]);
+        }
+
+        /// <summary>A new From date moves To a week on and searches that range: its sales, the summary rows and columns it
+        /// has (those an earlier range hid show again) and the mail of that range.</summary>
+        [Fact]
+        public void A_new_date_range_lists_sums_and_mails_the_sales_of_that_range()
+        {
+            var phone = Open();
+            var week = Rows(phone);
+            var grid = phone.Find<Grid>("gridSummary");
+            var from = DateTime.Today.AddDays(-12);
+            phone.Do("date datePickerFrom " + from.ToString("yyyy-MM-dd"));
+            var sale = Assert.Single(Rows(phone));
+            Assert.Equal((7004, "Cash", "USD"), (sale.Ref, sale.Type, sale.Currency));
+            Assert.Equal(new[] { 25d, 0, 0, 0 }, grid.RowDefinitions.Skip(1).Take(4).Select(r => r.Height.Value));
+            Assert.Equal(0, grid.ColumnDefinitions[1].Width.Value);
+            phone.Do("tap btnMail");
+            string mail = "Optionals sold by Laura Martin from " + from.ToString("yyyy-MM-dd") + " to " + from.AddDays(7).ToString("yyyy-MM-dd");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => backend.Log.Contains(mail), 5000), backend.Log);
+
+            phone.Do("date datePickerFrom " + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
+            Assert.Equal(week, Rows(phone));
+            Assert.True(grid.RowDefinitions[2].Height.Value > 0 && grid.ColumnDefinitions[1].Width.Value > 0);
         }
 
         [Fact]

@@ -22,8 +22,8 @@ namespace AppMobile.Tests
         /// <summary>HotelsPage on day T+days.</summary>
         Phone.Phone Hotels(int days)
         {
-            var phone = backend.LogIn();
-            foreach (var line in new[] { "tap SCAN BAGS", "date datePicker " + T.AddDays(days).ToString("yyyy-MM-dd") }) phone.Do(line);
+            var phone = backend.Open("SCAN BAGS");
+            phone.Do("date datePicker " + T.AddDays(days).ToString("yyyy-MM-dd"));
             Assert.IsType<HotelsPage>(phone.Page);
             return phone;
         }

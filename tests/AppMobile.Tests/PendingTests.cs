@@ -34,8 +34,7 @@ namespace AppMobile.Tests
 
         Phone.Phone PendingList()
         {
-            var phone = backend.LogIn();
-            phone.Do("tap PENDING PAYMENTS");
+            var phone = backend.Open("PENDING PAYMENTS");
             Assert.IsType<PendingReferencesSelect>(phone.Page);
             return phone;
         }

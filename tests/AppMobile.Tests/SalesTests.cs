@@ -23,12 +23,7 @@ namespace AppMobile.Tests
 
         public SalesTests(Backend backend) { this.backend = backend; }
 
-        Phone.Phone LogIn(string user = "scosta", string password = "guide3")
-        {
-            var phone = backend.LogIn(user, password);
-            phone.Do("tap btGuestsSellOptionals");
-            return phone;
-        }
+        Phone.Phone LogIn(string user = "scosta", string password = "guide3") => backend.Open("btGuestsSellOptionals", user, password);
 
         /// <summary>Opens booking row i of the guests 20 days ahead and taps the optional rows given ([n] through all groups).</summary>
         Phone.Phone Choose(int booking, params int[] rows)

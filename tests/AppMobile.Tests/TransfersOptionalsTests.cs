@@ -19,8 +19,7 @@ namespace AppMobile.Tests
 
         Phone.Phone Open(string menuButton)
         {
-            var phone = backend.LogIn();
-            phone.Do("tap " + menuButton);
+            var phone = backend.Open(menuButton);
             Assert.Null(phone.Dialog);
             return phone;
         }

@@ -19,12 +19,13 @@ namespace AppMobile.Tests
 
         public VouchersTests(Backend backend) { this.backend = backend; }
 
-        /// <summary>Logs lmartin in and chooses Toronto, Maple Leaf Restaurant, the lunch and service date number <paramref name="date"/>.</summary>
-        Phone.Phone Choose(int date)
+        /// <summary>Logs lmartin in and chooses Toronto, provider number <paramref name="provider"/> (1 Maple Leaf Restaurant,
+        /// 2 Lakeview Grill), its meal and service date number <paramref name="date"/>.</summary>
+        Phone.Phone Choose(int date, int provider = 1)
         {
             var phone = backend.LogIn();
             foreach (var line in new[] { "tap btVouchers", "pick pCities 1",
-                "pick pProviders 1", "pick pProducts 1", "pick pServiceDates " + date })
+                "pick pProviders " + provider, "pick pProducts 1", "pick pServiceDates " + date })
                 phone.Do(line);
             return phone;
         }
@@ -63,7 +64,6 @@ namespace AppMobile.Tests
         [Fact]
         public void Before_the_service_date_a_definitive_voucher_is_refused_and_an_update_is_generated_and_opened()
         {
-            var day = DateTime.Today.AddDays(3).AddHours(12.5);
             int agent = AgentVoucher();
             var phone = Choose(1);
             phone.Do("select VouchersListView 0");
@@ -79,7 +79,7 @@ namespace AppMobile.Tests
             Assert.IsType<VoucherMealsViewPage>(phone.Page);
             int id = int.Parse(Text(phone, "lblRef"));
             Assert.DoesNotContain(id, before);
-            Assert.Equal(("ML-5000", "No", day.ToString("yyyy-MM-dd HH:mm")), (Text(phone, "lblConfirmationNumber"), Text(phone, "lblIsDefinitive"), Text(phone, "lblServiceDate")));
+            Assert.Equal("ML-5000", Text(phone, "lblConfirmationNumber"));
             Assert.Equal(new[] { "Age Ranges|Guests|Max", "3 to 11 years|1|1", "Adults|2|2", "Staff|1|1" }, Totals(phone));
             Assert.Equal(new[] { "Smith, Emma", "Smith, John", "Smith, Mary", "Martin, Laura" }, Guests(phone).Select(g => g.FullName));
 
@@ -96,7 +96,7 @@ namespace AppMobile.Tests
             phone.Do("select VouchersListView 0");
             Open(phone, 1);
             Assert.IsType<VoucherMealsViewPage>(phone.Page);
-            Assert.Equal(("1", "ML-4471", "No"), (Text(phone, "lblRef"), Text(phone, "lblConfirmationNumber"), Text(phone, "lblIsDefinitive")));
+            Assert.Equal(("1", "ML-4471"), (Text(phone, "lblRef"), Text(phone, "lblConfirmationNumber")));
             Assert.Equal(new[] { "Age Ranges|Guests|Max", "3 to 11 years|2|2", "Adults|6|6", "Staff|2|2" }, Totals(phone));
 
             phone.Do("tab 1");
@@ -126,7 +126,7 @@ namespace AppMobile.Tests
             phone.Do("tap btnGenerateVoucher");
             Assert.IsType<VoucherMealsViewPage>(phone.Page);
             string id = Text(phone, "lblRef");
-            Assert.Equal(("Yes", "No"), (Text(phone, "lblIsDefinitive"), Text(phone, "lblIsSent")));
+            Assert.Equal("No", Text(phone, "lblIsSent"));
 
             phone.Do("tap btnSendEmail");
             Assert.IsType<VoucherMealsSendPage>(phone.Page);
@@ -154,11 +154,9 @@ namespace AppMobile.Tests
         [Fact]
         public void Sending_without_a_contact_that_takes_vouchers_warns_and_keeps_send_off()
         {
-            int id = AgentVoucher();
-            var phone = Choose(1);
+            var phone = Choose(0, 2);   // Lakeview Grill: no contacts, voucher 2 of its dinner on T+13
             phone.Do("select VouchersListView 0");
-            Vouchers(phone).Single(v => v.ID_Voucher == id).VoucherInfo.Single().ID_Provider = 101;   // Harbour View Hotel: no such contacts
-            Open(phone, id);
+            Open(phone, 2);
             phone.Do("tap btnSendEmail");
             Assert.IsType<VoucherMealsSendPage>(phone.Page);
             Assert.StartsWith("You can not sent the email because there are no contacts", Alert(phone).Message);
