@@ -30,7 +30,7 @@ namespace AppMobile
 
         /// <summary>
         /// 业务指标统计：把一项统计（src，每组一行，人数在 rsField）填入结果表 target。与 target 同名的分组列相同的行合并为一行，
-        /// 没有就新增一行（有 sjid 列时记为本次统计 id）；金额 jeField 取 src 的同名列，src 没有而给了标准列 bzField 时按人数×标准计算。
+        /// 没有就新增一行（有 sjid 列时记为本次统计 id）；金额 jeField 取 src 的同名列。
         /// </summary>
         private void jxgl_setfield_etywsj(string id, string rsField, string bzField, string jeField, DataTable target, DataTable src)
         {
@@ -49,11 +49,7 @@ namespace AppMobile
                     target.Rows.Add(row);
                 }
                 if (target.Columns.Contains(rsField) && src.Columns.Contains(rsField)) row[rsField] = sr[rsField];
-                if (string.IsNullOrEmpty(jeField) || !target.Columns.Contains(jeField)) continue;
-                if (src.Columns.Contains(jeField))
-                    row[jeField] = sr[jeField];
-                else if (!string.IsNullOrEmpty(bzField) && target.Columns.Contains(bzField) && !(row[bzField] is DBNull) && !(sr[rsField] is DBNull))
-                    row[jeField] = Convert.ToDecimal(sr[rsField]) * Convert.ToDecimal(row[bzField]);
+                if (target.Columns.Contains(jeField) && src.Columns.Contains(jeField)) row[jeField] = sr[jeField];
             }
         }
     }

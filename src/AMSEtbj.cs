@@ -59,8 +59,8 @@ namespace AppMobile
             _lkts = bDmxtsz.GetBoolDqz("0204_039", _configDqid);      //是否启用两卡提示
             dm_xtsz dmXtszJyz = bDmxtsz.GetModel("0204_036", _configDqid);         //户口地是否校验
             dm_xtsz dmXtszJtzz = bDmxtsz.GetModel("0204_037", _configDqid);        //家庭住址是否校验
-            if (dmXtszJyz?.dqz == "True" || dmXtszJyz?.dqz == "true") { _ts_hkz = true; }
-            if (dmXtszJtzz?.dqz == "True" || dmXtszJtzz?.dqz == "true") { _ts_jtzz = true; }
+            if (dmXtszJyz.dqz == "True" || dmXtszJyz.dqz == "true") { _ts_hkz = true; }
+            if (dmXtszJtzz.dqz == "True" || dmXtszJtzz.dqz == "true") { _ts_jtzz = true; }
         }
 
         public AMSEtbj()

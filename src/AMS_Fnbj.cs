@@ -48,11 +48,11 @@ namespace AppMobile
             _lkts = dbll.bDmxtsz.GetBoolDqz("0204_039", _configDqid);
             dm_xtsz xt_hkz = dbll.bDmxtsz.GetModel("0204_036", _configDqid);
             dm_xtsz xt_jtzz = dbll.bDmxtsz.GetModel("0204_037", _configDqid);
-            if (xt_hkz != null && (xt_hkz.dqz == "True" || xt_hkz.dqz == "true"))
+            if (xt_hkz.dqz == "True" || xt_hkz.dqz == "true")
             {
                 _ts_hkz = true;
             }
-            if (xt_jtzz != null && (xt_jtzz.dqz == "True" || xt_jtzz.dqz == "true"))
+            if (xt_jtzz.dqz == "True" || xt_jtzz.dqz == "true")
             {
                 _ts_jtzz = true;
             }

@@ -442,7 +442,7 @@ namespace AppMobile
             {
                 strMsg = JString.ReplaceAll(Exp.Message.ToString());
             }
-            return JString.CallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
+            return JString.CallBackCode(strCode, strMsg, "dat", _json.ToString().TrimEnd(','));
         }
         /// <summary>
         /// 帐号绑定身份

@@ -47,11 +47,11 @@ namespace AppMobile
             //判断户口在不在责任督导费分配范围内
             db.dm_xtsz _model_hkz = dbll.bDmxtsz.GetModel("0204_036", _configDqid);
             db.dm_xtsz _model_jtzz = dbll.bDmxtsz.GetModel("0204_037", _configDqid);
-            if (_model_hkz?.dqz == "True" || _model_hkz?.dqz == "true")
+            if (_model_hkz.dqz == "True" || _model_hkz.dqz == "true")
             {
                 _ts_hkz = true;
             }
-            if (_model_jtzz?.dqz == "True" || _model_jtzz?.dqz == "true")
+            if (_model_jtzz.dqz == "True" || _model_jtzz.dqz == "true")
             {
                 _ts_jtzz = true;
             }

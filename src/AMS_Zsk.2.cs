@@ -476,7 +476,7 @@ namespace AppMobile
 
                     string fileSaveUrl = string.Empty;
                     string fileName = string.Empty; ;
-                    string filerooturl = "http://www.upload-host.example/jswkApp_upload/";
+                    string filerooturl = getRootUrl();
                     string localPath = dl + "/";
                     if (filekind == "audio")
                         localPath += "audio/";

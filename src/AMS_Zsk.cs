@@ -101,11 +101,11 @@ namespace AppMobile
             dm_xtsz tsxx_ts_hkz = bDmxtsz.GetModel("0204_036", _configDqid);
             dm_xtsz tsxx_ts_jtzz = bDmxtsz.GetModel("0204_037", _configDqid);
 
-            if (tsxx_ts_hkz?.dqz == "True" || tsxx_ts_hkz?.dqz == "true")
+            if (tsxx_ts_hkz.dqz == "True" || tsxx_ts_hkz.dqz == "true")
             {
                 _ts_hkz = true;
             }
-            if (tsxx_ts_jtzz?.dqz == "True" || tsxx_ts_jtzz?.dqz == "true")
+            if (tsxx_ts_jtzz.dqz == "True" || tsxx_ts_jtzz.dqz == "true")
             {
                 _ts_jtzz = true;
             }

@@ -36,8 +36,9 @@ namespace AppMobile.Server.Tests
         [Fact]
         public void Care_guidance_by_month_of_age_needs_a_known_child()
         {
-            Assert.Equal("200", (string)Call("getEtbj_bjzd_bzzdforyl", ("yl", "6"))["statusCode"]);
-            JObject r = Call("getEtbj_bjzd_bzzdforet", ("etid", "e1"));
+            JObject r = Call("getEtbj_bjzd_bzzdforyl", ("yl", "6"));
+            Assert.Equal(("200", "数据获取成功"), ((string)r["statusCode"], (string)r["message"]));
+            r = Call("getEtbj_bjzd_bzzdforet", ("etid", "e1"));
             Assert.Equal("300", (string)r["statusCode"]);
             Assert.Equal("没有找到对应的儿童", (string)r["message"]);
         }
@@ -47,6 +48,17 @@ namespace AppMobile.Server.Tests
         {
             foreach (string m in new[] { "ebdaJbzlSave", "appSimpleInfoSave" })
                 Assert.Equal("姓名不能为空", (string)Call(m)["message"]);
+        }
+
+        [Fact]
+        public void Child_info_submit_reaches_its_write()
+        {
+            foreach (string m in new[] { "ebdaJbzlSave", "appSimpleInfoSave" })
+            {
+                JObject r = Call(m, ("xm", "王小"), ("xb", "男"), ("csrq", "2023-01-01"), ("lxdh", "13800000000"), ("jtzz_xzdqid", "530102001"), ("hkdz_xzdqid", "530102001"));
+                Assert.Equal("数据提交成功", (string)r["message"]);
+                Assert.NotEmpty((string)r["data"]["sfid"]);
+            }
         }
 
         [Fact]

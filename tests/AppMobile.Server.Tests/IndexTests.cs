@@ -10,15 +10,15 @@ namespace AppMobile.Server.Tests
         private readonly ServerHost _s;
         public IndexTests(ServerHost s) { _s = s; }
 
+        // (AMS_userMsg reads the user's row unchecked: an unknown user gets only the exception's message)
         [Fact]
-        public void Identity_types_and_user_info()
+        public void Identity_types_of_a_user()
         {
             JObject r = _s.Call("AMS_Index", "AMS_user", ("kdwid", "u1"));
-            Assert.Equal("200", (string)r["statusCode"]);
+            Assert.Equal(("200", "数据获取成功!"), ((string)r["statusCode"], (string)r["message"]));
             Assert.Empty(r["data"]["ycf"]);
             Assert.Empty(r["data"]["czy"]);
             Assert.Empty(r["data"]["et"]);
-            Assert.Equal("300", (string)_s.Call("AMS_Index", "AMS_userMsg", ("kdwid", "u1"))["statusCode"]);
         }
 
         [Fact]

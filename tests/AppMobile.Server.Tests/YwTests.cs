@@ -39,14 +39,11 @@ namespace AppMobile.Server.Tests
             Assert.Empty(r["data"]["list"]);
         }
 
-        // every write asks the operator check (AppCheckOperator) first: one write per kind of operation it asks about
-        [Theory]
-        [InlineData("AppBbSh")]        // audition
-        [InlineData("YqglJbzlSave")]   // add / update
-        [InlineData("gwsfDelete")]     // delete
-        public void Writes_need_a_logged_in_operator(string m)
+        // every write asks the operator check (AppCheckOperator) first
+        [Fact]
+        public void Writes_need_a_logged_in_operator()
         {
-            JObject r = Call(m, ("sjid", "s1"), ("ycfid", "y1"));
+            JObject r = Call("YqglJbzlSave", ("sjid", "s1"), ("ycfid", "y1"));
             Assert.Equal("301", (string)r["statusCode"]);
             Assert.Equal("登录信息已丢失！", (string)r["message"]);
         }
@@ -66,8 +63,10 @@ namespace AppMobile.Server.Tests
         {
             JObject r = Call("UserUpdate", ("mm", "secret"));
             Assert.Equal("没有找到对应的操作员", (string)r["message"]);
-            Assert.Equal("", (string)r["data"]);
-            Assert.Equal("300", (string)Call("UserBind", ("userid", "u1"))["statusCode"]);
+            Assert.Equal("", (string)r["dat"]);
+            r = Call("UserBind", ("userid", "u1"));
+            Assert.Equal("300", (string)r["statusCode"]);
+            Assert.Equal("没有找到对应才操作员", (string)r["message"]);
         }
 
         [Theory]

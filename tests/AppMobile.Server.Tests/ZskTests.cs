@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -46,7 +47,8 @@ namespace AppMobile.Server.Tests
             Assert.Equal("新生儿", (string)Z("ZskGetlb2", ("lb", "et"))["data"]["1"]);
             Assert.Contains("给定的文章标识符没有定义文章主体！", _s.Text("AMS_Zsk", "ZskGetoneart", ("zsid", "z1")));
             JObject review = Z("ZskAudiBatch", ("czyid", "c1"), ("czyxm", "张三"), ("czymm", "x"), ("zsid", "z1"));
-            Assert.Equal("300", (string)review["statusCode"]);
+            Assert.Equal(("300", "no SQL Server is configured: the statement was not run"), ((string)review["statusCode"], (string)review["message"]));
+            Assert.Equal("ok", (string)Z("ZskSaveZspl", ("userid", "u1"), ("zsid", "z1"), ("pl", "好文章"))["result"]);
         }
 
         [Fact]
@@ -58,6 +60,7 @@ namespace AppMobile.Server.Tests
             Assert.Equal("没有找到对应的聊天记录；", (string)retract["message"]);
             Assert.Equal("ok", (string)Z("setChatyd", ("userid", "u1"), ("dfid", "u2"), ("syd", "c1;c2"))["message"]);
             Assert.Empty(Z("getChatList", ("userid", "u1"), ("dfid", "u2"), ("index", "0"), ("size", "10"))["data"]["list"]);
+            Assert.Equal(JTokenType.Null, Z("getAllchatdyd", ("userid", "u1"))["data"].Type);
         }
 
         [Fact]
@@ -113,6 +116,22 @@ namespace AppMobile.Server.Tests
             finally
             {
                 foreach (string f in Directory.GetFiles(img, "faceu9p*").Concat(Directory.GetFiles(art))) File.Delete(f);
+            }
+        }
+
+        [Fact]
+        public async Task Chat_file_upload_answers_the_address_it_is_served_at()
+        {
+            var form = new MultipartFormDataContent { { new StringContent("u9"), "userid" }, { new StringContent("a"), "appid" }, { new StringContent("1"), "app_ip" },
+                { new StringContent("lt"), "dl" }, { new StringContent("img"), "lx" }, { new ByteArrayContent(Png), "file", "p.png" } };
+            JToken up = JObject.Parse(Post("saveUpFile", form))["data"];
+            try
+            {
+                Assert.Equal(Png, await Http.GetByteArrayAsync((string)up["fileulr"] + (string)up["filename"]));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(WebRoot(), "upload", "lt", "img", (string)up["filename"]));
             }
         }
 

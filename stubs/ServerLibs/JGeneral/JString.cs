@@ -1,10 +1,10 @@
 // Stand-in for the maker's JGeneral.JString: the JSON answers of the handlers and small text helpers, written from what
 // the handlers splice around them. An answer is {"statusCode":"200","message":"...","<name>":<value>}: statusCode and
 // message as the handlers' own session answer (AMS_Login.AMS_TODO) has them, codes 200 ok / 300 error / 301 logged out;
-// the value goes in as the JSON the handler built, as "" when empty, as a JSON string when it is plain text (an SMS
-// gateway's answer); no name leaves the value out. Also the form-field items of the read answers, the paged list answer
-// {"count","index","list"} (as the handlers build it by hand), the region checks of the push routing and text helpers,
-// written from the handlers that splice them.
+// the value goes in as the JSON the handler built (object, array, quoted string or null), as "" when empty, as a JSON
+// string when it is plain text (an SMS gateway's answer); no name leaves the value out. Also the form-field items of the
+// read answers, the paged list answer {"count","index","list"} (as the handlers build it by hand), the region checks of
+// the push routing and text helpers, written from the handlers that splice them.
 using System;
 using System.Data;
 using System.Globalization;
@@ -40,7 +40,7 @@ namespace JGeneral
             {
                 string value = (json ?? string.Empty).Trim();
                 sb.Append(',').Append(JsonConvert.ToString(name)).Append(':');
-                if (value.StartsWith("{") || value.StartsWith("["))
+                if (value.StartsWith("{") || value.StartsWith("[") || value.StartsWith("\"") || value == "null")
                     sb.Append(value);
                 else
                     sb.Append(JsonConvert.ToString(value));
