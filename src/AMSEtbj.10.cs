@@ -266,7 +266,7 @@ namespace AppMobile
                                 sb_sql.Append(dbll.bSjetbjzzcpddstmx.AddSql(mx)).Append(" ; ");
 
                             ArrayList arr_sql = new ArrayList();
-                            string[] arr_sql2 = sb_sql.ToString().Split(';');
+                            string[] arr_sql2 = new string[] { sb_sql.ToString() };
                             string error_sql = string.Empty;
                             foreach (string jsz in arr_sql2)
                             {
@@ -334,7 +334,9 @@ namespace AppMobile
                     string etbir = string.Empty;
                     if (objetbir != null)
                         etbir = objetbir.ToString();
-                    decimal etsznl = Convert.ToDecimal(dateTimeDiff.getAge(Convert.ToDateTime(etbir), DateTime.Now, diffResultFormat.format60YearMonthDay_d));
+                    decimal etsznl = 0;
+                    if (!string.IsNullOrEmpty(etbir))
+                        etsznl = Convert.ToDecimal(dateTimeDiff.getAge(Convert.ToDateTime(etbir), DateTime.Now, diffResultFormat.format60YearMonthDay_d));
 
                     StringBuilder sql = new StringBuilder();
                     //预约预约
@@ -410,7 +412,9 @@ namespace AppMobile
                     string etbir = string.Empty;
                     if (objetbir != null)
                         etbir = objetbir.ToString();
-                    decimal etsznl = Convert.ToDecimal(dateTimeDiff.getAge(Convert.ToDateTime(etbir), DateTime.Now, diffResultFormat.format60YearMonthDay_d));
+                    decimal etsznl = 0;
+                    if (!string.IsNullOrEmpty(etbir))
+                        etsznl = Convert.ToDecimal(dateTimeDiff.getAge(Convert.ToDateTime(etbir), DateTime.Now, diffResultFormat.format60YearMonthDay_d));
 
                     StringBuilder sql = new StringBuilder();
                     //今日广府预约
