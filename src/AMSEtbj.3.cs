@@ -131,7 +131,7 @@ namespace AppMobile
                 if (!string.IsNullOrEmpty(Context.Request["gj"]))
                     model.gj = Context.Request["gj"];
                 if (!string.IsNullOrEmpty(Context.Request["mz"]))
-                    model.hkdz_dqid = Context.Request["mz"];
+                    model.mz = Context.Request["mz"];
                 if (!string.IsNullOrEmpty(Context.Request["cxfl"]))
                     model.cxfl = Context.Request["cxfl"];
                 if (!string.IsNullOrEmpty(Context.Request["fmfs"]))
@@ -144,7 +144,7 @@ namespace AppMobile
                 if (!string.IsNullOrEmpty(Context.Request["fq_gj"]))
                     etxsejbzlmodel.fq_gj = Context.Request["fq_gj"];
                 if (!string.IsNullOrEmpty(Context.Request["fq_mz"]))
-                    etxsejbzlmodel.mq_mz = Context.Request["fq_mz"];
+                    etxsejbzlmodel.fq_mz = Context.Request["fq_mz"];
                 if (!string.IsNullOrEmpty(Context.Request["fq_zy"]))
                     etxsejbzlmodel.fq_zy = Context.Request["fq_zy"];
                 if (!string.IsNullOrEmpty(Context.Request["fq_whcd"]))
@@ -280,7 +280,7 @@ namespace AppMobile
                                 appUser_mx.ty = false;
                                 appUser_mx.zt = 0;
                                 appUser_mx.last_modified = System.DateTime.Now;
-                                bDmappusermx.Update(appUser_mx);
+                                bDmappusermx.Add(appUser_mx);
                             }
                             else
                             {
@@ -538,7 +538,7 @@ namespace AppMobile
                                 appUser_mx.ty = false;
                                 appUser_mx.zt = 0;
                                 appUser_mx.last_modified = System.DateTime.Now;
-                                bDmappusermx.Update(appUser_mx);
+                                bDmappusermx.Add(appUser_mx);
                             }
                             else
                             {

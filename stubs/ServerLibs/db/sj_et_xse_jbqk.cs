@@ -8,6 +8,7 @@ namespace db
     {
         public string etid { get; set; }
         public string fq_gj { get; set; }
+        public string fq_mz { get; set; }
         public string fq_whcd { get; set; }
         public string fq_zy { get; set; }
         public string mq_gj { get; set; }
