@@ -90,9 +90,8 @@ namespace AppMobile
                     if (!string.IsNullOrEmpty(sj2))
                     {
                         // The end date is moved forward one day so a plain date still covers the
-                        // whole last day. Example: 2020-03-05 becomes 2020-03-06 here. The gwedfs
-                        // filter compares with a strict "<"; the other filters use "<=" and so
-                        // also take rows stamped exactly at midnight of the next day.
+                        // whole last day. Example: 2020-03-05 becomes 2020-03-06 here. The date
+                        // filters compare with a strict "<".
                         sj2 = Convert.ToDateTime(sj2).AddDays(1).ToString("yyyy-MM-dd");
                     }
                 }
@@ -107,11 +106,10 @@ namespace AppMobile
                 if (!string.IsNullOrEmpty(dqid_xq))
                     dqid_xq = dqid_xq + "%";
                 string dqid_xian = string.Empty;
-                // Substring throws when dqid_xq is null or has fewer than six characters, even
-                // with the % added. The outer catch then returns the exception message, so the
-                // missing-area check at 109 is only reached when at least six characters were
-                // sent.
-                dqid_xian = dqid_xq.Substring(0, 6);
+                // The county code is taken only when dqid_xq has at least six characters with
+                // the % added; otherwise it stays empty for the checks below.
+                if (!string.IsNullOrEmpty(dqid_xq) && dqid_xq.Length >= 6)
+                    dqid_xian = dqid_xq.Substring(0, 6);
                 string czyjb = Context.Request["czyjb"];                   //操作员级别
 
                 // The operator id is required only for business types outside the four known ones.
@@ -173,7 +171,7 @@ namespace AppMobile
                         if (!string.IsNullOrEmpty(sj1))
                             _strwhere.Append(" and csrq>=''" + sj1 + "''");
                         if (!string.IsNullOrEmpty(sj2))
-                            _strwhere.Append(" and csrq<=''" + sj2 + "''");
+                            _strwhere.Append(" and csrq<''" + sj2 + "''");
                         if (!string.IsNullOrEmpty(xm))
                             _strwhere.Append(" and xm like ''" + xm + "%'' ");
                         if (!string.IsNullOrEmpty(xb))
@@ -201,7 +199,7 @@ namespace AppMobile
                         if (!string.IsNullOrEmpty(sj1))
                             _strwhere.Append(" and csrq>=''" + sj1 + "''");
                         if (!string.IsNullOrEmpty(sj2))
-                            _strwhere.Append(" and csrq<=''" + sj2 + "''");
+                            _strwhere.Append(" and csrq<''" + sj2 + "''");
                         if (!string.IsNullOrEmpty(xm))
                             _strwhere.Append(" and xm like ''" + xm + "%'' ");
                         if (!string.IsNullOrEmpty(xb))
@@ -506,10 +504,9 @@ namespace AppMobile
                     strsql += @" select slsc_zc.scid as sjid,xse.etid,xse.xm,xse.xb,'ybjzz' as fwlb,'眼保健转诊' as fwmc,CONVERT(varchar(10), xse.csrq, 23) as csrq,convert(varchar(10), slsc_zc.rq, 23) as scsj,CONVERT(varchar(10), zz_zcsj, 23) as yysj ";
                     strsql += " ,xse.mq_xm,slsc_zc.sznl,slsc_zc.jcjg as fwdw,zz_zrjgmc as yydw ";
                     strsql += @" from " + DbHelper._DataBaseEtbj + @".dbo.sj_et_slsc slsc_zc inner join " + DbHelper._DataBaseEtbj + @".dbo.sj_et_xse xse on slsc_zc.etid = xse.etid and xse.zt = 0 ";
-                    // This subquery is not tied to the outer child, so any eye-check row anywhere
-                    // with a referral follow-up dated on or after this screening removes this
-                    // screening.
-                    strsql += @" and not exists(select scid from " + DbHelper._DataBaseEtbj + ".dbo.sj_et_slsc where zz_fid is not null and rq >= slsc_zc.rq) ";
+                    // An eye-check row of the same child with a referral follow-up dated on or
+                    // after this screening removes this screening.
+                    strsql += @" and not exists(select scid from " + DbHelper._DataBaseEtbj + ".dbo.sj_et_slsc where zz_fid is not null and etid = slsc_zc.etid and rq >= slsc_zc.rq) ";
                     // Only referrals whose recheck time falls within the last six months, up to
                     // now.
                     strsql += @" where slsc_zc.yzz = 1 and zz_zcsj<GETDATE() and zz_zcsj> dateadd(month, -6, GETDATE()) ";
