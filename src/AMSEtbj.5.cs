@@ -283,7 +283,7 @@ namespace AppMobile
 
                             //处理端口服务提交数据：
                             ArrayList addList = new ArrayList();
-                            string[] sqlArray = sb.ToString().Split(';');
+                            string[] sqlArray = new string[] { sb.ToString() };
                             foreach (string str in sqlArray)
                             { addList.Add(str); }
 
@@ -294,7 +294,7 @@ namespace AppMobile
                                 DbHelper.ExecuteSqlTran(addList);
                                 strCode = "200";
                                 strMsg = "高危儿随访数据保存成功";
-                                jsonObject = Et_ywsj_getonemodel("gweza_sfjl", ETmodel.sjid);
+                                jsonObject = Et_ywsj_getonemodel("gweza_sfjl", model.sjid);
                             }
 
                         }
