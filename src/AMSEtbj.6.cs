@@ -114,8 +114,11 @@ namespace AppMobile
                     {
                         DataTable tb = buildGmsfw_onedw(dwid, dqid, sClass, sFwdwid, strFwsj, sRq1, sRq2);
 
-                        strCode = "200";
-                        strMsg = "购服务单位统计购买式服务生成完毕！";
+                        if (string.IsNullOrEmpty(strMsg))
+                        {
+                            strCode = "200";
+                            strMsg = "购服务单位统计购买式服务生成完毕！";
+                        }
 
                         _json.Append(JString.DataTableToJson(tb));
 
