@@ -289,7 +289,7 @@ namespace AppMobile
                     sqls.Append(otherwhere);
                     sqls.Append(order);
                     DataTable tzcp = DbHelper.Query(sqls.ToString()).Tables[0];
-                    jxgl_setfield_etywsj(zbid, "tzcp_rs", "", "zyjc_je", myDtgl, tzcp);
+                    jxgl_setfield_etywsj(zbid, "tzcp_rs", "", "tzcp_je", myDtgl, tzcp);
 
                     ccol = ",COUNT(*) as ybj_rs ";
                     ccol += " from " + DbHelper._DataBaseEtbj + ".dbo.sj_et_xse xse inner join " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_jbzl jbzl on xse.etid=jbzl.etid and xse.zt=0 and jbzl.zt=0 and jbzl.jd=1";
@@ -427,8 +427,8 @@ namespace AppMobile
             }
             catch (Exception err) { strMsg = err.Message; }
             // resultMsg is inserted without quotes, so it must already be valid JSON on success.
-            // On the validation path it is plain text.
-            _json.Append("{\"resultKind\":\"" + resultKind + "\",\"resultMsg\":" + resultMsg.TrimEnd(',') + "}");
+            // On other paths it is written as a quoted JSON string.
+            _json.Append("{\"resultKind\":\"" + resultKind + "\",\"resultMsg\":" + (resultKind == 1 ? resultMsg.TrimEnd(',') : HttpUtility.JavaScriptStringEncode(resultMsg, true)) + "}");
             return JString.AppCallBackCode(strCode, strMsg, "data", _json.ToString().TrimEnd(','));
         }
 
