@@ -607,7 +607,7 @@ namespace AppMobile
                     _strSql.Append(strSql_rq);
                     _strSql.Append(strSql_groupby);
                     DataTable tb_tzcp_rs = DbHelper.Query(_strSql.ToString()).Tables[0]; tb_tzcp_rs.Dispose();
-                    jxgl_setfield_etywsj(tableid, "tzcp_rs", string.Empty, "zyjc_je", tb_jxgl_tb, tb_tzcp_rs);
+                    jxgl_setfield_etywsj(tableid, "tzcp_rs", string.Empty, "tzcp_je", tb_jxgl_tb, tb_tzcp_rs);
                     #endregion
 
 
@@ -622,7 +622,7 @@ namespace AppMobile
                         _strSql.Append(strSql_rq);
                         _strSql.Append(strSql_groupby);
                         DataTable tb_tzcp_rs_tb = DbHelper.Query(_strSql.ToString()).Tables[0]; tb_tzcp_rs_tb.Dispose();
-                        jxgl_setfield_etywsj(tableid, "tzcp_rs", string.Empty, "zyjc_je", tb_jxgl, tb_tzcp_rs_tb);
+                        jxgl_setfield_etywsj(tableid, "tzcp_rs", string.Empty, "tzcp_je", tb_jxgl, tb_tzcp_rs_tb);
                         #endregion
                     }
 
@@ -769,7 +769,7 @@ namespace AppMobile
                 else
                 {
                     Kind = 0;
-                    Result_Json = strMsg;
+                    Result_Json = HttpUtility.JavaScriptStringEncode(strMsg, true);
                 }
                 #endregion
                 // strCode is set to 200 only when the body finishes without an exception.
