@@ -123,7 +123,7 @@ namespace AppMobile
                 }
                 //年龄计算0~7岁
                 int yl = int.Parse(dateTimeDiff.getAge(csrq1, pjrq1, diffResultFormat.月数));
-                if (yl < 0 || yl > 73)
+                if (yl < 0 || yl > 84)
                 {
                     strMsg += "只能评价0~7岁儿童；";
                 }
@@ -390,7 +390,7 @@ namespace AppMobile
                 }
                 //年龄计算0~7岁
                 int yl = int.Parse(dateTimeDiff.getAge(csrq1, pjrq1, diffResultFormat.月数));
-                if (yl < 0 || yl > 73)
+                if (yl < 0 || yl > 84)
                 {
                     strMsg += "只能评价0~7岁儿童；";
                 }
