@@ -74,7 +74,7 @@ namespace AppMobile
         /// <returns></returns>
         public static string Getmydpj_kssj(string _dwid)
         {
-            if (string.IsNullOrEmpty(mydpj_kssj))
+            string kssj = null;
             {
                 string sql = @"if exists (select distinct dqz from " + DbHelper._DataBaseDm + @".dbo.dm_xtsz xtsz,";
                 sql = sql + DbHelper._DataBaseDm + @".dbo.dm_dwdm dwdm where (xtsz.dm='etbj_myddc_qysj') and  left(ISNULL(dwdm.dqid,''),6)=xtsz.dqid  and xtsz.dqz is not null and dwdm.dwid='" + SqlText(_dwid) + "')";
@@ -86,10 +86,10 @@ namespace AppMobile
 
                 if (!(obj is System.DBNull) && obj != null)
                 {
-                    mydpj_kssj = obj.ToString();
+                    kssj = obj.ToString();
                 }
             }
-            return mydpj_kssj;
+            return kssj;
         }
 
         #region 验证操作权限
