@@ -77,7 +77,7 @@ namespace AppMobile
 
                 if (_tj)
                 {
-                    object _ycfid_o = JDBGeneral.DbHelper.GetSingle("select ycfid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.sj_ycf_jbzl where sfz_hm='" + SqlText(_model.sfz_hm) + "' and zt=0 and ja=0");
+                    object _ycfid_o = JDBGeneral.DbHelper.GetSingle("select ycfid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.sj_ycf_jbzl where sfz_hm='" + SqlText(Context.Request["sfz_hm"]) + "' and zt=0 and ja=0");
                     if (_ycfid_o != null)
                     {
                         sj_ycf_jbzl _ycf = dbll.bSjycfjbzl.GetModel(_ycfid_o.ToString());
@@ -94,7 +94,7 @@ namespace AppMobile
                     }
                     else
                     {
-                        object _ycfid_o2 = JDBGeneral.DbHelper.GetSingle("select ycfid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.sj_yqgl_jbzl where sfz_hm='" + SqlText(_model.sfz_hm) + "' and zt=0 and gl_zz=0");
+                        object _ycfid_o2 = JDBGeneral.DbHelper.GetSingle("select ycfid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.sj_yqgl_jbzl where sfz_hm='" + SqlText(Context.Request["sfz_hm"]) + "' and zt=0 and gl_zz=0");
                         if (_ycfid_o2 != null)
                         {
                             _model = dbll.bSjyqgljbzl.GetModel(_ycfid_o2.ToString());
@@ -216,7 +216,7 @@ namespace AppMobile
                 _model.jtzz_mx = Context.Request["jtzz_mx"];
 
                 _model.qr = false;
-                _model.gl = false;
+                if (_tj) _model.gl = false;
                 _model.gl_zz = false;
                 _model.jd = false;
                 _model.img = Context.Request["imgUrl"];
@@ -406,7 +406,7 @@ namespace AppMobile
                                 _usermx.ty = false;
                                 _usermx.zt = 0;
                                 _usermx.last_modified = System.DateTime.Now;
-                                dbll.bDmappusermx.Update(_usermx);
+                                dbll.bDmappusermx.Add(_usermx);
                             }
                             else
                             {
