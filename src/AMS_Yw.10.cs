@@ -420,7 +420,7 @@ namespace AppMobile
 
             string pjljg = "G" + yc + "P" + cc + " " + yz + "周宫内孕，";
             string ystp = string.Empty;
-            string[] txlist = tx.TrimEnd(',').Split(',');
+            string[] txlist = tx.TrimEnd(',').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (txlist.Length != 0)
             {
                 foreach (string s in txlist)
