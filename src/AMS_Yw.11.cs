@@ -456,6 +456,7 @@ namespace AppMobile
             _cffs.hysk = string.IsNullOrEmpty(Context.Request["hysk"]) ? "" : Context.Request["hysk"];
             _cffs.fbsk = string.IsNullOrEmpty(Context.Request["fbsk"]) ? "" : Context.Request["fbsk"];
             _cffs.gjsk = string.IsNullOrEmpty(Context.Request["gjsk"]) ? "" : Context.Request["gjsk"];
+            _cffs.el = string.IsNullOrEmpty(Context.Request["el"]) ? "" : Context.Request["el"];
             _cffs.el_ycqk = Context.Request["el_ycqk"];
             _cffs.els = string.IsNullOrEmpty(Context.Request["els"]) ? "" : Context.Request["els"];
             _cffs.ell = string.IsNullOrEmpty(Context.Request["ell"]) ? "" : Context.Request["ell"];
@@ -528,6 +529,14 @@ namespace AppMobile
             else
             {
                 _cffs.fszd_mx = "";
+            }
+            if (JGeneral.JString.ArrayToParam(Context, "bjzd", ref Param))
+            {
+                _cffs.bjzd = dbll.bDmsjzdxm.GetMuSjzdZdxmMc(Param);
+            }
+            else
+            {
+                _cffs.bjzd = "";
             }
             _cffs.yyrq = System.DateTime.Now.AddMonths(1);
             _cffs.yy_dd = Czy.mc;
