@@ -599,27 +599,28 @@ namespace AppMobile
             }
 
             string _zd = string.Empty;
-            if (_zd.IndexOf("喂养指导") > -1)
+            string _zdxm = _chfs.zdxm ?? string.Empty;
+            if (_zdxm.IndexOf("喂养指导") > -1)
             {
                 _zd = _zd + "1~";
             }
 
-            if (_zd.IndexOf("发育指导") > -1)
+            if (_zdxm.IndexOf("发育指导") > -1)
             {
                 _zd = _zd + "2~";
             }
 
-            if (_zd.IndexOf("防病指导") > -1)
+            if (_zdxm.IndexOf("防病指导") > -1)
             {
                 _zd = _zd + "3~";
             }
 
-            if (_zd.IndexOf("预防伤害指导") > -1)
+            if (_zdxm.IndexOf("预防伤害指导") > -1)
             {
                 _zd = _zd + "4~";
             }
 
-            if (_zd.IndexOf("口腔保健指导") > -1)
+            if (_zdxm.IndexOf("口腔保健指导") > -1)
             {
                 _zd = _zd + "5~";
             }
@@ -788,7 +789,7 @@ namespace AppMobile
                         _sql_array.Add(dbll.bSjxsechfs.UpdateSql(_chfs));
 
                     //删除预约.
-                        object _yytzid = DbHelper.GetSingle("select sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where dyb='sj_xse_chfs' and dybid='" + _chfs.sjid + "'");
+                        object _yytzid = DbHelper.GetSingle("select sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where dyb in ('sj_xse_chfs','sj_ycf_chfs_etfs') and dybid='" + _chfs.sjid + "'");
                         if (_yytzid != null)
                         {
                             db.sj_etbj_yytz _yytz = dbll.bSjetbjyytz.GetModel(_yytzid.ToString());
