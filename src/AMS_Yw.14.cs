@@ -551,6 +551,7 @@ namespace AppMobile
                         {
                             hkdz_dqid = objUseY.hkdz_dqid;
                             jtzz_dqid = objUseY.jtzz_dqid;
+                            configDqCheck = true;
                         }
                     }
                 }
@@ -565,6 +566,7 @@ namespace AppMobile
                             hkdz_dqid = objUse1.hkdz_dqid;
                             jtzz_dqid = objUse1.jtzz_dqid;
                             gsd_dqid = objUse1.gsd_dqid;
+                            configDqCheck = true;
                         }
                     }
                 }
