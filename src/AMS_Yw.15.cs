@@ -231,9 +231,12 @@ namespace AppMobile
                           dr["id"], dr["mc"], "1", dr["jb"], dr["pf"], dr["ys"], dr["ys_font"], dr["hc"], dr["dm_f"], dr["mc"], false, dr["zx"], dr["gd"], dr["yshc"], dr["yshc_dm"], dr["zdpd"], dr["xh"], dr["gwysid"], dr["zg"], dr["zg_sm"], dr["qzyx"], dr["jb"]);
                     //查询元素的修正子项
                     dtElement = DbHelper.Query(("select fsfj.dm as id,fsfj.mc as text,fsfj.dm_f,fsfj.hc,fsfj.zx,fsfj.ys,fsfj.ys_font,convert(bit,1) as isChildren,'1' as yz,fsfj.mc,'-' as pf,'0' as gd,fsfj.yshc,fsfj.yshc_dm,fsfj.zdpd,fsfj.xh,fsfj.jb,gwys.gwysid,gwys.zg,gwys.zg_sm,gwys.qzyx from " + DbHelper._DataBaseFnbj + ".dbo.sj_yqgl_gwtz_gwys gwys inner join " + DbHelper._DataBaseFnbj + ".dbo.dm_ycf_gwys_fsfj fsfj on gwys.ysid=fsfj.dm where gwys.zt=0 and fsfj.zt=0 and fsfj.zx=1 and fsfj.hc=0 and gwtzid='" + SqlText(dr["gwtzid"]) + "' and fsfj.dm_f='" + SqlText(dr["id"]) + "'")).Tables[0];
-                    // This comma is added even when the correction table is empty, so later text
-                    // can follow a lone comma that the final TrimEnd does not remove.
-                    JsonCj.Append(JString.DataTableToJson(dtElement) + ",");
+                    // This comma is added only when the correction table has rows, so an empty
+                    // table adds nothing to the list.
+                    if (dtElement.Rows.Count > 0)
+                    {
+                        JsonCj.Append(JString.DataTableToJson(dtElement) + ",");
+                    }
                 }
 
             }
@@ -256,7 +259,10 @@ namespace AppMobile
                           dr["id"], dr["mc"], "1", dr["jb"], dr["pf"], dr["ys"], dr["ys_font"], dr["hc"], dr["dm_f"], dr["mc"], false, dr["zx"], dr["gd"], dr["yshc"], dr["yshc_dm"], dr["zdpd"], dr["xh"], dr["gwysid"], dr["zg"], dr["zgsm"], dr["qzyx"], dr["jb"]);
                     //查询元素的修正子项
                     dtElement = DbHelper.Query(("select fsfj.dm as id,fsfj.mc as text,fsfj.dm_f,fsfj.hc,fsfj.zx,fsfj.ys,fsfj.ys_font,convert(bit,1) as isChildren,'1' as yz,fsfj.mc,'-' as pf,'0' as gd,fsfj.yshc,fsfj.yshc_dm,fsfj.zdpd,fsfj.xh,fsfj.jb,gwys.gwycfysid as gwysid,gwys.zg,gwys.zgsm as zg_sm,gwys.qzyx from " + DbHelper._DataBaseFnbj + ".dbo.sj_ycf_gwycf_gwys gwys inner join " + DbHelper._DataBaseFnbj + ".dbo.dm_ycf_gwys_fsfj fsfj on gwys.ysid=fsfj.dm where gwys.zt=0 and fsfj.zt=0 and fsfj.zx=1 and fsfj.hc=0 and gwycfid='" + SqlText(dr["gwycfid"]) + "' and fsfj.dm_f='" + SqlText(dr["id"]) + "'")).Tables[0];
-                    JsonCj.Append(JString.DataTableToJson(dtElement) + ",");
+                    if (dtElement.Rows.Count > 0)
+                    {
+                        JsonCj.Append(JString.DataTableToJson(dtElement) + ",");
+                    }
                 }
             }
             dtElement.Dispose();
