@@ -114,16 +114,6 @@ namespace AppMobile
                     model.yz2 = Convert.ToByte(_day / 7);
 
 
-                    bool hk_gw = false, hk_bsheng = false, hk_wsheng = false, hk_bshi = false, hk_bxian = false, hk_bxiang = false, hk_bcun = false;
-                    FnbjHksd(model.hkdz_dqid, out hk_gw, out hk_wsheng, out hk_bsheng, out hk_bshi, out hk_bxian, out hk_bxiang, out hk_bcun);
-                    model.hk_gw = hk_gw;
-                    model.hk_wsheng = hk_wsheng;
-                    model.hk_bsheng = hk_bsheng;
-                    model.hk_bshi = hk_bshi;
-                    model.hk_bxian = hk_bxian;
-                    model.hk_bxiang = hk_bxiang;
-                    model.hk_bcun = hk_bcun;
-
                     db.dm_xzdq hkdz_model = new db.dm_xzdq();
                     if (!string.IsNullOrEmpty(Context.Request["hkdz_xzdqid"]))
                     {
@@ -134,6 +124,16 @@ namespace AppMobile
                             model.hkdz_dqfhmc = string.IsNullOrEmpty(Context.Request["hkdz_dqfhmc"]) ? hkdz_model.dqfhmc : Context.Request["hkdz_dqfhmc"];
                         }
                     }
+
+                    bool hk_gw = false, hk_bsheng = false, hk_wsheng = false, hk_bshi = false, hk_bxian = false, hk_bxiang = false, hk_bcun = false;
+                    FnbjHksd(model.hkdz_dqid, out hk_gw, out hk_wsheng, out hk_bsheng, out hk_bshi, out hk_bxian, out hk_bxiang, out hk_bcun);
+                    model.hk_gw = hk_gw;
+                    model.hk_wsheng = hk_wsheng;
+                    model.hk_bsheng = hk_bsheng;
+                    model.hk_bshi = hk_bshi;
+                    model.hk_bxian = hk_bxian;
+                    model.hk_bxiang = hk_bxiang;
+                    model.hk_bcun = hk_bcun;
 
                     db.dm_xzdq jtzz_shi_model = new db.dm_xzdq();
                     model.hkdz_mx = Context.Request["hkdz_mx"];
@@ -687,12 +687,9 @@ namespace AppMobile
                         {
                             strMsg = "已终止管理的孕情台帐不能重复终止";
                         }
-                        else if (model.gl == true && model.gldwid != Czy.dwid)
+                        else if (model.gl == true && model.gldwid != Czy.dwid && model.jtzz_dqid.IndexOf(JGeneral.JString.GetDqid_xq(5, Czy.dqid)) <=-1 && model.hkdz_dqid.IndexOf(JGeneral.JString.GetDqid_xq(5, Czy.dqid)) > -1)
                         {
-                            if (model.jtzz_dqid.IndexOf(JGeneral.JString.GetDqid_xq(5, Czy.dqid)) <=-1 && model.hkdz_dqid.IndexOf(JGeneral.JString.GetDqid_xq(5, Czy.dqid)) > -1 )
-                            {
-                                strMsg = "非管理单位不能终止"; 
-                            }
+                            strMsg = "非管理单位不能终止"; 
                         }
                         else if (model.gl == false && model.dwid != Czy.dwid)
                         {
