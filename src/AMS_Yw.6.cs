@@ -492,7 +492,6 @@ namespace AppMobile
                     mZf.yyrq_xqi = Convert.ToByte(((int)mZf.yyrq.DayOfWeek).ToString("d"));
                     mZf.yyyy = Czy.mc;
                     mZf.yyys = Czy.xm;
-                    mZf.dwid = Czy.dwid;
 
                     string gwys = Context.Request["gwys"];
                     if (!string.IsNullOrEmpty(gwys))
