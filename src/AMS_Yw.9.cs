@@ -135,7 +135,7 @@ namespace AppMobile
                     }
                     #endregion
                     //产前复诊预约通知
-                    if (System.DateTime.Compare(System.DateTime.Now, Model.yyrq) > 0)
+                    if (System.DateTime.Compare(System.DateTime.Now, Model.yyrq) < 0)
                     {
                         Object objCqjcYytz = JDBGeneral.DbHelper.GetSingle("select sjid from " + _dataBaseName + ".dbo.sj_ycf_yytz where zt=0 and lb='sj_ycf_yq_cqjc' and dyb='sj_ycf_yqjc' and dybid='" + Model.sjid + "' and ycfid='" + Model.ycfid + "'");
                         bool isCqjcYytz = true;
@@ -484,12 +484,12 @@ namespace AppMobile
                                 SfModel.qt = Model.yszd;
 
                                 SfModel.sfyy = Model.jcyy;
-                                ZfModel.sfys = Model.jcys;
+                                SfModel.sfys = Model.jcys;
                                 SfModel.yyrq = Model.yyrq;
                                 SfModel.yyrq_xqi = Model.yyrq_xqi;
                                 SfModel.yyyy = Model.jcyy;
                                 SfModel.yyys = Model.yyys;
-                                Object objYytz = JDBGeneral.DbHelper.GetSingle("select sjid from " + _dataBaseName + ".dbo.sj_ycf_yytz where zt=0 and lb='sj_ycf_gwycf_sfb' and dyb='sj_ycf_gwycf_sfb' and dybid='" + ZfModel.sjid + "' and ycfid='" + Model3.ycfid + "'");
+                                Object objYytz = JDBGeneral.DbHelper.GetSingle("select sjid from " + _dataBaseName + ".dbo.sj_ycf_yytz where zt=0 and lb='sj_ycf_gwycf_sfb' and dyb='sj_ycf_gwycf_sfb' and dybid='" + SfModel.sjid + "' and ycfid='" + Model3.ycfid + "'");
                                 bool isYc = true;
                                 db.sj_ycf_yytz YcYtzModel = new db.sj_ycf_yytz();
                                 if (objYytz != null)
@@ -506,7 +506,7 @@ namespace AppMobile
                                     YcYtzModel.lb = "sj_ycf_gwycf_sfb";
                                     YcYtzModel.lbmc = "高危孕产妇随访";
                                     YcYtzModel.dyb = "sj_ycf_gwycf_sfb";
-                                    YcYtzModel.dybid = ZfModel.sjid;
+                                    YcYtzModel.dybid = SfModel.sjid;
                                     YcYtzModel.zt = 0;
                                     YcYtzModel.dwid = Czy.dwid;
                                     YcYtzModel.bbh = System.DateTime.Now;
@@ -527,7 +527,7 @@ namespace AppMobile
                                 YcYtzModel.yyrq_xqi = Model.yyrq_xqi;
                                 YcYtzModel.yydwid = Model.jcyyid;
                                 YcYtzModel.yyfz = "高危随访";
-                                YcYtzModel.yydwmc = SfModel.sfys;
+                                YcYtzModel.yydwmc = Model.jcyy;
                                 YcYtzModel.yyys = Model.jcys;
                                 YcYtzModel.xm = Model2.xm;
                                 YcYtzModel.lxdh = Model2.lxdh;
@@ -562,7 +562,7 @@ namespace AppMobile
                                             YcYtzModels.yd_dwid = Model.jcyyid;
                                             YcYtzModels.yd_dwmc = SfModel.sfyy;
                                             YcYtzModels.yd_dyb = "sj_ycf_gwycf_sfb";
-                                            YcYtzModels.yd_dybid = ZfModel.sjid;
+                                            YcYtzModels.yd_dybid = SfModel.sjid;
                                             if (ZfModel.dwid == YcYtzModels.yydwid)
                                             {
                                                 YcYtzModels.yd_yydw = true;
@@ -584,7 +584,7 @@ namespace AppMobile
                                 {
                                     strMsg = "随访时间不能大于当前时间";
                                 }
-                                if (string.IsNullOrEmpty(ZfModel.sfys))
+                                if (string.IsNullOrEmpty(SfModel.sfys))
                                 {
                                     strMsg = "随访医生不能为空!";
                                 }
