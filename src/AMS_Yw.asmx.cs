@@ -283,7 +283,7 @@ namespace AppMobile
                     //产后访视基础数据
                     ChfsEtfsWriteModel(chfs, jkda_jtfs, ycfse);
                     //写预约通知
-                    object tzid = JDBGeneral.DbHelper.GetSingle("select sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where zt=0 and lb='sj_xse_chfs' and dyb='sj_xse_chfs' and dybid='" + chfs.sjid + "' and etid='" + chfs.etid + "'");
+                    object tzid = JDBGeneral.DbHelper.GetSingle("select sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where zt=0 and lb in ('sj_xse_chfs','sj_ycf_chfs_etfs') and dyb in ('sj_xse_chfs','sj_ycf_chfs_etfs') and dybid='" + chfs.sjid + "' and etid='" + chfs.etid + "'");
                     bool a_tz = true;
                     if (tzid != null)
                     {
@@ -344,13 +344,13 @@ namespace AppMobile
                     }
                     else
                     {
-                        last_count = chfs.fscs;
+                        last_count = chfs.fscs - 1;
                     }
                     
                     object lastfs = JDBGeneral.DbHelper.GetSingle("select sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_xse_chfs where zt=0 and etid='" + chfs.etid + "' and fscs='" + last_count + "'");
                     if (lastfs != null)
                     {
-                        object tzsj = DbHelper.GetSingle("select top 1 sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where dyb='sj_xse_chfs' and dybid='" + lastfs.ToString() + "' and etid='" + chfs.etid + "' and zt=0");
+                        object tzsj = DbHelper.GetSingle("select top 1 sjid from " + DbHelper._DataBaseEtbj + ".dbo.sj_etbj_yytz where dyb in ('sj_xse_chfs','sj_ycf_chfs_etfs') and dybid='" + lastfs.ToString() + "' and etid='" + chfs.etid + "' and zt=0");
                         if (tzsj != null)
                         {
                             db.sj_etbj_yytz tz = dbll.bSjetbjyytz.GetModel(tzsj.ToString());
