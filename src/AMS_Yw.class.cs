@@ -322,10 +322,9 @@ namespace AppMobile
                                     ycftipsItem.sjmc = "高危专案受理";
                                     ycftipsItem.lb = "fnbj_tips";
                                     // The reply is filed one level lower than the case's level,
-                                    // which is the level the request came from. Example: a county
-                                    // case (4) replies at city... no, at level 3 numbering, so 4
-                                    // becomes 3.
-                                    ycftipsItem.sjjb =Convert .ToByte (Convert.ToInt16(currentJb)-1);
+                                    // which is the level the request came from. Example: a city
+                                    // case (3) replies at county level, so 3 becomes 4.
+                                    ycftipsItem.sjjb =Convert .ToByte (Convert.ToInt16(currentJb)+1);
                                     ycftipsItem.dyb = "sj_ycf_gwycf";
                                     ycftipsItem.dybid = Item2.gwycfid;
                                     ycftipsItem.send_czyid = Czy.czyid;
@@ -455,7 +454,11 @@ namespace AppMobile
                         {
                             gwgljb = Item2.rgjb;
                         }
-                        if (currentGljb != gwgljb)
+                        if (!FnbjGwycfCzyGwgljb(out currentGljb, out strMsg))
+                        {
+                            // The helper's message is returned.
+                        }
+                        else if (currentGljb != gwgljb)
                         {
                             strMsg = "高危档案所处级别与当前高危管理单位级别不一致";
                         }
