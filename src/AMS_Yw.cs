@@ -455,6 +455,7 @@ namespace AppMobile
                         if (_mx != null)
                         {
                             
+                            _jsrList = new List<objJsr>();
                             if (_mx.zbid == "10100")//乳腺癌筛查规则处理
                             {
                                 _jsrList = MYqgl(_mx.ycfid);
@@ -653,12 +654,12 @@ namespace AppMobile
                             _tips.sjjb = 0;
                             _tips.dyb = "sj_dd_ddjl";
                             _tips.dybid = _model.ddid;
-                            _tips.send_czyid = _model.dd_czyid;
-                            _tips.send_czyxm = _model.dd_czyxm;
-                            _tips.send_lr = _model.dd_czyxm + "关于" + _model.xm + "的" + _model.dd_zmbc + "的督导情况已经于" + DateTime.Now + "由" + _model.dd_czyxm + "反馈";
+                            _tips.send_czyid = _model.js_czyid;
+                            _tips.send_czyxm = _model.js_czyxm;
+                            _tips.send_lr = _model.dd_czyxm + "关于" + _model.xm + "的" + _model.dd_zmbc + "的督导情况已经于" + DateTime.Now + "由" + _model.js_czyxm + "反馈";
                             _tips.send_rq = DateTime.Now;
-                            _tips.js_czyid = _model.js_czyid;
-                            _tips.js_czyxm = _model.js_czyxm;
+                            _tips.js_czyid = _model.dd_czyid;
+                            _tips.js_czyxm = _model.dd_czyxm;
                             _tips.js = false;
                             _tips.zt = 0;
                             _tips.last_modified = DateTime.Now;
