@@ -33,6 +33,7 @@ namespace AppMobile
             if (string.IsNullOrEmpty(czyxm)) { strMsg += "操作员姓名不能为空；"; }
             if (string.IsNullOrEmpty(czymm)) { strMsg += "操作员密码；"; }
             if (string.IsNullOrEmpty(spid)) { strMsg += "审核视频不能为空；"; }
+            if (string.IsNullOrEmpty(strMsg) && !CheckOperator(Context.Request["czyid"], czymm)) { strMsg += "操作员身份验证失败；"; }
 
             if (string.IsNullOrEmpty(strMsg))
             {
@@ -50,8 +51,8 @@ namespace AppMobile
                  string asp=sp.TrimEnd(' ' ).TrimStart(' ');
                  if(!string.IsNullOrEmpty (asp))
                  {
-                   whereStr+=" spid='"+sp+"' or ";
-                   strBuild.Append(" update "+DbHelper._DataBaseZsk + ".dbo.sj_jksp set sh=1,shsj='" + newTime + "',shczyid='" + czyid + "',shczyxm='" + czyxm + "',bh=0,bhxg=0 where spid='" + sp + "' ").Append("; ");
+                   whereStr+=" spid='"+asp+"' or ";
+                   strBuild.Append(" update "+DbHelper._DataBaseZsk + ".dbo.sj_jksp set sh=1,shsj='" + newTime + "',shczyid='" + czyid + "',shczyxm='" + czyxm + "',bh=0,bhxg=0 where spid='" + asp + "' ").Append("; ");
                  }
                }
 
@@ -122,6 +123,7 @@ namespace AppMobile
             if (string.IsNullOrEmpty(czymm)) { strMsg += "操作员密码!"; }
             if (string.IsNullOrEmpty(spid)) { strMsg += "驳回视频不能为空!"; }
             if (string.IsNullOrEmpty(bhsm)) { strMsg += "驳回说明不能为空!"; }
+            if (string.IsNullOrEmpty(strMsg) && !CheckOperator(Context.Request["czyid"], czymm)) { strMsg += "操作员身份验证失败!"; }
 
             if (string.IsNullOrEmpty(strMsg))
             {
@@ -135,8 +137,8 @@ namespace AppMobile
                {
                  if (!string.IsNullOrEmpty(sp.TrimEnd(' ').TrimStart(' ')))
                  {
-                   whereStr += " spid='" + sp + "' or ";
-                   strBuild.Append(" update " + DbHelper._DataBaseZsk + ".dbo.sj_jksp set sh=0,bhxg=0, bh=1,bhsj='" + newTime + "',bhczyid='" + czyid + "',bhczyxm='" + czyxm + "',bhsm='" + bhsm + "' where spid='" + sp + "' ").Append("; ");
+                   whereStr += " spid='" + sp.Trim() + "' or ";
+                   strBuild.Append(" update " + DbHelper._DataBaseZsk + ".dbo.sj_jksp set sh=0,bhxg=0, bh=1,bhsj='" + newTime + "',bhczyid='" + czyid + "',bhczyxm='" + czyxm + "',bhsm='" + bhsm + "' where spid='" + sp.Trim() + "' ").Append("; ");
                  }
                }
 
@@ -266,7 +268,7 @@ namespace AppMobile
            if (string.IsNullOrEmpty(strMsg))
            {
             string strWhere = " and sp.zt=0 and (isnull(fbr_grid,'''')=''"+czyid+"'' or sh=1) ";
-            string strField = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'''')<>'''' then sp.ts+'',''+isnull(sp.ts,'''') else ts end as gl,sp.sm ";
+            string strField = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'''')<>'''' then sp.gl+'',''+isnull(sp.ts,'''') else ts end as gl,sp.sm ";
             strField += ",null as fbr_logo ";
             strField += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zsyd where zsid=sp.spid and left(isnull(bk,''''),2)=''ss''  ) as ydl";
             strField += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zspj where zsid=sp.spid and left(isnull(bk,''''),2)=''ss'' ) as zan";
@@ -284,7 +286,7 @@ namespace AppMobile
             if (!string.IsNullOrEmpty(gl)) { strWhere += " and sp.gl like ''%" + gl + "%''"; }
             if (!string.IsNullOrEmpty(sclb)) { strWhere += " and sp.sc like ''%" + sclb + "%'' "; }
             if (!string.IsNullOrEmpty(fbsj1)) { strWhere += " and sp.cjrq>=''" + DateTime.Parse(fbsj1).ToString("yyyy-MM-ddTHH:mm:ss") + "'' "; }
-            if (!string.IsNullOrEmpty(fbsj2)) { strWhere += " and sp.fbsj < ''" + DateTime.Parse(fbsj2).AddDays(1) + "'' "; }
+            if (!string.IsNullOrEmpty(fbsj2)) { strWhere += " and sp.cjrq < ''" + DateTime.Parse(fbsj2).AddDays(1) + "'' "; }
             if (!string.IsNullOrEmpty(rqid)) { strWhere += " and rqid like ''" + rqid + "%''"; }
                DataSet ds = JImportData.JGetDataSet("spid",strTable , strField, _index, _eindex, "sp.cjrq", "desc", strWhere);
                DataTable dt = ds.Tables[0]; ds.Dispose();
@@ -340,7 +342,7 @@ namespace AppMobile
              if (onlyone) { strSql.Append("select top 1 "); } else { strSql.Append("select "); }
              strSql.Append("  rq.rqid,rq.rqjc,rq.rqmc,ydbt.lr as bt,rqyd.lr ");
              strSql.Append("from " + DbHelper._DataBaseZsk + ".dbo.dm_ss_rq rq left join " + DbHelper._DataBaseZsk + ".dbo.sj_ss_rqyd rqyd on rq.rqid=rqyd.rqid and rqyd.zt=0 and lb='lr' ");
-             strSql.Append("left join " + DbHelper._DataBaseZsk + ".dbo.sj_ss_rqyd ydbt on rq.rqid=ydbt.rqid and rqyd.zt=0 and ydbt.lb like '_bt'");
+             strSql.Append("left join " + DbHelper._DataBaseZsk + ".dbo.sj_ss_rqyd ydbt on rq.rqid=ydbt.rqid and ydbt.zt=0 and ydbt.lb like '_bt'");
              strSql.Append("where rq.zt=0 and ty=0 and ((rq.rqid='"+rqid+"')or(rqjc='" + rqjc + "')) order by rqyd.dh,rqyd.xh ");
 
 
