@@ -97,6 +97,8 @@ namespace AppMobile
                     }
                 }
                 #endregion
+                if (string.IsNullOrEmpty(strMsg) && !CheckOperator(czyid, czymm))
+                    strMsg += "操作员身份验证失败！";
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     bool isNew = false;//是否新增
@@ -165,7 +167,7 @@ namespace AppMobile
                                 IsAddM1 = false;
                         }
                         DJson.setModelvalue(dt, model);
-                        if (isNew)
+                        if (IsAddM1)
                         {
                             model.mxid = spModel.spid + xh.ToString().PadLeft(3, '0');
                             model.spid = spModel.spid;
@@ -270,6 +272,8 @@ namespace AppMobile
                     strMsg += "操作员密码；";
                 if (string.IsNullOrEmpty(spids))
                     strMsg += "审核文章不能为空；";
+                if (string.IsNullOrEmpty(strMsg) && !CheckOperator(czyid, czymm))
+                    strMsg += "操作员身份验证失败；";
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     czyid = czyid.Replace("'", "''");
@@ -284,9 +288,9 @@ namespace AppMobile
                         string zsid1 = zsid.TrimEnd(' ').TrimStart(' ');
                         if (!string.IsNullOrEmpty(zsid1))
                         {
-                            sqlwhere += " spid='" + zsid.Replace("'", "''") + "' or ";
+                            sqlwhere += " spid='" + zsid1.Replace("'", "''") + "' or ";
 
-                            sql.Append(" update "+DbHelper._DataBaseZsk+ ".dbo.sj_ss_sp set sh=1,shsj='" + sj + "',shczyid='" + czyid + "',shczyxm='" + czyxm + "',bh=0,bhxg=0 where spid='" + zsid.Replace("'", "''") + "' ").Append("; ");
+                            sql.Append(" update "+DbHelper._DataBaseZsk+ ".dbo.sj_ss_sp set sh=1,shsj='" + sj + "',shczyid='" + czyid + "',shczyxm='" + czyxm + "',bh=0,bhxg=0 where spid='" + zsid1.Replace("'", "''") + "' ").Append("; ");
                         }
                     }
                     if (zss.Count() > 0)
@@ -296,7 +300,7 @@ namespace AppMobile
                         {
                             if (DbHelper.ExecuteSqlTran(sql.ToString(), ref tmsg))
                             {
-                                string cl = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'')<>'' then sp.ts+','+isnull(sp.ts,'') else ts end as gl,sp.sm ";
+                                string cl = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'')<>'' then sp.gl+','+isnull(sp.ts,'') else ts end as gl,sp.sm ";
                                 cl += ",null as fbr_logo ";
                                 cl += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zsyd where zsid=sp.spid and left(isnull(bk,''),2)='ss'  ) as ydl";
                                 cl += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zspj where zsid=sp.spid and left(isnull(bk,''),2)='ss' ) as zan";
@@ -358,6 +362,8 @@ namespace AppMobile
                     strMsg += "审核文章不能为空!";
                 if (string.IsNullOrEmpty(bhsm))
                     strMsg += "驳回说明不能为空!";
+                if (string.IsNullOrEmpty(strMsg) && !CheckOperator(czyid, czymm))
+                    strMsg += "操作员身份验证失败!";
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     czyid = czyid.Replace("'", "''");
@@ -373,8 +379,8 @@ namespace AppMobile
                         string zsid1 = zsid.TrimEnd(' ').TrimStart(' ');
                         if (!string.IsNullOrEmpty(zsid1))
                         {
-                            sqlwhere += " spid='" + zsid.Replace("'", "''") + "' or ";
-                            sql.Append(" update " + DbHelper._DataBaseZsk + ".dbo.sj_ss_sp set bh=1,bhsj='" + sj + "',bhczyid='" + czyid + "',bhczyxm='" + czyxm + "',bhsm='" + bhsm + "',sh=0,bhxg=0 where spid='" + zsid.Replace("'", "''") + "' ").Append("; ");
+                            sqlwhere += " spid='" + zsid1.Replace("'", "''") + "' or ";
+                            sql.Append(" update " + DbHelper._DataBaseZsk + ".dbo.sj_ss_sp set bh=1,bhsj='" + sj + "',bhczyid='" + czyid + "',bhczyxm='" + czyxm + "',bhsm='" + bhsm + "',sh=0,bhxg=0 where spid='" + zsid1.Replace("'", "''") + "' ").Append("; ");
                         }
                     }
                     if (zss.Count() > 0)
@@ -384,7 +390,7 @@ namespace AppMobile
                         {
                             if (DbHelper.ExecuteSqlTran(sql.ToString(), ref tmsg))
                             {
-                                string cl = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'')<>'' then sp.ts+','+isnull(sp.ts,'') else ts end as gl,sp.sm ";
+                                string cl = " sp.spid,dwdm.mc as fbr,sp.fbr_xm,convert(varchar(10),sp.cjrq,23) as fbsj,cover_img,sh,bh,bhsm,bhxg,sp.mc as bt,case when isnull(sp.gl,'')<>'' then sp.gl+','+isnull(sp.ts,'') else ts end as gl,sp.sm ";
                                 cl += ",null as fbr_logo ";
                                 cl += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zsyd where zsid=sp.spid and left(isnull(bk,''),2)='ss'  ) as ydl";
                                 cl += ",(select count(*) from " + DbHelper._DataBaseZsk + ".dbo.sj_jswk_zspj where zsid=sp.spid and left(isnull(bk,''),2)='ss' ) as zan";
