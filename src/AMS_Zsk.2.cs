@@ -38,6 +38,8 @@ namespace AppMobile
                     czyid = objBody["czyid"].ToString();
                     czyxm = objBody["czyxm"].ToString();
                     czymm = objBody["czymm"].ToString();
+                    if (!CheckOperator(czyid, czymm))
+                        strMsg += "操作员身份验证失败！";
                     jzsjl = JObject.Parse(objBody["oZskjl"].ToString());
                     jbq = JArray.Parse(objBody["oZsktag"].ToString());
                 }
@@ -167,6 +169,8 @@ namespace AppMobile
                     strMsg += "操作员密码；";
                 if (string.IsNullOrEmpty(strZsid))
                     strMsg += "审核文章不能为空；";
+                if (string.IsNullOrEmpty(strMsg) && !CheckOperator(czyid, czymm))
+                    strMsg += "操作员身份验证失败；";
 
                 if (string.IsNullOrEmpty(strMsg))
                 {
@@ -180,8 +184,8 @@ namespace AppMobile
                         string strszsid = str.TrimEnd(' ').TrimStart(' ');
                         if (!string.IsNullOrEmpty(strszsid))
                         {
-                            strZSids += " zsid='" + EscapeSqlLiteral(str) + "' or ";
-                            sb.Append(" update ").Append(DbHelper._DataBaseZsk).Append(".dbo.dm_jswk_zsk set bh=0, sh=1,shsj='" + strDate + "',shczyid='" + EscapeSqlLiteral(czyid) + "',shczyxm='" + EscapeSqlLiteral(czyxm) + "' where zsid='" + EscapeSqlLiteral(str) + "' ").Append("; ");
+                            strZSids += " zsid='" + EscapeSqlLiteral(strszsid) + "' or ";
+                            sb.Append(" update ").Append(DbHelper._DataBaseZsk).Append(".dbo.dm_jswk_zsk set bh=0, sh=1,shsj='" + strDate + "',shczyid='" + EscapeSqlLiteral(czyid) + "',shczyxm='" + EscapeSqlLiteral(czyxm) + "' where zsid='" + EscapeSqlLiteral(strszsid) + "' ").Append("; ");
                         }
                     }
                     if (strArrzsids.Count() > 0)
@@ -242,6 +246,8 @@ namespace AppMobile
                     strMsg += "审核文章不能为空!";
                 if (string.IsNullOrEmpty(strReason))
                     strMsg += "驳回说明不能为空!";
+                if (string.IsNullOrEmpty(strMsg) && !CheckOperator(czyid, czymm))
+                    strMsg += "操作员身份验证失败!";
 
                 if (string.IsNullOrEmpty(strMsg))
                 {
@@ -255,8 +261,8 @@ namespace AppMobile
                         string strszsid = str.TrimEnd(' ').TrimStart(' ');
                         if (!string.IsNullOrEmpty(strszsid))
                         {
-                            strZSids += " zsid='" + EscapeSqlLiteral(str) + "' or ";
-                            sb.Append(" update ").Append(DbHelper._DataBaseZsk).Append(".dbo.dm_jswk_zsk set bhxg=0,sh=0, bh=1,bhsj='" + strDate + "',bhczyid='" + EscapeSqlLiteral(czyid) + "',bhczyxm='" + EscapeSqlLiteral(czyxm) + "',bhsm='" + EscapeSqlLiteral(strReason) + "' where zsid='" + EscapeSqlLiteral(str) + "' ").Append("; ");
+                            strZSids += " zsid='" + EscapeSqlLiteral(strszsid) + "' or ";
+                            sb.Append(" update ").Append(DbHelper._DataBaseZsk).Append(".dbo.dm_jswk_zsk set bhxg=0,sh=0, bh=1,bhsj='" + strDate + "',bhczyid='" + EscapeSqlLiteral(czyid) + "',bhczyxm='" + EscapeSqlLiteral(czyxm) + "',bhsm='" + EscapeSqlLiteral(strReason) + "' where zsid='" + EscapeSqlLiteral(strszsid) + "' ").Append("; ");
                         }
                     }
                     if (strArrzsids.Count() > 0)
@@ -376,6 +382,13 @@ namespace AppMobile
         {
             return htzkZskUrl;
         }
+        private bool CheckOperator(string czyid, string czymm)
+        {
+            string strSql = "select mm,ty from " + DbHelper._DataBaseZsk + ".dbo.dm_czmm where zt=0 and czyid='" + EscapeSqlLiteral(czyid) + "' ";
+            DataTable dt = DbHelper.Query(strSql).Tables[0];
+            dt.Dispose();
+            return dt.Rows.Count > 0 && !Convert.ToBoolean(dt.Rows[0]["ty"]) && dt.Rows[0]["mm"].ToString() == czymm;
+        }
         private static string EscapeSqlLiteral(string value)
         {
             return value == null ? null : value.Replace("'", "''");
@@ -405,6 +418,8 @@ namespace AppMobile
                 {
                     System.Web.HttpPostedFile file = files[i];
                     string strUpName = System.IO.Path.GetFileName(file.FileName);
+                    if (Array.IndexOf(new string[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asp", ".axd", ".svc", ".cshtml", ".config", ".dll", ".exe" }, System.IO.Path.GetExtension(strUpName).ToLowerInvariant()) >= 0)
+                        throw new Exception("文件类型不支持；");
                     strFile = objRz.sjid + strUpName;
                     if (strFile.Length > 70)
                     {
@@ -491,6 +506,8 @@ namespace AppMobile
                     {
                         System.Web.HttpPostedFile file = files[i];
                         fileName = JImportData.GetTableid() + System.IO.Path.GetFileName(file.FileName);
+                        if (Array.IndexOf(new string[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asp", ".axd", ".svc", ".cshtml", ".config", ".dll", ".exe" }, System.IO.Path.GetExtension(fileName).ToLowerInvariant()) >= 0)
+                            throw new Exception("文件类型不支持；");
                         file.SaveAs(fileSaveUrl + fileName);
                     }
                     if (files.Count == 0)

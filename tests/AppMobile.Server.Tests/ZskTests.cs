@@ -47,7 +47,7 @@ namespace AppMobile.Server.Tests
             Assert.Equal("新生儿", (string)Z("ZskGetlb2", ("lb", "et"))["data"]["1"]);
             Assert.Contains("给定的文章标识符没有定义文章主体！", _s.Text("AMS_Zsk", "ZskGetoneart", ("zsid", "z1")));
             JObject review = Z("ZskAudiBatch", ("czyid", "c1"), ("czyxm", "张三"), ("czymm", "x"), ("zsid", "z1"));
-            Assert.Equal(("300", "no SQL Server is configured: the statement was not run"), ((string)review["statusCode"], (string)review["message"]));
+            Assert.Equal(("300", "操作员身份验证失败；"), ((string)review["statusCode"], (string)review["message"]));
             Assert.Equal("ok", (string)Z("ZskSaveZspl", ("userid", "u1"), ("zsid", "z1"), ("pl", "好文章"))["result"]);
         }
 
