@@ -125,7 +125,7 @@ namespace AppMobile
 
                         String _returnvalue = string.Empty;
 
-                        _returnvalue = "{\"sj\":\"" + czrz.rq.ToString("yyyy-MM-dd") + "\",\"lr\":\"" + czrz.lr + "\"}";
+                        _returnvalue = "{\"sj\":\"" + czrz.rq.ToString("yyyy-MM-dd") + "\",\"lr\":\"" + HttpUtility.JavaScriptStringEncode(czrz.lr) + "\"}";
 
                         _json.Append(_returnvalue);
 
@@ -330,7 +330,7 @@ namespace AppMobile
                         }
 
                         ArrayList al = new ArrayList();
-                        string[] alist = sqllist.ToString().Split(';');
+                        string[] alist = new string[] { sqllist.ToString() };
                         foreach (string s in alist)
                         {
                             al.Add(s);
@@ -541,7 +541,7 @@ namespace AppMobile
                         if (_wdqz == "1")
                             _fwz += " (qz =1 and not exists(select * from " + DbHelper._DataBaseComm + ".dbo.sj_pl where dyb=''sj_czrz'' and dybid=czrz.sjid  )) or";
                     }
-                    if (!string.IsNullOrEmpty(_fwz)) _fwz = "and "+_fwz.Substring(0, _fwz.Length - 3);
+                    if (!string.IsNullOrEmpty(_fwz)) _fwz = "and ("+_fwz.Substring(0, _fwz.Length - 3) + ")";
 
                     //日志内容查询
                     if (!string.IsNullOrEmpty(_lr)) _fwz += " and czrz.lr like ''%" + SqlText(SqlText(_lr)) + "%'' ";
@@ -722,11 +722,11 @@ namespace AppMobile
                         foreach (DataRow dr in dt.Rows)
                         {
                             _returnvalue += "{\"sjid\":\"" + dr["sjid"].ToString() + "\",\"rq\":\"" + Convert.ToDateTime(dr["rq"]).GetDateTimeFormats('g')[0].ToString() + "\",\"lx\":\"" + dr["lx"].ToString() + "\"";
-                            _returnvalue += ",\"wjsm\":\"" + ((dr["wjsm"] is System.DBNull) ? string.Empty : dr["wjsm"].ToString()) + "\",\"jlr\":\"" + dr["jlr"].ToString() + "\"";
+                            _returnvalue += ",\"wjsm\":\"" + ((dr["wjsm"] is System.DBNull) ? string.Empty : HttpUtility.JavaScriptStringEncode(dr["wjsm"].ToString())) + "\",\"jlr\":\"" + HttpUtility.JavaScriptStringEncode(dr["jlr"].ToString()) + "\"";
                             _returnvalue += ",\"nl\":\"" + ((dr["nl"] is System.DBNull) ? string.Empty : dr["nl"].ToString()) + "\"";
                             _returnvalue += ",\"yl\":\"" + ((dr["yl"] is System.DBNull) ? string.Empty : dr["yl"].ToString()) + "\"";
                             _returnvalue += ",\"sznl\":\"" + ((dr["sznl"] is System.DBNull) ? string.Empty : dr["sznl"].ToString()) + "\"";
-                            _returnvalue += ",\"lr\":\"" + ((dr["lr"] is System.DBNull) ? string.Empty : dr["lr"].ToString()) + "\"";
+                            _returnvalue += ",\"lr\":\"" + ((dr["lr"] is System.DBNull) ? string.Empty : HttpUtility.JavaScriptStringEncode(dr["lr"].ToString())) + "\"";
                             if (dr["lx"].ToString() == "text" || dr["lx"].ToString() == "img")
                                 _returnvalue += ",\"wjlj\":\"\"";
                             else
