@@ -142,7 +142,7 @@ namespace AppMobile
                     }
                     else
                     {
-                        sql = @" update " + DbHelper._DataBaseComm + ".dbo.sj_pl set zt=1,scsj=getdate() where sjid='" + EscapeSqlText(sjid) + "' ";
+                        sql = @" update " + DbHelper._DataBaseComm + ".dbo.sj_pl set zt=1,scsj=getdate() where sjid='" + EscapeSqlText(sjid) + "' and userid='" + EscapeSqlText(userid) + "' ";
                     }
 
                     DbHelper.ExecuteSql(sql);
@@ -207,7 +207,7 @@ namespace AppMobile
                     int mmm = 1;
                     string zanstr = string.Empty;
                     if (czfs == "gz") { qx = 0; zanstr = "null"; } else { qx = 1; zanstr = "getdate()"; }
-                    if (string.IsNullOrEmpty(userid))
+                    if (string.IsNullOrEmpty(Context.Request["userid"]))
                     { userid = appid; mmm = 0; }
 
                     newid = JImportData.GetTableid(userid);
@@ -439,7 +439,7 @@ namespace AppMobile
 
                 if (string.IsNullOrEmpty(strMsg))
                 {
-                    string where = " userid='" + EscapeSqlText(userid) + "' and (dfid='" + EscapeSqlText(dfid) + "' or gzdfsfid='" + EscapeSqlText(gzdfsfid) + "')";
+                    string where = " and userid=''" + EscapeSqlText(EscapeSqlText(userid)) + "'' and (dfid=''" + EscapeSqlText(EscapeSqlText(dfid)) + "'' or gzdfsfid=''" + EscapeSqlText(EscapeSqlText(gzdfsfid)) + "'')";
                     string field = " sjid,rq,ql,gzzd,lx,wjlj,lr,cjrq   ";
                     string tables = DbHelper._DataBaseComm + ".dbo.sj_ltjl";
 
@@ -640,7 +640,7 @@ namespace AppMobile
 
                     where = " and ltjl.bedelete=0 and ltjl.retract=0" +
                      " and  (hy.userid=ltjl.userid or hy.userid=ltjl.touserid)";
-                    where += "and ltjl.createtime= (select MAX(createtime) from evmenex170_comm.dbo.sj_ltjl ltjl" +
+                    where += "and ltjl.createtime= (select MAX(createtime) from " + DbHelper._DataBaseComm + ".dbo.sj_ltjl ltjl" +
                           "" +
                           " where ltjl.bedelete=0 and ltjl.retract=0 and " +
                           "" +
