@@ -434,7 +434,7 @@ namespace AppMobile
                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                g.DrawImage(sourImage, new Rectangle((destWidth - width) / 2, (destHeight - height) / 2, width, height), 0, 0, sourImage.Width, sourImage.Height, GraphicsUnit.Pixel);
+                g.DrawImage(sourImage, new Rectangle(0, 0, width, height), 0, 0, sourImage.Width, sourImage.Height, GraphicsUnit.Pixel);
                 g.Dispose();
                 //设置压缩质量         
                 System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters();
@@ -572,7 +572,7 @@ namespace AppMobile
                         .Append(bSjky.UpdateSql(objWFC)).Append(" ; ");
                     
                     ArrayList al = new ArrayList();
-                    String[] strSqlAy = sb.ToString().Split(';');
+                    String[] strSqlAy = new String[] { sb.ToString() };
                     foreach (string Sql in strSqlAy)
                     {
                         al.Add(Sql);
