@@ -182,7 +182,7 @@ namespace AppMobile
                                 if (scdml.Length > 10)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = scdml.Split(';');
+                                    string[] scdms = new string[] { scdml };
                                     foreach (string scdm in scdms)
                                     {
                                         dmllist.Add(scdm);
@@ -214,12 +214,13 @@ namespace AppMobile
                         }
                         else if (dxlx == "dw")
                         {
-                            scmd.Append("select distinct appmx.userid");
+                            scmd.Append("select distinct appmx.userid,appuser.nc,appuser.xm");
                             scmd.Append(" from "+DbHelper._DataBaseDm+".dbo.dm_qxgl_czy czy inner join "+DbHelper._DataBaseDm+".dbo.vw_dm_qxgl_czy_glmk glmk on czy.czyid = glmk.czyid and glmk.yycx = '" + EscapeSqlLiteral(yycx) + "'");
                             scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user_mx appmx on ywlx = 'czy' and sfid = czy.czyid and appmx.bd = 1 and appmx.zt = 0 ");
+                            scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user appuser on appuser.userid = appmx.userid ");
                             scmd.Append(" where czy.zt = 0 and czy.dwid = '" + EscapeSqlLiteral(dxid) + "'");
                             scmd.Append(" union ");
-                            scmd.Append(" select distinct appuser.userid ");
+                            scmd.Append(" select distinct appuser.userid,appuser.nc,appuser.xm ");
                             scmd.Append(" from "+DbHelper._DataBaseDm+".dbo.bz_dyxx xxbz inner join "+DbHelper._DataBaseDm+".dbo.dm_dyxx xxdy on xxbz.xxlbid = xxdy.xxlbid and xxdy.td = 0");
                             scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user appuser on appuser.userid = xxdy.dybid");
                             scmd.Append(" inner join  "+DbHelper._DataBaseDm+".dbo.dm_app_user_mx appmx on appmx.userid = appuser.userid and ywlx = 'gzry' ");
@@ -317,7 +318,7 @@ namespace AppMobile
                                         hxky.tg = true;
                                         hxky.yzrq = DateTime.Now;
                                         hxky.lbmc = "gr-追-auto";
-                                        hxky.ms = dwdtr["grid"].ToString();
+                                        hxky.ms = dxid;
                                         hxky.zt = 0;
                                         sb.Append(Sjky.AddSqlForValue(hxky)).Append(";");                                       
                                     }
@@ -335,7 +336,7 @@ namespace AppMobile
                                         hxky.tg = true;
                                         hxky.yzrq = DateTime.Now;
                                         hxky.lbmc = "et-追-auto";
-                                        hxky.ms = dwdtr["etid"].ToString();
+                                        hxky.ms = dxid;
                                         hxky.zt = 0;
                                         sb.Append(Sjky.AddSqlForValue(hxky)).Append(";");                                       
                                     }
@@ -350,7 +351,7 @@ namespace AppMobile
                                 if (scdml.Length > 0)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = scdml.Split(';');
+                                    string[] scdms = new string[] { scdml };
                                     foreach (string scdm in scdms)
                                     {
                                         dmllist.Add(scdm);
@@ -398,12 +399,13 @@ namespace AppMobile
                                               
                             pointareaids ="   ("+ pointareaids.Substring(0, pointareaids.Length - 6) + " )";
 
-                            scmd.Append("select distinct appmx.userid");
+                            scmd.Append("select distinct appmx.userid,appuser.nc,appuser.xm");
                             scmd.Append(" from "+DbHelper._DataBaseDm+".dbo.dm_qxgl_czy czy inner join "+DbHelper._DataBaseDm+".dbo.vw_dm_qxgl_czy_glmk glmk on czy.czyid = glmk.czyid and glmk.yycx = '" + EscapeSqlLiteral(yycx) + "'");
                             scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user_mx appmx on ywlx = 'czy' and sfid = czy.czyid and appmx.bd = 1 and appmx.zt = 0 ");
+                            scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user appuser on appuser.userid = appmx.userid ");
                             scmd.Append(" where czy.zt = 0 ").Append("and czy.dwid in ").Append(pointareaids);
                             scmd.Append(" union ");
-                            scmd.Append(" select distinct appuser.userid ");
+                            scmd.Append(" select distinct appuser.userid,appuser.nc,appuser.xm ");
                             scmd.Append(" from "+DbHelper._DataBaseDm+".dbo.bz_dyxx xxbz inner join "+DbHelper._DataBaseDm+".dbo.dm_dyxx xxdy on xxbz.xxlbid = xxdy.xxlbid and xxdy.td = 0");
                             scmd.Append(" inner join "+DbHelper._DataBaseDm+".dbo.dm_app_user appuser on appuser.userid = xxdy.dybid");
                             scmd.Append(" inner join  "+DbHelper._DataBaseDm+".dbo.dm_app_user_mx appmx on appmx.userid = appuser.userid and ywlx = 'gzry' ");
@@ -499,7 +501,7 @@ namespace AppMobile
                                         hxky.tg = true;
                                         hxky.yzrq = DateTime.Now;
                                         hxky.lbmc = "gr-督-auto";
-                                        hxky.ms = dwdtr["grid"].ToString();
+                                        hxky.ms = dxid;
                                         hxky.zt = 0;
                                         sb.Append(Sjky.AddSqlForValue(hxky)).Append(";"); 
                                     }
@@ -517,7 +519,7 @@ namespace AppMobile
                                         hxky.tg = true;
                                         hxky.yzrq = DateTime.Now;
                                         hxky.lbmc = "et-督-auto";
-                                        hxky.ms = dwdtr["etid"].ToString();
+                                        hxky.ms = dxid;
                                         hxky.zt = 0;
                                         sb.Append(Sjky.AddSqlForValue(hxky)).Append(";");
                                     }
@@ -532,7 +534,7 @@ namespace AppMobile
                                 if (scdml.Length > 0)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = scdml.Split(';');
+                                    string[] scdms = new string[] { scdml };
                                     foreach (string scdm in scdms)
                                     {
                                         dmllist.Add(scdm);
