@@ -68,7 +68,7 @@ namespace AppMobile
                         //2、在获取当前人对当前聊天人的阅读情况
                         strSql = " select '" + strUserId + "' as userid,'" + strDfId + "' as dfid, ";
                         strSql += " (select COUNT(*) as dyd_cur from " + DbHelper._DataBaseComm + ".dbo.sj_ltjl where touserid = '" + strUserId + "' and userid = '" + strDfId + "' and yd = 0 and bedelete = 0 ) as dyd_cur";
-                        strSql += " ,(select COUNT(*) as dyd_all from " + DbHelper._DataBaseComm + ".dbo.sj_ltjl ltjl inner join " + DbHelper._DataBaseComm + ".dbo.sj_ky ky on ltjl.userid=ky.dfid and ky.yz=1 and ky.tg=1 and ky.zt=0  where touserid = '" + strUserId + "' and yd = 0 and bedelete = 0 ) as dyd_all ";
+                        strSql += " ,(select COUNT(*) as dyd_all from " + DbHelper._DataBaseComm + ".dbo.sj_ltjl ltjl inner join " + DbHelper._DataBaseComm + ".dbo.sj_ky ky on ltjl.userid=ky.dfid and ky.userid=ltjl.touserid and ky.yz=1 and ky.tg=1 and ky.zt=0  where touserid = '" + strUserId + "' and yd = 0 and bedelete = 0 ) as dyd_all ";
 
                         DataTable dt = DbHelper.Query(strSql).Tables[0];
                         dt.Dispose();
@@ -127,7 +127,7 @@ namespace AppMobile
                     string strSql = "select COUNT(*) as dyd_all " +
                                                         " from " + DbHelper._DataBaseComm + ".dbo.sj_ltjl ltjl " +
                                                         " inner join " + DbHelper._DataBaseComm + ".dbo.sj_ky ky " +
-                                                        " on ltjl.touserid=ky.dfid  and ky.yz=1 and ky.tg=1 and ky.zt=0 " +
+                                                        " on ltjl.userid=ky.dfid and ky.userid=ltjl.touserid and ky.yz=1 and ky.tg=1 and ky.zt=0 " +
                                                         " where touserid = '" + strUserId + "' and yd = 0 and bedelete = 0";
                     object objret = DbHelper.GetSingle(strSql);
                     string strret="null";
@@ -472,7 +472,7 @@ namespace AppMobile
 
             if (string.IsNullOrEmpty(strMsg))
             {
-                string strtmp = null;
+                string strtmp = "null";
                 if (!string.IsNullOrEmpty(strFieldValue)) strtmp = "'" + EscapeSql(strFieldValue) + "'";
                 string strSql;
                 bool bUsed = false;
@@ -638,7 +638,7 @@ namespace AppMobile
                         dxsj.Append("select distinct appmx.userid,rydm.xm,rydm.lxdh,appmx.sfid,appmx.ywlx ");
                         dxsj.Append(" from " + DbHelper._DataBaseDm + ".dbo.dm_qxgl_czy czy inner join " + DbHelper._DataBaseDm + ".dbo.vw_dm_qxgl_czy_glmk glmk on czy.czyid = glmk.czyid and glmk.yycx like '%" + sqlYwlb + "%'");
                         dxsj.Append(" inner join dm_dw_rydm rydm on czy.ryid=rydm.ryid and rydm.zt=0 inner join dm_dwdm dwdm on rydm.dwid=dwdm.dwid and dwdm.zt=0 and dwdm.dqid like '" + sqlDqid + "%'");
-                        dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dm_xtsz where dqid=left(dwdm.dqid,6) and dm='etbj_useapp' and LOWER(dqz)='ture'");
+                        dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dbo.dm_xtsz xtsz on xtsz.dqid=left(dwdm.dqid,6) and xtsz.dm='etbj_useapp' and LOWER(xtsz.dqz)='ture'");
                         dxsj.Append(" left join " + DbHelper._DataBaseDm + ".dbo.dm_app_user_mx appmx on ywlx = 'czy' and sfid = czy.czyid and appmx.bd = 1 and appmx.zt = 0 ");
                         dxsj.Append(" where czy.zt = 0 ");
                         dxsj.Append(" union ");
@@ -647,8 +647,8 @@ namespace AppMobile
                         dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dbo.dm_app_user appuser on appuser.userid = xxdy.dybid");
                         dxsj.Append(" inner join  " + DbHelper._DataBaseDm + ".dbo.dm_app_user_mx appmx on appmx.userid = appuser.userid and ywlx = 'gzry' ");
                         dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dbo.dm_dw_rydm rydm on appmx.sfid = rydm.ryid and rydm.zt = 0 and appmx.bd = 1 and appmx.zt = 0");
-                        dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dm_xtsz where dqid=left(dwdm.dqid,6) and dm='etbj_useapp' and LOWER(dqz)='ture'");
                         dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dbo.dm_dwdm dwdm on rydm.dwid=dwdm.dwid and dwdm.zt=0  and dwdm.dqid like '" + sqlDqid + "%'");
+                        dxsj.Append(" inner join " + DbHelper._DataBaseDm + ".dbo.dm_xtsz xtsz on xtsz.dqid=left(dwdm.dqid,6) and xtsz.dm='etbj_useapp' and LOWER(xtsz.dqz)='ture'");
 
                     }
 
@@ -712,7 +712,7 @@ namespace AppMobile
                         ggb.fbr = fbr;
                         ggb.fdx = fdx;
                         ggb.yfb = true;
-                        ggb.xxrs = listUser.Count;
+                        ggb.xxrs = xxrs;
                         ggb.dxrs = dxrs;
                         ggb.zt = 0;
                         ggb.jsz_lxdm = jsz.jsz_lxdm;
