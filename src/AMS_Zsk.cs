@@ -357,7 +357,7 @@ namespace AppMobile
                                 strClientData = "{";
                                 HtmlNode hninnerhtml1 = doc1.GetElementbyId("gswk_title");
                                 if (hninnerhtml1 != null)
-                                    strClientData = strClientData + "\"article_title\":\"" + hninnerhtml1.InnerHtml.Replace("\n", "").Replace(" ", "").Replace("\t", "").Replace("\r", "") + "\",";
+                                    strClientData = strClientData + "\"article_title\":\"" + hninnerhtml1.InnerHtml.Replace("\n", "").Replace(" ", "").Replace("\t", "").Replace("\r", "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                                 HtmlNode hninnerhtml2 = doc1.GetElementbyId("gswk_body");
                                 if (hninnerhtml2 != null)
                                 {
@@ -572,7 +572,7 @@ namespace AppMobile
                     {
                         if (lb == "bk")
                         {
-                            sql = "insert " + _dataBaseName + ".dbo.sj_jswk_zsyd (lb,userid,zsid,ydsj,bk) values ('" + zsid + "','" + EscapeSqlText(Context.Request["userid"]) + "','" + lb + "',getdate(),'" + bk + "')";
+                            sql = "insert " + _dataBaseName + ".dbo.sj_jswk_zsyd (lb,userid,zsid,ydsj,bk) values ('" + lb + "','" + EscapeSqlText(Context.Request["userid"]) + "','" + zsid + "',getdate(),'" + bk + "')";
                             JDBGeneral.DbHelper.ExecuteSql(sql);
                             strCode = "200";
                             strClientData = "\"ok\"";
@@ -712,6 +712,7 @@ namespace AppMobile
                 if (String.IsNullOrEmpty(czyxm)) strMsg += "操作员姓名不能为空；";
                 if (String.IsNullOrEmpty(wjlx)) strMsg += "文件类型不能为空；";
                 if (String.IsNullOrEmpty(lj)) strMsg += "网络位置不能为空；";
+                else if (lj.Contains("..")) strMsg += "网络位置不合法；";
                 if (wjlx != "art" && wjlx != "pic") strMsg += "当前文件类型只能是“art”和“pic”";
                 if (wjlx == "art" && String.IsNullOrEmpty(wjlr)) strMsg += "文章内容不能为空！";
 
@@ -742,7 +743,8 @@ namespace AppMobile
                         file = files[0];
                         WJM = Path.GetFileNameWithoutExtension(file.FileName);
                         strLujing = Path.GetExtension(file.FileName);
-                        fileName = fileName + file.FileName;  //将图片名称用科室编码、时间随机数、文件原名组合
+                        if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, strLujing.ToLowerInvariant()) < 0) strMsg += "上传文件类型不支持；";
+                        fileName = fileName + Path.GetFileName(file.FileName);  //将图片名称用科室编码、时间随机数、文件原名组合
                     }
                 }
                 #endregion
