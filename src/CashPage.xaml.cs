@@ -76,12 +76,9 @@ namespace AppMobile
             {
                 string res = "";
                 UserDialogs.Instance.ShowLoading("Checking fields", MaskType.Black);
-                // Validation runs on a worker thread while the loading dialog stays up. res stays
-                // "" if the task throws before assigning it.
-                await Task.Run(() =>
-                {
-                    res = checkViews();
-                });
+                // checkViews gives "" once it has reported an exception itself.
+                res = checkViews();
+                if (res == "") { return; }
                 // A true result from CheckResponse means the response was handled as an error. The
                 // method returns at once, leaving the loading dialog to that handler.
                 checkRes = new Varios(service).CheckResponse(res, pageError, null, this, null, contact, null);
@@ -268,18 +265,25 @@ namespace AppMobile
                     return "emptyCountry";
                 }
 
+                // A country must be selected and must match an entry of the loaded list.
+                if (countryPicker.SelectedItem == null || countries == null || countries.Find(item => item.CountryDesc == countryPicker.SelectedItem.ToString()) == null)
+                {
+                    return "emptyCountry";
+                }
+
 
                 // The form is copied into refSale only after all checks pass, so a rejected form
                 // leaves the sale untouched.
+                checkRes = false;
                 GetInfoUI();
+                if (checkRes) { return ""; }
                 return "ok";
             }
             catch (Exception e)
             {
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, e, contact, null, "checkViews");
             }
-            // Reached only after an exception. The empty string is then passed to CheckResponse by
-            // the caller.
+            // Reached only after an exception, which is already reported.
             return "";
         }
     }
