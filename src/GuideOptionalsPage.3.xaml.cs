@@ -38,11 +38,11 @@ namespace AppMobile
                     else
                     {
                         // Using CardType
-                        if (listGOBP.Exists(x => x.ProductName.Equals(item.ShortDescription) && x.Type.Equals(item.CardTypeDesc)))
+                        if (listGOBP.Exists(x => x.ProductName.Equals(item.ShortDescription) && x.Type.Equals(item.CardTypeDesc ?? "")))
                         {
                             // Rows are keyed by product name plus Type, so one product gets one
                             // row per card type plus one "All" row.
-                            var auxGOBP = listGOBP.Find(x => x.ProductName.Equals(item.ShortDescription) && x.Type.Equals(item.CardTypeDesc));
+                            var auxGOBP = listGOBP.Find(x => x.ProductName.Equals(item.ShortDescription) && x.Type.Equals(item.CardTypeDesc ?? ""));
                             auxGOBP.Guests += 1;
 
                             switch (item.CurrencyShort)
@@ -113,9 +113,8 @@ namespace AppMobile
                                     auxGOBP.TotalUSD = auxGOBP.PriceUSD + auxGOBP.CommissionUSD;
                                     break;
                             }
-                            // Reached by cash rows too: an item with a null CardTypeDesc never
-                            // matches the empty Type in the check above, so each such item adds
-                            // another row here.
+                            // Reached only for the first item of each product and card type; a
+                            // null CardTypeDesc is matched as the empty Type in the check above.
                             this.listGOBP.Add(auxGOBP);
                         }
 
