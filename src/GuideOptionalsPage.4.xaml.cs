@@ -407,6 +407,9 @@ namespace AppMobile
 
         private async Task LoadSalesAsync()
         {
+            if (!(OptionalPicker.SelectedItem is SelectPickerItem) || !(TypePicker.SelectedItem is SelectPickerItem))
+                return;
+
             var http = new HttpClient();
             // Dates go out as yyyy-MM-dd with the time part dropped. The Value casts require the
             // selected picker items to be SelectPickerItem instances.
@@ -423,7 +426,7 @@ namespace AppMobile
             var respstr = await response.Content.ReadAsStringAsync();
             // The server may answer with the literal text "null". In that case the list stays
             // null, the view is emptied and the tab title shows no count.
-            var list = (respstr == "null") ? null : JsonConvert.DeserializeObject<List<GuideOptionalEntity>>(respstr);
+            var list = (respstr == "null" || !response.IsSuccessStatusCode) ? null : JsonConvert.DeserializeObject<List<GuideOptionalEntity>>(respstr);
             // The tab title carries the row count, for example "List (12)".
             ListContentPage.Title = list == null ? "List" : string.Format("List ({0})", list.Count);
 
