@@ -142,6 +142,7 @@ namespace AppMobile
         {
             decimal TotalDec = 0;
             int Cont = 0;
+            this.listaStringSelectGuia.Clear();
             foreach (Final_Row_List item in Lista)
             {
                 // Cont counts rows flagged IsTotal, not passengers. For totals of 50 and 30 the
@@ -200,7 +201,7 @@ namespace AppMobile
                         {
                             foreach (var item in this.listaStringSelectGuia)
                             {
-                                if (item.Activityid.ToString() == ItemDelete.PerId)
+                                if (item.PerId == ItemDelete.PerId)
                                 {
                                     Delete.Add(ItemDelete);
                                 }
