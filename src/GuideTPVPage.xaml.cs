@@ -66,9 +66,8 @@ namespace AppMobile
         }
 
         /// <summary>
-        /// Validation runs on a worker thread so the loading mask can render; checkViews reads
-        /// entry and picker state from that thread and returns a status key such as "emailWrong" or
-        /// "ok".
+        /// Validation runs on the UI thread; checkViews reads entry and picker state and returns a
+        /// status key such as "emailWrong" or "ok".
         /// </summary>
         async void OnButtonPayClicked(object sender, EventArgs args)
         {
@@ -76,10 +75,8 @@ namespace AppMobile
             {
                 string res = "";
                 UserDialogs.Instance.ShowLoading("Checking fields", MaskType.Black);
-                await Task.Run(() =>
-                {
-                    res = checkViews();
-                });
+                res = checkViews();
+                if (res == "") { return; }
                 // CheckResponse returns true when the result is not acceptable; returning here
                 // leaves the loading mask for CheckResponse to handle, so HideLoading is only
                 // reached on success.
@@ -291,9 +288,11 @@ namespace AppMobile
                 {
                     return "emptyCreditCardType";
                 }
-                // GetInfoUI swallows its own exceptions, so "ok" is returned even if copying the
-                // fields into refSale failed partway.
+                // GetInfoUI reports its own exceptions and sets checkRes, so "" is returned when
+                // copying the fields into refSale failed partway.
+                checkRes = false;
                 GetInfoUI();
+                if (checkRes) { return ""; }
                 return "ok";
             }
             catch (Exception e)
