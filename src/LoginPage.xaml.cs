@@ -133,8 +133,8 @@ namespace AppMobile
                     downloadLink = new Uri("itms-services://?action=download-manifest&url=https://www.travelapp.example/apps/manifest.plist");
                 }
 
-                // If CheckResponse flags the reply, this returns before HideLoading, so the
-                // loading mask stays up and isUpdated keeps its previous value.
+                // If CheckResponse flags the reply, this returns after CheckResponse has hidden the
+                // loading mask, and isUpdated keeps its previous value.
                 checkRes = new Varios(service).CheckResponse(error, pageError, "GetConfiguration", this);
                 if (checkRes)
                     return;
