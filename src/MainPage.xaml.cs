@@ -22,6 +22,7 @@ namespace AppMobile
         bool checkRes;
         AppMobile.RestWebService.IRestWebApiService service;
         Dictionary<String, Object> paramsService = new Dictionary<string, object>();
+        HotelGuest scannedGuest;
 
         public MainPage(Contact contact, Hotel hotel, ObservableCollection<Hotel> hotels, DateTime date, AppMobile.RestWebService.IRestWebApiService service)
         {
@@ -162,10 +163,9 @@ namespace AppMobile
                             var resp = await DisplayAlert("Scanned luggage", "Do you want to add this scanned luggage to " + guest.CompleteName + "?", "Yes", "No");
                             if (resp)
                             {
-                                // registerGuest is not awaited. The confirmation below can show
-                                // before the service call finishes or fails.
+                                // registerGuest is not awaited. It shows the confirmation itself
+                                // once the service confirms the insert.
                                 registerGuest(guest);
-                                await DisplayAlert("Scanned luggage", "It has been recorded the scanned luggage to " + guest.CompleteName + " \n", "Ok");
                             } 
                         }
                         else
@@ -173,10 +173,9 @@ namespace AppMobile
                             var resp = await DisplayAlert("Scanned luggage", "Do you want to remove this scanned luggage to " + guest.CompleteName + "?", "Yes", "No");
                             if (resp)
                             {
-                                // unregisterGuest is not awaited, so the confirmation can precede
-                                // the result of the delete call.
+                                // unregisterGuest is not awaited. It shows the confirmation itself
+                                // once the service confirms the delete.
                                 unregisterGuest(guest);
-                                await DisplayAlert("Scanned luggage", "It has been removed the recorded luggage to " + guest.CompleteName + " \n", "Ok");
                             } 
                         }
                     }
@@ -275,10 +274,10 @@ namespace AppMobile
                         }
                         else
                         {
-                            // registerGuest is async void and is not awaited. The SUCCESS popup
-                            // appears before the service answers, even if the insert then fails.
+                            // registerGuest is async void and is not awaited. It shows the SUCCESS
+                            // popup itself once the service confirms the insert.
+                            scannedGuest = guesttmp;
                             registerGuest(guesttmp);
-                            showPopUp("SUCCESS", "It has been recorded the scanned luggage.\nGuest: " + guesttmp.CompleteName + "\nHotel: " + hotel.Name + "\nRoom type: " + guesttmp.RoomTypeDesc + "\nRoom number: " + guesttmp.RoomNumber, "success.png");
                         }
                         break;
                     }
@@ -335,13 +334,16 @@ namespace AppMobile
 
         private async void registerGuest(HotelGuest guest)
         {
+            var prevImg = guest.Img;
+            var prevColor = guest.Color;
+            var prevChecked = guest.Checked;
+            bool recorded = false;
             try
             {
                 guest.Img = "uncheck.png";
                 guest.Color = "#9FF781";
                 // The row's look and Checked are changed before the service call. If CheckResponse
-                // reports a failure, the method returns with these values kept. Only CheckedGuests
-                // and the title stay unchanged.
+                // reports a failure or the call throws, the earlier values are put back.
                 guest.Checked = 1;
                 String wsName = "InsertScannedBag";
                 // The date is sent as "yyyy-MM-dd", for example 2024-03-05, in the current
@@ -352,8 +354,16 @@ namespace AppMobile
                 checkRes = new Varios(service).CheckResponse(ws, pageError, wsName, this, null, contact, null);
                 if (checkRes)
                 {
+                    guest.Img = prevImg;
+                    guest.Color = prevColor;
+                    guest.Checked = prevChecked;
+                    if (scannedGuest == guest)
+                    {
+                        scannedGuest = null;
+                    }
                     return;
                 }
+                recorded = true;
                 // CheckedGuests is only raised after a successful insert. It must stay in step
                 // with the rows whose Checked is 1, because setTitle shows it as "checked/total".
                 hotel.CheckedGuests = hotel.CheckedGuests + 1;
@@ -364,20 +374,43 @@ namespace AppMobile
                 // above then show. Without it, the row can keep its old look.
                 hotel.Guests.RemoveAt(pos);
                 hotel.Guests.Insert(pos, guest);
+                if (scannedGuest == guest)
+                {
+                    scannedGuest = null;
+                    showPopUp("SUCCESS", "It has been recorded the scanned luggage.\nGuest: " + guest.CompleteName + "\nHotel: " + hotel.Name + "\nRoom type: " + guest.RoomTypeDesc + "\nRoom number: " + guest.RoomNumber, "success.png");
+                }
+                else
+                {
+                    await DisplayAlert("Scanned luggage", "It has been recorded the scanned luggage to " + guest.CompleteName + " \n", "Ok");
+                }
             }
             catch (Exception e)
             {
+                if (!recorded)
+                {
+                    guest.Img = prevImg;
+                    guest.Color = prevColor;
+                    guest.Checked = prevChecked;
+                    if (scannedGuest == guest)
+                    {
+                        scannedGuest = null;
+                    }
+                }
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, e, contact, null);
             }
         }
 
         private async void unregisterGuest(HotelGuest guest)
         {
+            var prevImg = guest.Img;
+            var prevColor = guest.Color;
+            var prevChecked = guest.Checked;
+            bool removed = false;
             try
             {
                 guest.Img = "check.png";
                 // This mirrors registerGuest in reverse. The look reverts and Checked becomes 0
-                // before the delete call, and it is not restored if the call fails.
+                // before the delete call, and the earlier values are put back if the call fails.
                 guest.Color = "White";
                 guest.Checked = 0;
                 String wsName = "DeleteScannedBag";
@@ -385,8 +418,12 @@ namespace AppMobile
                 checkRes = new Varios(service).CheckResponse(ws, pageError, wsName, this, null, contact, null);
                 if (checkRes)
                 {
+                    guest.Img = prevImg;
+                    guest.Color = prevColor;
+                    guest.Checked = prevChecked;
                     return;
                 }
+                removed = true;
                 // This is decremented only on success, so it drops once for each guest that was
                 // unchecked.
                 hotel.CheckedGuests = hotel.CheckedGuests - 1;
@@ -396,9 +433,16 @@ namespace AppMobile
                 var pos = hotel.Guests.IndexOf(guest);
                 hotel.Guests.RemoveAt(pos);
                 hotel.Guests.Insert(pos, guest);
+                await DisplayAlert("Scanned luggage", "It has been removed the recorded luggage to " + guest.CompleteName + " \n", "Ok");
             }
             catch (Exception e)
             {
+                if (!removed)
+                {
+                    guest.Img = prevImg;
+                    guest.Color = prevColor;
+                    guest.Checked = prevChecked;
+                }
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, e, contact, null);
             }
         }
