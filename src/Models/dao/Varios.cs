@@ -221,7 +221,7 @@ namespace AppMobile.Models.dao
             if (string.IsNullOrWhiteSpace(email))
                 return true;
 
-            Match match = Regex.Match(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            Match match = Regex.Match(email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             bool isValid = false;
             if (match.Success)
                 isValid = true;
