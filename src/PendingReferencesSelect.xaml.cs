@@ -138,7 +138,7 @@ namespace AppMobile
                 {
                     this.titleLabel.Text = "Pending references.";
                     ReferencesListView.ItemsSource = listPRHEmpty;
-                    listPRHAux.Clear();
+                    listPRHAux = new ObservableCollection<PendingReferenceHeader>();
                     // Copies are made so that later expand and collapse changes never alter
                     // listPRHEmpty, which is kept as the unfiltered base list.
                     foreach (PendingReferenceHeader a in listPRHEmpty)
@@ -183,9 +183,9 @@ namespace AppMobile
             {
                 Varios vr = new Varios(service);
                 // The query is lowercased once, and each compared field is lowercased too, so the
-                // match ignores case. Guest names also pass through specialCharsFormat before the
-                // compare.
-                string searchText = this.searchBar.Text.ToLower();
+                // match ignores case. The query and the guest names also pass through
+                // specialCharsFormat before the compare.
+                string searchText = vr.specialCharsFormat((this.searchBar.Text ?? "").ToLower());
                 ObservableCollection<PendingReferenceHeader> temp = new ObservableCollection<PendingReferenceHeader>();
                 if (searchText.Equals(""))
                 {
@@ -213,7 +213,7 @@ namespace AppMobile
                                         addRef = true;
                                     else if (item.IDReference.ToString().ToLowerInvariant().Contains(searchText))
                                         addRef = true;
-                                    else if (item.FirstServiceDate.ToString().ToLowerInvariant().Contains(searchText))
+                                    else if ((item.FirstServiceDateText ?? "").ToLowerInvariant().Contains(searchText))
                                         addRef = true;
 
                                     if (addRef)
