@@ -134,7 +134,7 @@ namespace AppMobile
 								}
 								listPRBCH.Add(prbch);
 							}
-							else if (!(names.Exists(x => x.Equals(prs.Full_Name))))
+							else if (prbch.IDProduct == prs.ID_Product && !(names.Exists(x => x.Equals(prs.Full_Name))))
 							{
 								PendingReferenceByClientBody prbcb = new PendingReferenceByClientBody(prs.ID_Reference, prs.ID_Product, prs.Short_Description, prs.First_Name, prs.Last_Name, prs.Full_Name, prs.Age, prs.Is_Infant, prs.Price, prs.Guide_Commission_At_Reference_Currency, prs.Driver_Commission_At_Reference_Currency, prs.ID_Currency, prs.Currency_Short);
 								prbch.Add(prbcb);
@@ -212,8 +212,7 @@ namespace AppMobile
 				check = await service.CancelReference(contact.IDContact, refSale.idReference.Value, true);
 				checkRes = new Varios(service).CheckResponse(check, pageError, methodName, this, null, contact);
 
-				// When CheckResponse reports a problem, the loading dialog stays open because
-				// HideLoading is skipped on that path.
+				// CheckResponse hides the loading dialog, so it is closed on every path.
 				if (!checkRes)
 				{
 					UserDialogs.Instance.HideLoading();
