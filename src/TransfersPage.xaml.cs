@@ -417,6 +417,7 @@ namespace AppMobile
                 checkRes = new Varios(service).CheckResponse(response, pageError, wsName, this, null, contact);
                 if (checkRes)
                 {
+                    transfersTaskFlag = false;
                     return;
                 }
 
@@ -625,6 +626,7 @@ namespace AppMobile
             }
             catch (Exception e)
             {
+                transfersTaskFlag = false;
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, e, contact);
             }
         }
@@ -716,10 +718,9 @@ namespace AppMobile
         {
             try
             {
-                // Text is null before the user types, and ToLower would then throw into the catch.
-                // The query itself is not stripped of accents, so "josé" will not match a name
-                // stored as "Jose".
-                var searchText = searchBarIn.Text.ToLower();
+                // The query is stripped of the same vowel accents as the stored names.
+                var searchText = (searchBarIn.Text ?? "").ToLower();
+                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
 
                 if (searchText.Equals(""))
                 {
@@ -834,7 +835,8 @@ namespace AppMobile
         {
             try
             {
-                var searchText = searchBarOut.Text.ToLower();
+                var searchText = (searchBarOut.Text ?? "").ToLower();
+                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
 
                 if (searchText.Equals(""))
                 {
