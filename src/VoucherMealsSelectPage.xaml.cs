@@ -394,6 +394,7 @@ namespace AppMobile
         /// </summary>
         private async void btnGenerateVoucher_Clicked(object sender, EventArgs e)
         {
+            IProgressDialog loading = null;
             try
             {
                 if (expandedGroups.Count > 0)
@@ -402,9 +403,9 @@ namespace AppMobile
                     {
                         if (canGenerateDefinitive)
                         {
-                            // This loader is hidden on both success paths, but an exception after
-                            // this point skips both Hide calls.
-                            var loading = UserDialogs.Instance.Loading("Generating definitive voucher...");
+                            // This loader is hidden on both success paths, and by the catch below
+                            // when an exception occurs after this point.
+                            loading = UserDialogs.Instance.Loading("Generating definitive voucher...");
 
                             String dateString = finalServiceDate.ToString("yyyy-MM-dd HH:mm:ss");
                             string wsName = "GenerateVoucher";
@@ -444,6 +445,7 @@ namespace AppMobile
             }
             catch (Exception ex)
             {
+                loading?.Hide();
                 checkRes = new Varios(service).CheckResponse("exception", pageError, null, this, ex, contact);
             }
         }
