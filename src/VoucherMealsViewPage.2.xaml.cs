@@ -96,7 +96,7 @@ namespace AppMobile
 
             btnSendEmail = new Button
             {
-                IsVisible = true,
+                IsVisible = false,
                 IsEnabled = true,
                 BackgroundColor = Color.FromHex("#D8D8D8"),
                 Opacity = 1,
