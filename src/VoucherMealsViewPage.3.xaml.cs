@@ -29,6 +29,11 @@ namespace AppMobile
         /// </summary>
         List<VoucherGuestsAux> originalListGuests = new List<VoucherGuestsAux>();
 
+        /// <summary>
+        /// Text each confirmed label had before its count was first added.
+        /// </summary>
+        Dictionary<Label, string> confirmedLabelBaseTexts = new Dictionary<Label, string>();
+
         #endregion ATTRIBUTES
 
         public VoucherMealsViewPage(MealsVoucherAux voucher)
@@ -45,12 +50,12 @@ namespace AppMobile
                 {
                     originalListGuests = voucher.listGuests;
                 }
+                voucher.listGuests = originalListGuests;
 
                 titles.MealsConfirmation = voucher.confirmationNumber;
                 titles.MealsProvider = voucher.service;
-                // Throws when listGuests is null, even though the line above guards against null;
-                // the catch then reports the error and the remaining labels stay unset.
-                titles.NUmGuests = voucher.listGuests.Count.ToString();
+                // Uses originalListGuests, which is never null.
+                titles.NUmGuests = originalListGuests.Count.ToString();
                 if(voucher.typeOfMeal == (int)Constants.PossibilityOfCreateOptions.Breakfast)
                     titles.RequestedService = App.Current.Resources["BreakfastCanada"].ToString();
                 else if (voucher.typeOfMeal == (int)Constants.PossibilityOfCreateOptions.Lunch)
@@ -259,8 +264,8 @@ namespace AppMobile
                 }
 
                 // Confirmed counts appear only for a voucher that is both opened and sent. Each
-                // count is appended after the label's existing text, so running this twice appends
-                // a second " / n".
+                // count is appended after the label's original text, so running this twice
+                // replaces the earlier " / n".
                 if (voucher.opened && voucher.sent)
                 {
                     bvNumStaff.IsVisible = true;
@@ -268,19 +273,17 @@ namespace AppMobile
                     lblConfirmed.IsVisible = true;
                     lblPossibilityOfSales.IsVisible = false;
 
-                    // This first range counts every confirmed guest whose age is not the string
-                    // "0". It overlaps the other ranges instead of forming a band of its own.
-                    lblAgeRange1Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && o.age != "0").ToList().Count;
+                    // This first range counts every confirmed guest younger than the second range.
+                    setConfirmedCount(lblAgeRange1Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) < 2).ToList().Count);
                     // Convert.ToInt32 on a non-numeric age throws, which aborts the whole method
                     // and is handled by the catch below. For example, ages "3" and "10" both count
                     // here, but "11" does not.
-                    lblAgeRange2Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 2 && Convert.ToInt32(o.age) <= 10).ToList().Count;
-                    lblAgeRange3Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 11 && Convert.ToInt32(o.age) <= 16).ToList().Count;
-                    lblAgeRange4Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 17 && Convert.ToInt32(o.age) <= 19).ToList().Count;
-                    lblAgeRange5Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 20 && Convert.ToInt32(o.age) <= 64).ToList().Count;
-                    // This last range matches only the exact string "65", unlike the numeric bands
-                    // above it.
-                    lblAgeRange6Confirmed.Text += " / " + voucher.listGuests.Where(o => o.confirmed && o.age == "65").ToList().Count;
+                    setConfirmedCount(lblAgeRange2Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 2 && Convert.ToInt32(o.age) <= 10).ToList().Count);
+                    setConfirmedCount(lblAgeRange3Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 11 && Convert.ToInt32(o.age) <= 16).ToList().Count);
+                    setConfirmedCount(lblAgeRange4Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 17 && Convert.ToInt32(o.age) <= 19).ToList().Count);
+                    setConfirmedCount(lblAgeRange5Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 20 && Convert.ToInt32(o.age) <= 64).ToList().Count);
+                    // This last range counts every confirmed guest aged 65 or older.
+                    setConfirmedCount(lblAgeRange6Confirmed, voucher.listGuests.Where(o => o.confirmed && Convert.ToInt32(o.age) >= 65).ToList().Count);
                 }
 
                 List<VoucherGuestsAux> auxList = null;
@@ -312,6 +315,17 @@ namespace AppMobile
                 currentListGuests = voucher.listGuests;
             }
             return currentListGuests;
+        }
+
+        private void setConfirmedCount(Label label, int count)
+        {
+            string baseText;
+            if (!confirmedLabelBaseTexts.TryGetValue(label, out baseText))
+            {
+                baseText = label.Text;
+                confirmedLabelBaseTexts[label] = baseText;
+            }
+            label.Text = baseText + " / " + count;
         }
 
 
