@@ -279,7 +279,8 @@ namespace AppMobile
             {
                 // ToLower uses the current culture while the names use ToLowerInvariant; the two
                 // can differ for some letters in some cultures.
-                string text = searchBar.Text.ToLower();
+                string text = (searchBar.Text ?? "").ToLower();
+                text = text.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
                 List<VoucherGuestsAux> aux = new List<VoucherGuestsAux>();
                 // Only the empty string returns the full guest list; text made only of spaces goes
                 // on to the filter and matches names that contain a space.
@@ -296,8 +297,8 @@ namespace AppMobile
                         if (!aux.Contains(x))
                         {
                             // The name is lower-cased and stripped of acute and grave vowels. The
-                            // search text is only lower-cased, so typing "josé" never matches a
-                            // stored "José", while "jose" does.
+                            // search text is stripped the same way above, so typing "josé" or
+                            // "jose" both match a stored "José".
                             string pacientFullName = x.FullName.ToLowerInvariant();
                             #region Quitar Tildes
                             if (pacientFullName.Contains("á"))
