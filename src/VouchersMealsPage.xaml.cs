@@ -126,7 +126,7 @@ namespace AppMobile
 
                 // CheckResponse returns true when the reply is an error it has already dealt with;
                 // the method then stops without touching the lists.
-                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { return; }
+                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { loading.Hide(); return; }
 
                 lCities.Clear();
                 lCities = JsonConvert.DeserializeObject<List<City>>(returnWS);
@@ -179,7 +179,7 @@ namespace AppMobile
             }
 
             // Hide runs after the catch, so an exception still closes the dialog. An early return
-            // from CheckResponse skips it, however.
+            // from CheckResponse hides it before returning.
             loading.Hide();
 
         }
@@ -233,7 +233,7 @@ namespace AppMobile
                 var wsName = "GetVouchersByProductAndDate";
                 var returnWS = await service.GetVouchersByProductAndDate(lProducts[pProducts.SelectedIndex].ID_Product, serviceDate);
 
-                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { return; }
+                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { loading.Hide(); return; }
 
                 List<VoucherSample> lvSamples = new List<VoucherSample>();
                 lvSamples = JsonConvert.DeserializeObject<List<VoucherSample>>(returnWS);
@@ -297,7 +297,7 @@ namespace AppMobile
                 var wsName = "GetProvidersByCity";
                 var returnWS = await service.GetProvidersByCity(lCities[pCities.SelectedIndex].ID_City);
 
-                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { return; }
+                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { loading.Hide(); return; }
 
                 lProviders.Clear();
                 lProviders = JsonConvert.DeserializeObject<List<Provider>>(returnWS);
@@ -316,6 +316,8 @@ namespace AppMobile
                 }
                 else
                 {
+                    pProviders.ItemsSource = null;
+                    pProducts.ItemsSource = null;
                     lblProviders.IsVisible = false;
                     pProviders.IsVisible = false;
                     lblProducts.IsVisible = false;
@@ -369,7 +371,7 @@ namespace AppMobile
                 var wsName = "GetVoucherProductsByProvider";
                 var returnWS = await service.GetVoucherProductsByProvider(lProviders[pProviders.SelectedIndex].ID_Provider);
 
-                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { return; }
+                checkRes = new Varios(service).CheckResponse(returnWS, pageError, wsName, this, null, contact); if (checkRes) { loading.Hide(); return; }
 
                 lProducts.Clear();
                 lProducts = JsonConvert.DeserializeObject<List<Product>>(returnWS);
@@ -389,6 +391,7 @@ namespace AppMobile
                 }
                 else
                 {
+                    pProducts.ItemsSource = null;
                     lblProducts.IsVisible = false;
                     pProducts.IsVisible = false;
                     VouchersListView.IsVisible = false;
@@ -459,6 +462,7 @@ namespace AppMobile
                 }
                 else
                 {
+                    pServiceDates.ItemsSource = null;
                     lblServiceDates.IsVisible = false;
                     pServiceDates.IsVisible = false;
                     VouchersListView.IsVisible = false;
