@@ -79,8 +79,8 @@ namespace AppMobile
                         string etid = Context.Request["etid"];
                         if (string.IsNullOrEmpty(etid))
                         {
-                            sj1 = System.Convert.ToDateTime(sj1).ToString("yyyy-MM-dd");
-                            sj2 = System.Convert.ToDateTime(sj2).AddDays(1).ToString("yyyy-MM-dd");
+                            if (!string.IsNullOrEmpty(sj1)) sj1 = System.Convert.ToDateTime(sj1).ToString("yyyy-MM-dd");
+                            if (!string.IsNullOrEmpty(sj2)) sj2 = System.Convert.ToDateTime(sj2).AddDays(1).ToString("yyyy-MM-dd");
                             if (string.IsNullOrEmpty(ja)) strMsg += "结案不能为空！";
                             if (string.IsNullOrEmpty(sj1)) strMsg += "访视起始时间不能为空！";
                             if (string.IsNullOrEmpty(dqid_xq)) strMsg += "管辖属地不能为空";
@@ -108,8 +108,8 @@ namespace AppMobile
                                 {
                                     _builder.Append(" and gweza.gwlb=''" + Et_sqlcondvalue(gwelb) + "''");
                                 }
-                                _builder.Append(" and sfjl.rq>=''" + sj1 + "''")
-                                        .Append(" and sfjl.rq<''" + sj2 + "''");
+                                _builder.Append(" and sfjl.rq>=''" + sj1 + "''");
+                                if (!string.IsNullOrEmpty(sj2)) _builder.Append(" and sfjl.rq<''" + sj2 + "''");
                                 if (Convert.ToInt16(czyjb) > 97)
                                 { _builder.Append(" and sfjl.sfdwid=''" + Et_sqlcondvalue(fsdwid) + "''"); }
                                 else
@@ -494,7 +494,7 @@ namespace AppMobile
                                 + "\"pcdw\":\"" + _model.pcdw + "\","
                                 + "\"pcys\":\"" + _model.pcys + "\"";
                     if ((_model.cply == "app" || _model.cply == "pad")
-                        && _model.pcdw.Contains("待评价"))
+                        && (_model.pcdw ?? string.Empty).Contains("待评价"))
                         pjbg = pjbg + ",\"qzlx\":\"待评价\"}";
                     else
                     {//加入测评指导建议分析值
