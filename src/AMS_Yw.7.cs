@@ -540,7 +540,6 @@ namespace AppMobile
                     sfbModel.yyrq_xqi = sfbModel.yyrq.DayOfWeek.ToString("d");
                     sfbModel.yyyy = Czy.mc;
                     sfbModel.yyys = Czy.xm;
-                    sfbModel.dwid = Czy.dwid;
                     //预约通知 预约通知的所属单位以log里面的dwid为主
                     object objTz = DbHelper.GetSingle("select sjid from " + _dataBaseName + ".dbo.sj_ycf_yytz where zt=0 and lb='sj_ycf_gwycf_sfb' and dyb='sj_ycf_gwycf_sfb' and dybid='" + sfbModel.sjid + "' and ycfid='" + gwIntoModel.ycfid + "'");
                     bool addTz = true;
