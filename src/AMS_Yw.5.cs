@@ -468,7 +468,10 @@ namespace AppMobile
                             dt = JDBGeneral.DbHelper.Query("select gwys.gwysid,gwys.gwtzid,gwys.lb1,gwys.lb2,'" + gwysfj.Replace("'", "''") + "'+gwys.gwys as gwys,gwys.jb,gwys.pf,gwys.zg," +
                             "fsfj.ys,fsfj.ys_font,fsfj.dm from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.sj_yqgl_gwtz_gwys gwys inner join " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo.dm_ycf_gwys_fsfj fsfj " +
                             "on gwys.ysid=fsfj.dm where gwys.gwtzid='" + objGwtz.gwtzid + "' and gwys.zt=0 and fsfj.zt=0 and fsfj.yz=1 and fsfj.zx=1 and fsfj.hc=0 and fsfj.dm_f='" + dr["dm"].ToString().Replace("'", "''") + "'").Tables[0];
-                            sbGwysList.Append(JString.DataTableToJson(dt) + ",");
+                            if (dt.Rows.Count > 0)
+                            {
+                                sbGwysList.Append(JString.DataTableToJson(dt) + ",");
+                            }
                         }
                     }
                     else if (_gllx == "fs")
