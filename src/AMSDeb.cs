@@ -487,7 +487,7 @@ namespace AppMobile
                 string _mm = Context.Request["mm"];
                 string _etid = Context.Request["etid"];
                 string _sjid = Context.Request["sjid"];
-                string _cardtypename = string.Empty;
+                string _cardtypename = Context.Request["cardtypename"];
                 if (string.IsNullOrEmpty(_dwid)) strMsg += "单位身份为空；";
                 if (string.IsNullOrEmpty(_czyid)) strMsg += "操作员身份不能为空;";
                 if (string.IsNullOrEmpty(_mm)) strMsg += "口令不能为空;";
