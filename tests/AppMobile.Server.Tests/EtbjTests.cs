@@ -66,6 +66,7 @@ namespace AppMobile.Server.Tests
         {
             Assert.Equal("缺少操作员缺少操作员级别缺少属地", (string)Call("Et_getswzx")["message"]);
             Assert.Equal("业务类别不能为空！App用户身份代码不能为空！操作类型不能为为空!操作员身份不能为空！", (string)Call("Et_ywsj_submit")["message"]);
+            Assert.Equal("管辖辖区 不能为空！ ", (string)Call("Et_swzx_getmxsj", ("ywlb", "xsedjd"), ("userid", "u1"), ("dwid", "d1"), ("czyjb", "1"))["message"]);
         }
 
         [Fact]
@@ -75,10 +76,10 @@ namespace AppMobile.Server.Tests
             JObject bad = Call("Et_ywsj_gmsfwtj_old", Append(form, ("hkmc", "其他")));
             Assert.Equal("操作员登录失败户口名称没在合法范围！", (string)bad["message"]);
             Assert.Equal("操作员登录失败", (string)Call("Et_ywsj_gmsfwtj_old", Append(form, ("hkmc", "全部")))["message"]);
-            // on its validation path the handler splices the message into the answer unquoted, so the text is checked
-            string zb = _s.Text("AMSEtbj", "Et_ywsj_ywzbtj", ("userid", "u1"), ("czyid", "c1"), ("tjfs", "dw"), ("fwdwid", "d1"), ("fwsj1", "2024-01-01"),
+            JObject zb = Call("Et_ywsj_ywzbtj", ("userid", "u1"), ("czyid", "c1"), ("tjfs", "dw"), ("fwdwid", "d1"), ("fwsj1", "2024-01-01"),
                 ("fwsj2", "2024-01-31"), ("bblx", "ybb"), ("nf", "2024"), ("yf", "1"), ("xian", "true"));
-            Assert.Contains("\"message\":\"操作员登录失败\",\"data\":{\"resultKind\":\"0\"", zb);
+            Assert.Equal(("0", "操作员登录失败"), ((string)zb["data"]["resultKind"], (string)zb["data"]["resultMsg"]));
+            Assert.StartsWith("操作员身份不能为空！", (string)Call("Et_ywsj_ywzbjd", ("userid", "u1"))["data"]["resultMsg"]);
         }
 
         private static (string, string)[] Append((string, string)[] a, (string, string) b)
@@ -99,6 +100,8 @@ namespace AppMobile.Server.Tests
             Assert.Equal(new[] { "中国0到7岁", "WHO新修订生长标准" }, new[] { (string)msg["fypj"][0]["评价标准"], (string)msg["fypj"][1]["评价标准"] });
             JObject old = Call("Et_getfypj", ("userid", "u1"), ("sjly", "app"), ("pjrq", "2024-06-01"), ("csrq", "2010-03-15"), ("xb", "男"), ("sg", "92.5"));
             Assert.Equal("只能评价0~7岁儿童；", (string)old["message"]);
+            JObject six = Call("Et_getfypj", ("userid", "u1"), ("sjly", "app"), ("pjrq", "2024-06-01"), ("csrq", "2017-12-01"), ("xb", "男"), ("sg", "120"), ("tz", "22"));
+            Assert.Equal(("1", "6岁6月0天"), ((string)six["data"]["resultKind"], (string)six["data"]["resultMsg"]["年龄"]));
         }
 
         [Fact]
@@ -119,6 +122,10 @@ namespace AppMobile.Server.Tests
             Assert.Equal("单位身份为空；操作员身份不能为空;口令不能为空;", (string)Call("saveJbda")["message"]);
             JObject qz = Call("Et_ywsj_getoneformx", ("ywlb", "etqzcp"), ("ywsjid", "s1"), ("userid", "u1"), ("appid", "a"));
             Assert.Equal("没有找到对应的气质测评记录；", (string)qz["data"]);
+            JObject tips = Call("getTipsforuserid", ("userid", "u1"), ("stoken", "t"), ("model", "m"), ("appid", "a"), ("appip", "1"));
+            Assert.Equal(("200", ""), ((string)tips["statusCode"], (string)tips["message"]));
+            JObject visits = Call("Et_ywsj_getlistformx", ("ywlb", "gwefs"), ("appid", "a"), ("ja", "全部"), ("dqid_xq", "530102"), ("czyid", "c1"));
+            Assert.Equal("访视起始时间不能为空！", (string)visits["message"]);
         }
     }
 }
