@@ -565,7 +565,8 @@ namespace AppMobile
 			try
 			{
 				// An empty search returns false, and callers treat false as "show everything".
-				string searchText = searchBar.Text.ToLower();
+				string searchText = (searchBar.Text ?? "").ToLower();
+				searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
 				if (searchText.Equals(""))
 				{
 					listaNombreOpcionales = listaNombreOpcionalesCompleta;
@@ -579,8 +580,8 @@ namespace AppMobile
 					listaFiltrada = new List<OptionalsHeader>();
 					foreach (OptionalsHeader element in this.listaCompletaAgrupada)
 					{
-						// Accented vowels in the guest names are folded to plain ones, so "jose"
-						// finds "José". Only the names are folded, and the search text is not.
+						// Accented vowels in the guest names are folded to plain ones, as in the
+						// search text, so "jose" and "josé" find "José".
 						string compareF = element.FormatedGuests.ToLowerInvariant();
 						if (compareF.Contains("á")) {
 							compareF = compareF.Replace("á", "a");
