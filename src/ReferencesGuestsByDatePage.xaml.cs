@@ -365,9 +365,9 @@ namespace AppMobile
         {
             try
             {
-                // Only the name has its accents stripped, so a search typed with an accent such as
-                // "é" will not match an accented name.
+                // The search text is stripped of the same accents as the name.
                 string searchText = searchBar.Text.ToLower();
+                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
                 ObservableCollection<DepartureGuestAux> cosOfClear = new ObservableCollection<DepartureGuestAux>();
                 if (searchText.Equals(""))
                 {
