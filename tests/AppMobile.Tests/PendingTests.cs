@@ -65,6 +65,13 @@ namespace AppMobile.Tests
             Assert.True(ids.IndexOf(cad) >= 0 && ids.IndexOf(cad) < ids.IndexOf(usd));
             Assert.Equal("Total: 56 USD", Headers(phone).Single(h => h.IDReference == usd).totalPriceText);
             Assert.Equal("Total: 75 CAD", Headers(phone).Single(h => h.IDReference == cad).totalPriceText);
+            phone.Do("type searchBar  ");
+            phone.Do("type searchBar ");
+            Assert.Equal(ids, Headers(phone).Select(h => h.IDReference));
+            phone.Do("search searchBar " + T.AddDays(3).ToString("yyyy-MM-dd"));
+            Assert.Contains(Headers(phone), h => h.IDReference == cad);
+            Assert.DoesNotContain(Headers(phone), h => h.IDReference == usd);
+            phone.Do("type searchBar ");
 
             phone.Do("tap ReferencesListView " + ids.IndexOf(usd));
             Assert.Equal("John Smith\nEmma Smith", Headers(phone).Single(h => h.IDReference == usd).Single().Guests);
@@ -81,6 +88,22 @@ namespace AppMobile.Tests
             Open(phone, cad);
             Assert.True(phone.Find<Button>("btnGuideTPV").IsEnabled);
             foreach (int id in new[] { usd, cad }) await api.CancelReference(1, id, false);
+        }
+
+        /// <summary>The view lists each product once with its own passengers, whatever the order of the reference's lines.</summary>
+        [Fact]
+        public async Task View_lists_each_product_with_its_own_passengers()
+        {
+            var lines = new[] { (12, 3, 7, 99), (13, 4, 8, 5), (12, 3, 8, 5) }.Select(l => new OptionalsModel { idProduct = l.Item1.ToString(),
+                serviceDate = T.AddDays(l.Item2).ToString("yyyy-MM-dd"), idGuest = l.Item3.ToString(), age = l.Item4.ToString(), idCurrency = "124", idSaleType = "2" }).ToList();
+            var sale = new ReferenceSales { idReferenceParent = 1003, currency = Currencies.CAD, idGuest = 7, idStaff = 1, lOptionals = await api.GetOptionalsPrices(lines) };
+            int id = int.Parse(await api.CreatePendingReference("1", sale));
+            var phone = PendingList();
+            Open(phone, id);
+            var products = (IEnumerable<PendingReferenceByClientHeader>)phone.Find<ListView>("ReferencesListView").ItemsSource;
+            Assert.Equal(new[] { "CN Tower Dinner: Mary Smith, Emma Smith", "Thousand Islands Cruise: Emma Smith" },
+                products.Select(p => p.ShortDescription + ": " + string.Join(", ", p.Select(r => r.FullName))).OrderBy(x => x));
+            await api.CancelReference(1, id, false);
         }
 
         [Fact]

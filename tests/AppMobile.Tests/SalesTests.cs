@@ -107,7 +107,7 @@ namespace AppMobile.Tests
             phone.Do("tap btnPay");
             Assert.Equal("Email syntax is wrong.", Alert(phone));
             phone.Do("Ok");
-            phone.Do("type emailEntry kate@green.com");
+            phone.Do("type emailEntry kate@mail.green.travel");
             phone.Do("tap btnPay");
             phone.Do("Yes");
             Assert.Equal("Successful confirmation!", Alert(phone));
@@ -193,6 +193,29 @@ namespace AppMobile.Tests
             phone.Do("Ok");
             phone.Do("tap btnPay");
             Assert.StartsWith("Country selector is empty", Alert(phone));
+        }
+
+        /// <summary>With the countries loaded but none chosen (a sale of no booking) neither payment page goes on to pay.</summary>
+        [Fact]
+        public void Payment_without_a_chosen_country_is_refused_by_the_page()
+        {
+            var phone = LogIn();
+            var adults = new List<Clients> { new Clients(11, "Niagara Falls Boat Cruise", "Green, Tom", "Room: 401", 0, 12, 99, true) };
+            foreach (bool cash in new[] { true, false })
+            {
+                var sale = new ReferenceSales { date = Day20 };
+                var contact = new Contact { IDContact = 3 };
+                var service = new RestWebApiService(backend.Url);
+                phone.Run(() => phone.Page.Navigation.PushAsync(cash ? new CashPage(sale, adults, contact, service) : new GuideTPVPage(sale, adults, contact, service)));
+                while (phone.Dialog != null) phone.Do("Ok");
+                phone.Do("type emailEntry tom@green.com");
+                if (!cash) { phone.Do("pick creditCardTypePicker 1"); phone.Do("pick adultPicker 0"); }
+                phone.Do("tap btnPay");
+                Assert.Equal(cash ? "Country selector is empty because we could not fill it out. Please connect to a network and reload this screen." : "Unexpected error.", Alert(phone));
+                phone.Do("Ok");
+                Assert.Null(phone.Dialog);
+                phone.Do("back");
+            }
         }
     }
 }

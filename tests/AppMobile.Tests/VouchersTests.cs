@@ -20,10 +20,10 @@ namespace AppMobile.Tests
         public VouchersTests(Backend backend) { this.backend = backend; }
 
         /// <summary>Logs lmartin in and chooses Toronto, provider number <paramref name="provider"/> (1 Maple Leaf Restaurant,
-        /// 2 Lakeview Grill), its meal and service date number <paramref name="date"/>.</summary>
-        Phone.Phone Choose(int date, int provider = 1)
+        /// 2 Lakeview Grill), its meal and service date number <paramref name="date"/>, on <paramref name="on"/> (else the shared backend).</summary>
+        Phone.Phone Choose(int date, int provider = 1, Backend on = null)
         {
-            var phone = backend.LogIn();
+            var phone = (on ?? backend).LogIn();
             foreach (var line in new[] { "tap btVouchers", "pick pCities 1",
                 "pick pProviders " + provider, "pick pProducts 1", "pick pServiceDates " + date })
                 phone.Do(line);
@@ -148,6 +148,24 @@ namespace AppMobile.Tests
             Assert.Contains(Vouchers(phone), v => v.ID_Voucher.ToString() == id && v.is_Definitive);
             phone.Do("tap btnGenerateUpdate");
             Assert.StartsWith("There is already a definitive voucher.", Alert(phone).Message);
+        }
+
+        /// <summary>A definitive voucher asked for when the backend can no longer be reached is reported and the loading goes.</summary>
+        [Fact]
+        public void A_definitive_voucher_that_cannot_reach_the_backend_is_reported_and_the_loading_hidden()
+        {
+            var gone = new Backend();
+            Phone.Phone phone;
+            try
+            {
+                phone = Choose(0, 1, gone);
+                phone.Do("select VouchersListView 0");
+            }
+            finally { gone.Dispose(); }
+            phone.Do("tap btnGenerateVoucher");
+            Assert.Equal("Unexpected error.", Alert(phone).Message);
+            phone.Do("Ok");
+            Assert.Null(phone.Loading);
         }
 
         /// <summary>A provider without contacts that take vouchers: the page says so and sending is not possible.</summary>
