@@ -287,12 +287,12 @@ namespace AppMobile
                     czrz.lx = _wjlx;
 
                     List<db.sj_czrz_mx> wjlist = new List<db.sj_czrz_mx>();
-                    string strErrMsg = string.Empty;
+                    string strFile = string.Empty;
                     if (_wjlx != "text")
-                        blnResult = SaveUploadfile(czrz, _saveUploadPath, _filePath, wjlist, out strErrMsg);
+                        blnResult = SaveUploadfile(czrz, _saveUploadPath, _filePath, wjlist, out strFile);
                     else blnResult = true;
 
-                    if (!string.IsNullOrEmpty(strErrMsg))
+                    if (!string.IsNullOrEmpty(strFile))
                     {
                     }
                     else if (czrz.lx != "img" && czrz.lx != "text")
