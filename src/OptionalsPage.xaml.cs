@@ -566,7 +566,7 @@ namespace AppMobile
 			{
 				// An empty search returns false, and callers treat false as "show everything".
 				string searchText = (searchBar.Text ?? "").ToLower();
-				searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
+				searchText = new Varios(service).specialCharsFormat(searchText);
 				if (searchText.Equals(""))
 				{
 					listaNombreOpcionales = listaNombreOpcionalesCompleta;

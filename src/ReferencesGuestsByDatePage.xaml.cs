@@ -367,7 +367,7 @@ namespace AppMobile
             {
                 // The search text is stripped of the same accents as the name.
                 string searchText = searchBar.Text.ToLower();
-                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
+                searchText = new Varios(service).specialCharsFormat(searchText);
                 ObservableCollection<DepartureGuestAux> cosOfClear = new ObservableCollection<DepartureGuestAux>();
                 if (searchText.Equals(""))
                 {

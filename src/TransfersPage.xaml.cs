@@ -720,7 +720,7 @@ namespace AppMobile
             {
                 // The query is stripped of the same vowel accents as the stored names.
                 var searchText = (searchBarIn.Text ?? "").ToLower();
-                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
+                searchText = new Varios(service).specialCharsFormat(searchText);
 
                 if (searchText.Equals(""))
                 {
@@ -836,7 +836,7 @@ namespace AppMobile
             try
             {
                 var searchText = (searchBarOut.Text ?? "").ToLower();
-                searchText = searchText.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
+                searchText = new Varios(service).specialCharsFormat(searchText);
 
                 if (searchText.Equals(""))
                 {

@@ -280,7 +280,7 @@ namespace AppMobile
                 // ToLower uses the current culture while the names use ToLowerInvariant; the two
                 // can differ for some letters in some cultures.
                 string text = (searchBar.Text ?? "").ToLower();
-                text = text.Replace("á", "a").Replace("à", "a").Replace("é", "e").Replace("è", "e").Replace("í", "i").Replace("ì", "i").Replace("ó", "o").Replace("ò", "o").Replace("ú", "u").Replace("ù", "u");
+                text = new Varios(service).specialCharsFormat(text);
                 List<VoucherGuestsAux> aux = new List<VoucherGuestsAux>();
                 // Only the empty string returns the full guest list; text made only of spaces goes
                 // on to the filter and matches names that contain a space.
