@@ -389,6 +389,11 @@ namespace AppMobile
             dt.Dispose();
             return dt.Rows.Count > 0 && !Convert.ToBoolean(dt.Rows[0]["ty"]) && dt.Rows[0]["mm"].ToString() == czymm;
         }
+        /// <summary>Whether the web server would run a file of this name instead of serving it.</summary>
+        private static bool IsServerFile(string fileName)
+        {
+            return Array.IndexOf(new string[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asp", ".axd", ".svc", ".cshtml", ".config", ".dll", ".exe" }, System.IO.Path.GetExtension(fileName).ToLowerInvariant()) >= 0;
+        }
         private static string EscapeSqlLiteral(string value)
         {
             return value == null ? null : value.Replace("'", "''");
@@ -418,7 +423,7 @@ namespace AppMobile
                 {
                     System.Web.HttpPostedFile file = files[i];
                     string strUpName = System.IO.Path.GetFileName(file.FileName);
-                    if (Array.IndexOf(new string[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asp", ".axd", ".svc", ".cshtml", ".config", ".dll", ".exe" }, System.IO.Path.GetExtension(strUpName).ToLowerInvariant()) >= 0)
+                    if (IsServerFile(strUpName))
                         throw new Exception("文件类型不支持；");
                     strFile = objRz.sjid + strUpName;
                     if (strFile.Length > 70)
@@ -506,7 +511,7 @@ namespace AppMobile
                     {
                         System.Web.HttpPostedFile file = files[i];
                         fileName = JImportData.GetTableid() + System.IO.Path.GetFileName(file.FileName);
-                        if (Array.IndexOf(new string[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asp", ".axd", ".svc", ".cshtml", ".config", ".dll", ".exe" }, System.IO.Path.GetExtension(fileName).ToLowerInvariant()) >= 0)
+                        if (IsServerFile(fileName))
                             throw new Exception("文件类型不支持；");
                         file.SaveAs(fileSaveUrl + fileName);
                     }
