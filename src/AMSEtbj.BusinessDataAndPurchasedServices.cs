@@ -283,9 +283,7 @@ namespace AppMobile
 
                             //处理端口服务提交数据：
                             ArrayList addList = new ArrayList();
-                            string[] sqlArray = new string[] { sb.ToString() };
-                            foreach (string str in sqlArray)
-                            { addList.Add(str); }
+                            addList.Add(sb.ToString());
 
                             if (!DbHelper.ExecuteSqlTranVal(addList, ref error)) strMsg += error;
                             else

@@ -266,12 +266,8 @@ namespace AppMobile
                                 sb_sql.Append(dbll.bSjetbjzzcpddstmx.AddSql(mx)).Append(" ; ");
 
                             ArrayList arr_sql = new ArrayList();
-                            string[] arr_sql2 = new string[] { sb_sql.ToString() };
                             string error_sql = string.Empty;
-                            foreach (string jsz in arr_sql2)
-                            {
-                                arr_sql.Add(jsz);
-                            }
+                            arr_sql.Add(sb_sql.ToString());
                             if (!DbHelper.ExecuteSqlTranVal(arr_sql, ref error_sql))
                             {
                                 this.strMsg += error_sql;

@@ -330,11 +330,7 @@ namespace AppMobile
                         }
 
                         ArrayList al = new ArrayList();
-                        string[] alist = new string[] { sqllist.ToString() };
-                        foreach (string s in alist)
-                        {
-                            al.Add(s);
-                        }
+                        al.Add(sqllist.ToString());
                         //执行添加文件上传记录及生成上传记录
                         string strmsg = string.Empty;
                         if (!DbHelper.ExecuteSqlTranVal(al, ref strmsg))

@@ -572,11 +572,7 @@ namespace AppMobile
                         .Append(bSjky.UpdateSql(objWFC)).Append(" ; ");
                     
                     ArrayList al = new ArrayList();
-                    String[] strSqlAy = new String[] { sb.ToString() };
-                    foreach (string Sql in strSqlAy)
-                    {
-                        al.Add(Sql);
-                    }
+                    al.Add(sb.ToString());
                     string rableid = string.Empty;
                     if (!DbHelper.ExecuteSqlTranVal(al, ref rableid))
                         strMsg += rableid;

@@ -480,11 +480,7 @@ namespace AppMobile
                     sb.Append(dbsql.Sjggb.InsertUpdateSqlForValue(_ggb_model)).Append(";");
                     string _tsql = string.Empty;
                     ArrayList arrayList = new ArrayList();
-                    string[] sqlArr = new string[] { sb.ToString() };
-                    foreach (var sql in sqlArr)
-                    {
-                        arrayList.Add(sql);
-                    }
+                    arrayList.Add(sb.ToString());
                     if (!JDBGeneral.DbHelper.ExecuteSqlTranVal(arrayList, ref _tsql)) strMsg += _tsql;
                     else
                     {

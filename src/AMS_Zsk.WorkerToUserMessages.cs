@@ -146,11 +146,7 @@ namespace AppMobile
                                 {
                                     //批量添加亲友
                                     ArrayList sqlhzff = new ArrayList();
-                                    string[] _sqlA = new string[] { sb_Sql.ToString() };
-                                    foreach (string _sqli in _sqlA)
-                                    {
-                                        sqlhzff.Add(_sqli);
-                                    }
+                                    sqlhzff.Add(sb_Sql.ToString());
                                     string sqlMsg = string.Empty;
                                     if (!DbHelper.ExecuteSqlTranVal(sqlhzff, ref sqlMsg))
                                     {

@@ -182,11 +182,7 @@ namespace AppMobile
                                 if (scdml.Length > 10)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = new string[] { scdml };
-                                    foreach (string scdm in scdms)
-                                    {
-                                        dmllist.Add(scdm);
-                                    }
+                                    dmllist.Add(scdml);
 
                                     string dmerro = string.Empty;
                                     if (!DbHelper.ExecuteSqlTranVal(dmllist, ref dmerro))
@@ -351,11 +347,7 @@ namespace AppMobile
                                 if (scdml.Length > 0)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = new string[] { scdml };
-                                    foreach (string scdm in scdms)
-                                    {
-                                        dmllist.Add(scdm);
-                                    }
+                                    dmllist.Add(scdml);
 
                                     string dmerro = string.Empty;
                                     if (!DbHelper.ExecuteSqlTranVal(dmllist, ref dmerro))
@@ -534,11 +526,7 @@ namespace AppMobile
                                 if (scdml.Length > 0)
                                 {
                                     ArrayList dmllist = new ArrayList();
-                                    string[] scdms = new string[] { scdml };
-                                    foreach (string scdm in scdms)
-                                    {
-                                        dmllist.Add(scdm);
-                                    }
+                                    dmllist.Add(scdml);
                                     string dmerro = string.Empty;
                                     if (!DbHelper.ExecuteSqlTranVal(dmllist, ref dmerro))
                                     {
