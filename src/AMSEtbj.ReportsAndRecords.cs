@@ -19,7 +19,6 @@ namespace AppMobile
     public partial class AMSEtbj
     {
         private static string Param = string.Empty;
-        public static string mydpj_kssj = string.Empty;
 
         /// <summary>
         /// 成长档案标准体检曲线

@@ -75,19 +75,17 @@ namespace AppMobile
         public static string Getmydpj_kssj(string _dwid)
         {
             string kssj = null;
-            {
-                string sql = @"if exists (select distinct dqz from " + DbHelper._DataBaseDm + @".dbo.dm_xtsz xtsz,";
-                sql = sql + DbHelper._DataBaseDm + @".dbo.dm_dwdm dwdm where (xtsz.dm='etbj_myddc_qysj') and  left(ISNULL(dwdm.dqid,''),6)=xtsz.dqid  and xtsz.dqz is not null and dwdm.dwid='" + SqlText(_dwid) + "')";
-                sql = sql + @"	select distinct dqz from " + DbHelper._DataBaseDm + @".dbo.dm_xtsz xtsz,";
-                sql = sql + DbHelper._DataBaseDm + @".dbo.dm_dwdm dwdm where (xtsz.dm = 'etbj_myddc_qysj') and left(ISNULL(dwdm.dqid, ''), 6)= xtsz.dqid  and xtsz.dqz is not null and dwdm.dwid='" + SqlText(_dwid) + "'";
-                sql = sql + @"	else ";
-                sql = sql + @"	select  '2020-01-01' as dqz";
-                object obj = DbHelper.GetSingle(sql);
+            string sql = @"if exists (select distinct dqz from " + DbHelper._DataBaseDm + @".dbo.dm_xtsz xtsz,";
+            sql = sql + DbHelper._DataBaseDm + @".dbo.dm_dwdm dwdm where (xtsz.dm='etbj_myddc_qysj') and  left(ISNULL(dwdm.dqid,''),6)=xtsz.dqid  and xtsz.dqz is not null and dwdm.dwid='" + SqlText(_dwid) + "')";
+            sql = sql + @"	select distinct dqz from " + DbHelper._DataBaseDm + @".dbo.dm_xtsz xtsz,";
+            sql = sql + DbHelper._DataBaseDm + @".dbo.dm_dwdm dwdm where (xtsz.dm = 'etbj_myddc_qysj') and left(ISNULL(dwdm.dqid, ''), 6)= xtsz.dqid  and xtsz.dqz is not null and dwdm.dwid='" + SqlText(_dwid) + "'";
+            sql = sql + @"	else ";
+            sql = sql + @"	select  '2020-01-01' as dqz";
+            object obj = DbHelper.GetSingle(sql);
 
-                if (!(obj is System.DBNull) && obj != null)
-                {
-                    kssj = obj.ToString();
-                }
+            if (!(obj is System.DBNull) && obj != null)
+            {
+                kssj = obj.ToString();
             }
             return kssj;
         }
