@@ -108,7 +108,7 @@ namespace AppMobile
                 string dqid_xian = string.Empty;
                 // The county code is taken only when dqid_xq has at least six characters with
                 // the % added; otherwise it stays empty for the checks below.
-                if (!string.IsNullOrEmpty(dqid_xq) && dqid_xq.Length >= 6)
+                if (dqid_xq != null && dqid_xq.Length >= 6)
                     dqid_xian = dqid_xq.Substring(0, 6);
                 string czyjb = Context.Request["czyjb"];                   //操作员级别
 
