@@ -127,7 +127,9 @@ namespace AppMobile
         public bool CheckOperatorValid(string czyid, string mm, out string _errmsg)
         {
             _errmsg = string.Empty;
-            return true;
+            dm_qxgl_czy czy = dbll.bDmqxglczy.GetModel(czyid);
+            if (czy == null || czy.ty || czy.mm != EncryDec.encDESEncryptStrToHex(mm, DefaultValue.const_deskey)) _errmsg = "操作员身份验证失败！";
+            return _errmsg == string.Empty;
         }
         /// <summary>
         /// 验证操作员对代码有效性
@@ -286,10 +288,11 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(_mm)) strMsg += "口令不能为空;";
                 if (string.IsNullOrEmpty(ywlb)) strMsg += "业务类别不能为空！ ";
                 if (string.IsNullOrEmpty(_data)) strMsg += "提交业务数据不能为空！";
+                string _errmsg = string.Empty;
+                if (!CheckOperatorValid(_czyid, _mm, out _errmsg)) strMsg += _errmsg;
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     StringBuilder locSBTB = new StringBuilder();
-                    string _errmsg = string.Empty;
                     //---儿童数填报
                     if (ywlb == "etstj_sdjs")
                     {
@@ -370,6 +373,8 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(ywlb)) strMsg += "业务类别不能为空！ ";
                 if (string.IsNullOrEmpty(_data)) strMsg += "提交业务数据不能为空！";
                 if (string.IsNullOrEmpty(_cardtypename)) strMsg += "卡类型不能为空！";
+                string errmsg = string.Empty;
+                if (!CheckOperatorValid(_czyid, _mm, out errmsg)) strMsg += errmsg;
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     StringBuilder locSBTB = new StringBuilder();
@@ -492,6 +497,8 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(_czyid)) strMsg += "操作员身份不能为空;";
                 if (string.IsNullOrEmpty(_mm)) strMsg += "口令不能为空;";
                 if (string.IsNullOrEmpty(_sjid)) strMsg += "指定的数据不能为空";
+                string errmsg = string.Empty;
+                if (!CheckOperatorValid(_czyid, _mm, out errmsg)) strMsg += errmsg;
 
                 if (string.IsNullOrEmpty(strMsg))
                 {
@@ -778,7 +785,8 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(_dwid)) strMsg += "单位身份为空；";
                 if (string.IsNullOrEmpty(_czyid)) strMsg += "操作员身份不能为空;";
                 if (string.IsNullOrEmpty(_mm)) strMsg += "口令不能为空;";
-
+                string errmsg = string.Empty;
+                if (!CheckOperatorValid(_czyid, _mm, out errmsg)) strMsg += errmsg;
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     StringBuilder locSBTB = new StringBuilder();

@@ -8,5 +8,7 @@ namespace db
     {
         public byte czyjb { get; set; }
         public string dwid { get; set; }
+        public string mm { get; set; }
+        public bool ty { get; set; }
     }
 }
