@@ -468,7 +468,7 @@ namespace AppMobile
 
             if (string.IsNullOrEmpty(strUserId)) strMsg += "用户名不能为空！";
             if (string.IsNullOrEmpty(strFieldName)) strMsg += "更新项目不能为空！";
-            else if (!Regex.IsMatch(strFieldName, @"^\w+$")) strMsg += "更新项目不正确！";
+            else if (Array.IndexOf(new string[] { "xm", "xb", "nc", "jkh", "gxqm", "sd_dqid", "sd_dqfhmc", "face_img", "cover_img" }, strFieldName) < 0) strMsg += "更新项目不正确！";
 
             if (string.IsNullOrEmpty(strMsg))
             {

@@ -533,6 +533,7 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     sj_ky objWFC = bSjky.GetModel(wfcid);
+                    if (objWFC == null || objWFC.dfid != userid) throw new Exception("该好友申请不是发给当前用户的；");
                     string dfid = objWFC.userid;
                     sj_ky obj = bSjky.GetModel(userid, dfid);//当前userid不是对方对自己的请求
                     if (obj == null)
@@ -689,6 +690,7 @@ namespace AppMobile
                 if (string.IsNullOrEmpty(strMsg))
                 {
                     sj_ky obj = bSjky.GetModel(wfcid);
+                    if (obj == null || obj.userid != userid) throw new Exception("该好友记录不属于当前用户；");
                     if (ty == "bz")
                         obj.ymc = ymc;
                     else

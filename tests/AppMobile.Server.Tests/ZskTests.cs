@@ -71,6 +71,18 @@ namespace AppMobile.Server.Tests
             Assert.Equal("加好友申请已发出，请等待对方申请通过；", (string)ask["data"]["resultMsg"]);
             JObject ky = Z("getKyxx", ("userid", "u1"), ("kyid", "u2"));
             Assert.Equal("没有找到对应的好友！", (string)ky["data"]["resultMsg"]);
+            JObject rename = Z("updateHyxx", ("lb", "bz"), ("userid", "u1"), ("appip", "10.0.0.1"), ("sjid", "k9"), ("ymc", "小王"));
+            Assert.Equal("该好友记录不属于当前用户；", (string)rename["data"]["resultMsg"]);
+            var rights = new[] { "qx", "qx_yeq_brtk", "qx_yeq_bkt", "qx_ymb_brtk", "qx_ymb_bkt", "qx_kyq_brtk", "qx_kyq_bkt", "qx_rz_brtk", "qx_rz_bkt", "qx_xc_brtk", "qx_xc_bkt" }.Select(k => (k, "1"));
+            JObject accept = Z("validKangyou", [.. rights, ("userid", "u1"), ("app_ip", "10.0.0.1"), ("sjid", "k9"), ("ymc", "小王")]);
+            Assert.Equal("该好友申请不是发给当前用户的；", (string)accept["message"]);
+        }
+
+        [Fact]
+        public void Profile_update_takes_only_profile_fields()
+        {
+            Assert.Equal("更新完毕!", (string)Z("updateGrxx", ("userid", "u1"), ("fieldname", "nc"), ("fieldvalue", "小李"))["message"]);
+            Assert.Equal("更新项目不正确！", (string)Z("updateGrxx", ("userid", "u1"), ("fieldname", "zt"), ("fieldvalue", "1"))["message"]);
         }
 
         [Fact]
