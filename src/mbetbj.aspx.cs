@@ -239,6 +239,7 @@ namespace AppMobile
                         string etid = Context.Request["etid"];
                         string stoken = this.Context.Request["stoken"];
                         if (string.IsNullOrEmpty(appid)) strMsg += "App身份不能为空；";
+                        if (string.IsNullOrEmpty(stoken)) strMsg += "用户登录令牌不能为空！";
                         if (string.IsNullOrEmpty(strMsg))
                         {
                             string cond = string.Empty;
@@ -280,7 +281,7 @@ namespace AppMobile
                     {
                         string etid = Context.Request["etid"];
                         string stoken = this.Context.Request["stoken"];
-                      
+                        if (string.IsNullOrEmpty(stoken)) strMsg += "用户登录令牌不能为空！";
                         if (string.IsNullOrEmpty(strMsg))
                         {
                             string cond = string.Empty;
@@ -354,7 +355,7 @@ namespace AppMobile
                     {
                         string stoken = this.Context.Request["stoken"];
                         string etid = this.Context.Request["etid"];
-                      
+                        if (string.IsNullOrEmpty(stoken)) strMsg += "用户登录令牌不能为空！";
                         if (string.IsNullOrEmpty(strMsg))
                         {
                             _builder.Append(" and fyzc.zt=0  ");

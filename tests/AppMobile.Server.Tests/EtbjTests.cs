@@ -126,6 +126,8 @@ namespace AppMobile.Server.Tests
             Assert.Equal(("200", ""), ((string)tips["statusCode"], (string)tips["message"]));
             JObject visits = Call("Et_ywsj_getlistformx", ("ywlb", "gwefs"), ("appid", "a"), ("ja", "全部"), ("dqid_xq", "530102"), ("czyid", "c1"));
             Assert.Equal("访视起始时间不能为空！", (string)visits["message"]);
+            Assert.Equal("用户登录令牌不能为空！", (string)Call("Et_ywsj_getlistformx", ("ywlb", "etqzcp"), ("appid", "a"), ("etid", "e1"))["message"]);
+            Assert.Equal("数据获取成功", (string)Call("Et_ywsj_getlistformx", ("ywlb", "etqzcp"), ("appid", "a"), ("etid", "e1"), ("stoken", "t"))["message"]);
         }
     }
 }
