@@ -236,6 +236,21 @@ namespace AppMobile
                                     strSql.Add(bDmappusermx.Delete(et.mxid));
                                 }
                             }
+                            else
+                            {
+                                mx = new dm_app_user_mx();
+                                mx.mxid = JImportData.GetTableid(JString.GetRandom(10));
+                                mx.userid = mxid;
+                                mx.ywlx = lx;
+                                mx.zt = 0;
+                                mx.last_modified = System.DateTime.Now;
+                            }
+                            if (!string.IsNullOrEmpty(et.kh))
+                            {
+                                mx.ys_1 = et.kh;
+                                mx.ys_2 = et.csrq;
+                                strSql.Add(bDmappusermx.InsertUpdateSqlForValue(mx));
+                            }
                         }
                         else
                         {
@@ -262,6 +277,8 @@ namespace AppMobile
                     loginCzy czy = bloginCzy.Login(Context.Request["zh"], Context.Request["mm"], ref isb, ref strMsg);
                     if (isb)
                     {
+                        mx.sfid = czy.czyid;
+                        strSql.Add(bDmappusermx.InsertUpdateSqlForValue(mx));
                         dm_dyxx dy = new dm_dyxx();
                         object _isczy = DbHelper.GetSingle("select dybid from " + DbHelper._DataBaseFnbj + ".dbo.dm_dyxx where zt=0 and dyb='dm_qxgl_czy' and dybid='" + SqlEscape(czy.czyid) + "'");
                         if (_isczy == null)

@@ -30,6 +30,14 @@ namespace AppMobile.Server.Tests
         }
 
         [Fact]
+        public void Registering_a_new_child_card_writes_its_identity()
+        {
+            JObject r = _s.Call("AMS_Index", "UserSfdj", ("kdwid", "u7"), ("userid", "u7"), ("lx", "et"), ("data", "[{\"mxid\":\"\",\"kh\":\"K7001\",\"csrq\":\"2024-01-02\"}]"));
+            Assert.Equal("User身份登记成功,重新登录后加载对应功能!", (string)r["message"]);
+            Assert.True(_s.Logged("userid=N'u7',ywlx=N'et',ys_1=N'K7001',ys_2=N'2024-01-02'"));
+        }
+
+        [Fact]
         public void Registration_lists()
         {
             foreach (JObject r in new[] { _s.Call("AMS_Index", "GetDwry", ("dwid", "d1")), _s.Call("AMS_Index", "GetXqYwDw", ("pqyylb", "1"), ("xzdqid", "530100")) })

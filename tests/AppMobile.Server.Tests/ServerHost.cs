@@ -40,6 +40,14 @@ namespace AppMobile.Server.Tests
 
         private void Log(string line) { if (line != null) lock (_log) _log.AppendLine(line); }
 
+        /// <summary>Whether the server's log (where the database stand-in writes each statement it is given) shows text within a few seconds.</summary>
+        public bool Logged(string text)
+        {
+            for (int i = 0; i < 50; i++, System.Threading.Thread.Sleep(100))
+                lock (_log) if (_log.ToString().Contains(text)) return true;
+            return false;
+        }
+
         private static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);

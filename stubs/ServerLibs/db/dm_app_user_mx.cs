@@ -14,6 +14,8 @@ namespace db
         public bool ty { get; set; }
         public string userid { get; set; }
         public string ywlx { get; set; }
+        public string ys_1 { get; set; }
+        public string ys_2 { get; set; }
         public int zt { get; set; }
     }
 }
