@@ -62,9 +62,10 @@ namespace AppMobile
                 if (!String.IsNullOrEmpty(Context.Request["xjfs"]))
                     whereString.Append(" and xj.xjfs =''" + NestedSqlValue(Context.Request["xjfs"]) + "''");
                 string dqlx = Context.Request["dqlx"];
-                // Without a dqid parameter, the search is limited to the operator's own area.
+                // A dqid parameter narrows the search within the operator's own area; without one,
+                // or with one outside it, the search is the operator's own area.
                 string dqid = Czy.dqid_xq;
-                if (!String.IsNullOrEmpty(Context.Request["dqid"]))
+                if (!String.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
                     dqid = Context.Request["dqid"];
                 // A missing or unrecognised dqlx adds no area condition. "or" matches on either
                 // address, "and" requires both.
@@ -541,10 +542,10 @@ namespace AppMobile
                 if (!String.IsNullOrEmpty(Context.Request["gwyq"]))
                     whereString.Append(" and jbzl.gwyq =''" + NestedSqlValue(Context.Request["gwyq"]) + "''");
                 string dqlx = Context.Request["dqlx"];
-                // When no dqid is sent, the operator's own area is used, the same as in the
-                // follow-up search.
+                // When no dqid is sent, or one outside the operator's own area, the operator's own
+                // area is used, the same as in the follow-up search.
                 string dqid = Context.Request["dqid"];
-                if (String.IsNullOrEmpty(dqid))
+                if (String.IsNullOrEmpty(dqid) || !dqid.StartsWith(JString.ShorDqid(Czy.dqid_xq)))
                     dqid = Czy.dqid_xq;
                 switch (dqlx)
                 {

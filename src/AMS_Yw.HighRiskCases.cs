@@ -549,6 +549,7 @@ namespace AppMobile
                                 {
                                     case 3:
                                         dqid = Czy.xzdqid.Substring(0, 2);
+                                        jsList = "02002";
                                         break;
                                     case 4:
                                         dqid = Czy.xzdqid.Substring(0, 4);

@@ -170,8 +170,9 @@ namespace AppMobile
                                 sj_ycf_gwycf model_gw = bSjycfgwycf.GetModel(gwRg.gwycfid);
                                 if (model_gw != null)
                                 {
-                                    int fzcs = model_gw.sfcs;
+                                    int fzcs = model_gw.fzcs;
                                     fzcs++;
+                                    model_gw.fzcs = fzcs;
                                     SqlArray.Add(bSjycfgwycf.UpdateSql(model_gw));
                                 }
                             }
@@ -312,10 +313,10 @@ namespace AppMobile
                 }
                 string dqid = string.Empty;
                 dqid = Czy.dqid_xq;
-                // Without a dqid in the request, the search is limited to the operator's own area.
-                // The area id is shortened and matched as a prefix, so lower-level areas are
-                // included.
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]))
+                // A dqid in the request narrows the search within the operator's own area; without
+                // one, or with one outside it, the search is the operator's own area. The area id
+                // is shortened and matched as a prefix, so lower-level areas are included.
+                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
                 {
                     dqid = Context.Request["dqid"];
                 }
@@ -598,7 +599,7 @@ namespace AppMobile
                         SqlArray.Add(bSjycfyytz.UpdateSql(yytzModel));
                     }
                     //预约反馈
-                    object objYd = DbHelper.GetSingle("select top 1 sjid from " + DbHelper._DataBaseFnbj + ".dbo.sj_ycf_gwycf_sfb where zt=0 and gwycfid='" + gwIntoModel.gwycfid + "' and (yyrq>='" + sfbModel.yyrq.AddDays(-3) + "' and yyrq<='" + sfbModel.yyrq.AddDays(3) + "')");
+                    object objYd = DbHelper.GetSingle("select top 1 sjid from " + DbHelper._DataBaseFnbj + ".dbo.sj_ycf_gwycf_sfb where zt=0 and gwycfid='" + gwIntoModel.gwycfid + "' and (yyrq>='" + sfbModel.rq.AddDays(-3) + "' and yyrq<='" + sfbModel.rq.AddDays(3) + "')");
                     if (objYd != null)
                     {
                         object obj = DbHelper.GetSingle("select top 1 sjid from " + DbHelper._DataBaseFnbj + ".dbo.sj_ycf_yytz where dyb='sj_ycf_gwycf_sfb' and dybid='" + objYd.ToString() + "' and ycfid='" + gwIntoModel.ycfid + "' and zt=0");

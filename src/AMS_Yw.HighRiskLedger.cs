@@ -338,7 +338,7 @@ namespace AppMobile
 
                 }
                 string dqid = Czy.dqid_xq;
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]))
+                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
                 {
                     dqid = Context.Request["dqid"].Replace("'", string.Empty);
                 }

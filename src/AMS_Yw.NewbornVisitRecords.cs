@@ -364,13 +364,13 @@ namespace AppMobile
             switch (_chfs.jbqk)
             {
                 case "甲低":
-                    _jtfs.tlsc = "1";
+                    _jtfs.jbsc = "1";
                     break;
                 case "苯丙酮尿症":
-                    _jtfs.tlsc = "2";
+                    _jtfs.jbsc = "2";
                     break;
                 case "其他遗传代谢疾病":
-                    _jtfs.tlsc = "3";
+                    _jtfs.jbsc = "3";
                     break;
             }
 

@@ -540,7 +540,7 @@ namespace AppMobile
                                 {
                                     IList.Add(dbll.bSjycfyytz.UpdateSql(YcYtzModel));
                                 }
-                                Object objYdAo = JDBGeneral.DbHelper.GetSingle("select top 1 sjid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo." + "sj_ycf_gwycf_sfb" + " where zt=0 and gwycfid='" + Model3.gwycfid + "' and (yyrq>='" + ZfModel.yyrq.AddDays(-3) + "' and yyrq<='" + ZfModel.yyrq.AddDays(3) + "')");
+                                Object objYdAo = JDBGeneral.DbHelper.GetSingle("select top 1 sjid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo." + "sj_ycf_gwycf_sfb" + " where zt=0 and gwycfid='" + Model3.gwycfid + "' and (yyrq>='" + ZfModel.rq.AddDays(-3) + "' and yyrq<='" + ZfModel.rq.AddDays(3) + "')");
                                 if (objYdAo != null)
                                 {
                                     Object objYds = JDBGeneral.DbHelper.GetSingle("select top 1 sjid from " + JDBGeneral.DbHelper._DataBaseFnbj + ".dbo." + "sj_ycf_yytz" + " where dyb='sj_ycf_gwycf_sfb' and dybid='" + objYdAo.ToString() + "' and ycfid='" + Model3.ycfid + "' and zt=0");

@@ -30,6 +30,7 @@ namespace db
         public string hd { get; set; }
         public int hxpl { get; set; }
         public string jbbk { get; set; }
+        public string jbsc { get; set; }
         public string jd { get; set; }
         public string jqid { get; set; }
         public string jz { get; set; }
