@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using AppMobile.Models;
@@ -381,13 +382,11 @@ namespace AppMobile
                         {
                             if (item.ID_Reference == refService.ID_Reference)
                             {
-                                // Only the part before the first '.' is parsed, so cents are
-                                // dropped. Example: Price "125.90", guide "10.50" and driver
-                                // "0.00" add 125 + 10 + 0 = 135. A value with no integer digits,
-                                // such as ".5", makes int.Parse throw.
-                                int price = int.Parse(refService.Price.Split('.').First());
-                                int guildPrice = int.Parse(refService.Guide_Commission_At_Reference_Currency.Split('.').First());
-                                int driverPrice = int.Parse(refService.Driver_Commission_At_Reference_Currency.Split('.').First());
+                                // The amounts keep their cents. Example: Price "125.90", guide
+                                // "10.50" and driver "0.00" add up to 136.40.
+                                decimal price = decimal.Parse(refService.Price, CultureInfo.InvariantCulture);
+                                decimal guildPrice = decimal.Parse(refService.Guide_Commission_At_Reference_Currency, CultureInfo.InvariantCulture);
+                                decimal driverPrice = decimal.Parse(refService.Driver_Commission_At_Reference_Currency, CultureInfo.InvariantCulture);
                                 prh.totalPrice += (price + guildPrice + driverPrice);
                                 // Each product and each guest name is listed once per reference,
                                 // one per line, in the order first seen.
@@ -419,9 +418,9 @@ namespace AppMobile
                     }
                     if (!exists)
                     {
-                        // Built after all services are summed. Example: totalPrice 135 with
-                        // currency "EUR" gives "Total: 135 EUR".
-                        prh.totalPriceText = "Total: " + prh.totalPrice + " " + prh.currencyShort;
+                        // Built after all services are summed. Example: totalPrice 136.40 with
+                        // currency "EUR" gives "Total: 136.4 EUR", and 135.00 gives "Total: 135 EUR".
+                        prh.totalPriceText = "Total: " + prh.totalPrice.ToString("0.##") + " " + prh.currencyShort;
                         // The copy in listPRHAux carries no body rows. The full header, with its
                         // single body row, goes only into listPRH, which stays the source for
                         // expanding, searching and opening details.

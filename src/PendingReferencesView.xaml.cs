@@ -82,7 +82,7 @@ namespace AppMobile
 				{
 					ReferencesListView.ItemsSource = listPRBCH;
 					titleLabel.Text = "Pending reference " + refSale.idReference;
-					totalPrice.Text = "Total Price: " + finalPRH.totalPrice.ToString() + " " + System.Enum.GetName(typeof(ExchangeRate.Currencies), refSale.currency);
+					totalPrice.Text = "Total Price: " + finalPRH.totalPrice.ToString("0.##") + " " + System.Enum.GetName(typeof(ExchangeRate.Currencies), refSale.currency);
 				}
 				
 				loading.Hide();

@@ -14,7 +14,7 @@ namespace AppMobile.Models
 	{
 		public int IDReference { get; set; }
 		public int IDReferenceParent { get; set; }
-		public int totalPrice { get; set; }
+		public decimal totalPrice { get; set; }
 		public Currencies IDCurrency { get; set; }
 		public string currencyShort { get; set; }
 		public string totalPriceText { get; set; }
@@ -24,7 +24,7 @@ namespace AppMobile.Models
 		/// <summary>
 		/// Copies the arguments only; totals are not computed here.
 		/// </summary>
-		public PendingReferenceBody(string products, string guests, int idReference, int idReferenceParent, int totalPrice, Currencies idCurrency, string currencyShort, string totalPriceText)
+		public PendingReferenceBody(string products, string guests, int idReference, int idReferenceParent, decimal totalPrice, Currencies idCurrency, string currencyShort, string totalPriceText)
 		{
 			this.Products = products;
 			this.Guests = guests;

@@ -1,5 +1,6 @@
 using static AppMobile.Models.dao.ExchangeRate;
 using System;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -28,7 +29,7 @@ namespace AppMobile.Models
 		public string DriverCommissionAtReferenceCurrency { get; set; }
 		public Currencies IDCurrency { get; set; }
 		public string CurrencyShort { get; set; }
-		public int TotalPrice { get; set; }
+		public decimal TotalPrice { get; set; }
 		public string TotalPriceText { get; set; }
 
 		public PendingReferenceByClientBody(int idReference, int idProduct, string shortDescription, string firstName, string lastName, string fullName, int age, bool isInfant, string price, string guideCommission, string driverCommission, Currencies idCurrency, string currencyShort)
@@ -46,14 +47,13 @@ namespace AppMobile.Models
 			this.DriverCommissionAtReferenceCurrency = driverCommission;
 			this.IDCurrency = idCurrency;
 			this.CurrencyShort = currencyShort;
-			// The part after the first '.' is dropped, not rounded: "12.99" becomes 12. A null,
-			// empty or non-numeric string, or a comma decimal, throws.
-			int intPrice = int.Parse(price.Split('.').First());
-			int intGuideCommission = int.Parse(guideCommission.Split('.').First());
-			int intDriverCommission = int.Parse(driverCommission.Split('.').First());
-			// Example: "100.50", "10.00", "5.75" sum to 115.
-			this.TotalPrice = intPrice + intGuideCommission + intDriverCommission;
-			this.TotalPriceText = "Price: " + this.TotalPrice;
+			// The amounts keep their cents. A null, empty or non-numeric string throws.
+			decimal decPrice = decimal.Parse(price, CultureInfo.InvariantCulture);
+			decimal decGuideCommission = decimal.Parse(guideCommission, CultureInfo.InvariantCulture);
+			decimal decDriverCommission = decimal.Parse(driverCommission, CultureInfo.InvariantCulture);
+			// Example: "100.50", "10.00", "5.75" sum to 116.25.
+			this.TotalPrice = decPrice + decGuideCommission + decDriverCommission;
+			this.TotalPriceText = "Price: " + this.TotalPrice.ToString("0.##");
 		}
 	}
 }

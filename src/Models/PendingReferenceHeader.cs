@@ -20,7 +20,7 @@ namespace AppMobile.Models
 		public int IDReferenceParent { get; set; }
 		public DateTime FirstServiceDate { get; set; }
 		public string FirstServiceDateText { get; set; }
-		public int totalPrice { get; set; }
+		public decimal totalPrice { get; set; }
 		public Currencies IDCurrency { get; set; }
 		public string currencyShort { get; set; }
 		public string totalPriceText { get; set; }

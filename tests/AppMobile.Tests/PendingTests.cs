@@ -53,7 +53,7 @@ namespace AppMobile.Tests
 
         static AlertArguments Alert(Phone.Phone phone) => Assert.IsType<AlertArguments>(phone.Dialog);
 
-        /// <summary>Headers sort by first service date before reference number; each totals its services' whole units
+        /// <summary>Headers sort by first service date before reference number; each totals its services
         /// (price + guide + driver commission) in its own currency; header taps expand and collapse the guests row.</summary>
         [Fact]
         public async Task List_totals_each_reference_in_its_currency_sorts_by_date_and_opens_one()
@@ -90,16 +90,21 @@ namespace AppMobile.Tests
             foreach (int id in new[] { usd, cad }) await api.CancelReference(1, id, false);
         }
 
-        /// <summary>The view lists each product once with its own passengers, whatever the order of the reference's lines.</summary>
+        /// <summary>The view lists each product once with its own passengers, whatever the order of the reference's lines;
+        /// the totals keep a price's cents.</summary>
         [Fact]
         public async Task View_lists_each_product_with_its_own_passengers()
         {
             var lines = new[] { (12, 3, 7, 99), (13, 4, 8, 5), (12, 3, 8, 5) }.Select(l => new OptionalsModel { idProduct = l.Item1.ToString(),
                 serviceDate = T.AddDays(l.Item2).ToString("yyyy-MM-dd"), idGuest = l.Item3.ToString(), age = l.Item4.ToString(), idCurrency = "124", idSaleType = "2" }).ToList();
-            var sale = new ReferenceSales { idReferenceParent = 1003, currency = Currencies.CAD, idGuest = 7, idStaff = 1, lOptionals = await api.GetOptionalsPrices(lines) };
+            var prices = await api.GetOptionalsPrices(lines);
+            prices[0].price += 0.5;
+            var sale = new ReferenceSales { idReferenceParent = 1003, currency = Currencies.CAD, idGuest = 7, idStaff = 1, lOptionals = prices };
             int id = int.Parse(await api.CreatePendingReference("1", sale));
             var phone = PendingList();
+            Assert.Equal("Total: 149.5 CAD", Headers(phone).Single(h => h.IDReference == id).totalPriceText);
             Open(phone, id);
+            Assert.Equal("Total Price: 149.5 CAD", phone.Find<Label>("totalPrice").Text);
             var products = (IEnumerable<PendingReferenceByClientHeader>)phone.Find<ListView>("ReferencesListView").ItemsSource;
             Assert.Equal(new[] { "CN Tower Dinner: Mary Smith, Emma Smith", "Thousand Islands Cruise: Emma Smith" },
                 products.Select(p => p.ShortDescription + ": " + string.Join(", ", p.Select(r => r.FullName))).OrderBy(x => x));
