@@ -65,7 +65,7 @@ namespace AppMobile
                 // A dqid parameter narrows the search within the operator's own area; without one,
                 // or with one outside it, the search is the operator's own area.
                 string dqid = Czy.dqid_xq;
-                if (!String.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
+                if (InOwnArea(Context.Request["dqid"], dqid))
                     dqid = Context.Request["dqid"];
                 // A missing or unrecognised dqlx adds no area condition. "or" matches on either
                 // address, "and" requires both.
@@ -545,7 +545,7 @@ namespace AppMobile
                 // When no dqid is sent, or one outside the operator's own area, the operator's own
                 // area is used, the same as in the follow-up search.
                 string dqid = Context.Request["dqid"];
-                if (String.IsNullOrEmpty(dqid) || !dqid.StartsWith(JString.ShorDqid(Czy.dqid_xq)))
+                if (!InOwnArea(dqid, Czy.dqid_xq))
                     dqid = Czy.dqid_xq;
                 switch (dqlx)
                 {

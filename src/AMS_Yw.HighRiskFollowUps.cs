@@ -316,7 +316,7 @@ namespace AppMobile
                 // A dqid in the request narrows the search within the operator's own area; without
                 // one, or with one outside it, the search is the operator's own area. The area id
                 // is shortened and matched as a prefix, so lower-level areas are included.
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
+                if (InOwnArea(Context.Request["dqid"], dqid))
                 {
                     dqid = Context.Request["dqid"];
                 }

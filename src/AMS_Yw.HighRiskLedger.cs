@@ -338,7 +338,7 @@ namespace AppMobile
 
                 }
                 string dqid = Czy.dqid_xq;
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid)))
+                if (InOwnArea(Context.Request["dqid"], dqid))
                 {
                     dqid = Context.Request["dqid"].Replace("'", string.Empty);
                 }

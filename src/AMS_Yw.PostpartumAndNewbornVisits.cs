@@ -151,7 +151,7 @@ namespace AppMobile
                 if (!string.IsNullOrEmpty(Context.Request["ycfbh"])) sbSql.Append(" and jbzl.ycfbh =''" + Context.Request["ycfbh"].Replace("'", "''''") + "''");
                 string dqlx = Context.Request["dqlx"];
                 string dqid = JString.GetDqid_xq(Czy.czyjb, Czy.dqid); ;
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JString.ShorDqid(dqid))) dqid = Context.Request["dqid"].Replace("'", "''''");
+                if (InOwnArea(Context.Request["dqid"], dqid)) dqid = Context.Request["dqid"].Replace("'", "''''");
                 //如果需要进行区域检索
                 switch (dqlx)
                 {

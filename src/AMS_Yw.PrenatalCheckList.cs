@@ -62,7 +62,7 @@ namespace AppMobile
                 }
                 string strDqlx = Context.Request["dqlx"];
                 string strDqid = JGeneral.JString.GetDqid_xq(Czy.czyjb, Czy.dqid);
-                if (!String.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JGeneral.JString.ShorDqid(strDqid)))//地区ID
+                if (InOwnArea(Context.Request["dqid"], strDqid))//地区ID
                 {
                     strDqid = Context.Request["dqid"];
                 }

@@ -608,7 +608,7 @@ namespace AppMobile
                 //获取当前登录人员所属地区的最高地区进行数据判断
                 string dqlx = Context.Request["dqlx"];
                 string czyzgdq = JGeneral.JString.GetDqid_xq(Czy.czyjb, Czy.dqid);
-                if (!string.IsNullOrEmpty(Context.Request["dqid"]) && Context.Request["dqid"].StartsWith(JGeneral.JString.ShorDqid(czyzgdq)))
+                if (InOwnArea(Context.Request["dqid"], czyzgdq))
                 {
                     czyzgdq = Context.Request["dqid"];
                 }

@@ -72,6 +72,11 @@ namespace AppMobile
         {
             return value == null ? value : value.Replace("'", "''");
         }
+        /// <summary>Whether a requested area id lies within the operator's own area own (matched as a prefix of its short form).</summary>
+        private static bool InOwnArea(string dqid, string own)
+        {
+            return !string.IsNullOrEmpty(dqid) && dqid.StartsWith(JString.ShorDqid(own), StringComparison.Ordinal);
+        }
         /// <summary>
         /// 检索操作权限
         /// </summary>
