@@ -223,36 +223,36 @@ namespace AppMobile
         {
             try
             {
-                int auxCashCAD = 0;
-                int auxCashUSD = 0;
-                int auxCashCADComm = 0;
-                int auxCashUSDComm = 0;
-                int totalCashCAD = 0;
-                int totalCashUSD = 0;
+                decimal auxCashCAD = 0;
+                decimal auxCashUSD = 0;
+                decimal auxCashCADComm = 0;
+                decimal auxCashUSDComm = 0;
+                decimal totalCashCAD = 0;
+                decimal totalCashUSD = 0;
 
-                int auxTPVVisaCAD = 0;
-                int auxTPVVisaUSD = 0;
-                int auxTPVVisaCADComm = 0;
-                int auxTPVVisaUSDComm = 0;
-                int totalTPVVisaCAD = 0;
-                int totalTPVVisaUSD = 0;
+                decimal auxTPVVisaCAD = 0;
+                decimal auxTPVVisaUSD = 0;
+                decimal auxTPVVisaCADComm = 0;
+                decimal auxTPVVisaUSDComm = 0;
+                decimal totalTPVVisaCAD = 0;
+                decimal totalTPVVisaUSD = 0;
 
-                int auxTPVMasterCAD = 0;
-                int auxTPVMasterUSD = 0;
-                int auxTPVMasterCADComm = 0;
-                int auxTPVMasterUSDComm = 0;
-                int totalTPVMasterCAD = 0;
-                int totalTPVMasterUSD = 0;
+                decimal auxTPVMasterCAD = 0;
+                decimal auxTPVMasterUSD = 0;
+                decimal auxTPVMasterCADComm = 0;
+                decimal auxTPVMasterUSDComm = 0;
+                decimal totalTPVMasterCAD = 0;
+                decimal totalTPVMasterUSD = 0;
 
-                int auxTPVAmexCAD = 0;
-                int auxTPVAmexUSD = 0;
-                int auxTPVAmexCADComm = 0;
-                int auxTPVAmexUSDComm = 0;
-                int totalTPVAmexCAD = 0;
-                int totalTPVAmexUSD = 0;
+                decimal auxTPVAmexCAD = 0;
+                decimal auxTPVAmexUSD = 0;
+                decimal auxTPVAmexCADComm = 0;
+                decimal auxTPVAmexUSDComm = 0;
+                decimal totalTPVAmexCAD = 0;
+                decimal totalTPVAmexUSD = 0;
 
-                int totalCAD = 0;
-                int totalUSD = 0;
+                decimal totalCAD = 0;
+                decimal totalUSD = 0;
 
                 // Sales are grouped by IdPaymentType (1 cash, 2 TPV), then by CurrencyShort, and
                 // for TPV by IdCardType (1 Visa, 2 MasterCard, 3 Amex). Any other payment type,
@@ -267,16 +267,15 @@ namespace AppMobile
                         {
                             case "CAD":
                                 // Each price and commission is parsed with the invariant culture,
-                                // so the service must send a dot as the decimal separator. It is
-                                // then cut to an int before being added, so "12.75" adds 12 and
-                                // "0.9" adds 0. A value that does not parse throws and ends the
-                                // whole calculation in the catch below.
-                                auxCashCADComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                auxCashCAD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                // so the service must send a dot as the decimal separator, and
+                                // keeps its cents: "12.75" adds 12.75. A value that does not parse
+                                // throws and ends the whole calculation in the catch below.
+                                auxCashCADComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                auxCashCAD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                 break;
                             case "USD":
-                                auxCashUSDComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                auxCashUSD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                auxCashUSDComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                auxCashUSD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                 break;
                             case "EUR":
                                 break;
@@ -302,16 +301,16 @@ namespace AppMobile
                                 switch (item.IdCardType)
                                 {
                                     case 1:
-                                        auxTPVVisaCADComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVVisaCAD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVVisaCADComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVVisaCAD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                     case 2:
-                                        auxTPVMasterCADComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVMasterCAD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVMasterCADComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVMasterCAD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                     case 3:
-                                        auxTPVAmexCADComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVAmexCAD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVAmexCADComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVAmexCAD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                 }
                                 break;
@@ -319,16 +318,16 @@ namespace AppMobile
                                 switch (item.IdCardType)
                                 {
                                     case 1:
-                                        auxTPVVisaUSDComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVVisaUSD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVVisaUSDComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVVisaUSD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                     case 2:
-                                        auxTPVMasterUSDComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVMasterUSD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVMasterUSDComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVMasterUSD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                     case 3:
-                                        auxTPVAmexUSDComm += (int)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
-                                        auxTPVAmexUSD += (int)Double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                        auxTPVAmexUSDComm += (decimal)Double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                        auxTPVAmexUSD += (decimal)Double.Parse(item.Price, CultureInfo.InvariantCulture);
                                         break;
                                 }
                                 break;

@@ -49,19 +49,19 @@ namespace AppMobile
                             {
                                 case "CAD":
                                     // Each amount is parsed with the invariant culture, so "12.50"
-                                    // reads the same on any device locale, then truncated toward
-                                    // zero before summing: "12.99" adds 12. A value that is not a
-                                    // number throws and ends the whole summary in the catch below.
-                                    auxGOBP.PriceCAD += (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionCAD += (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    // reads the same on any device locale, and keeps its cents:
+                                    // "12.99" adds 12.99. A value that is not a number throws and
+                                    // ends the whole summary in the catch below.
+                                    auxGOBP.PriceCAD += (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionCAD += (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     // Totals are recomputed from the running sums rather than
                                     // added to, so they always equal price plus commission, e.g.
                                     // 25+5=30.
                                     auxGOBP.TotalCAD = auxGOBP.PriceCAD + auxGOBP.CommissionCAD;
                                     break;
                                 case "USD":
-                                    auxGOBP.PriceUSD += (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionUSD += (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceUSD += (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionUSD += (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalUSD = auxGOBP.PriceUSD + auxGOBP.CommissionUSD;
                                     break;
                                 // Currencies other than CAD and USD still add a guest but no
@@ -103,13 +103,13 @@ namespace AppMobile
                             switch (item.CurrencyShort)
                             {
                                 case "CAD":
-                                    auxGOBP.PriceCAD = (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionCAD = (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceCAD = (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionCAD = (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalCAD = auxGOBP.PriceCAD + auxGOBP.CommissionCAD;
                                     break;
                                 case "USD":
-                                    auxGOBP.PriceUSD = (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionUSD = (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceUSD = (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionUSD = (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalUSD = auxGOBP.PriceUSD + auxGOBP.CommissionUSD;
                                     break;
                             }
@@ -127,13 +127,13 @@ namespace AppMobile
                             switch (item.CurrencyShort)
                             {
                                 case "CAD":
-                                    auxGOBP.PriceCAD += (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionCAD += (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceCAD += (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionCAD += (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalCAD = auxGOBP.PriceCAD + auxGOBP.CommissionCAD;
                                     break;
                                 case "USD":
-                                    auxGOBP.PriceUSD += (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionUSD += (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceUSD += (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionUSD += (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalUSD = auxGOBP.PriceUSD + auxGOBP.CommissionUSD;
                                     break;
                                 default:
@@ -167,13 +167,13 @@ namespace AppMobile
                             switch (item.CurrencyShort)
                             {
                                 case "CAD":
-                                    auxGOBP.PriceCAD = (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionCAD = (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceCAD = (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionCAD = (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalCAD = auxGOBP.PriceCAD + auxGOBP.CommissionCAD;
                                     break;
                                 case "USD":
-                                    auxGOBP.PriceUSD = (int)double.Parse(item.Price, CultureInfo.InvariantCulture);
-                                    auxGOBP.CommissionUSD = (int)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
+                                    auxGOBP.PriceUSD = (decimal)double.Parse(item.Price, CultureInfo.InvariantCulture);
+                                    auxGOBP.CommissionUSD = (decimal)double.Parse(item.GuideCommission, CultureInfo.InvariantCulture);
                                     auxGOBP.TotalUSD = auxGOBP.PriceUSD + auxGOBP.CommissionUSD;
                                     break;
                             }

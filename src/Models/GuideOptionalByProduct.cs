@@ -18,13 +18,13 @@ namespace AppMobile.Models
 		public string AuxType { get; set; }
 		public int Guests { get; set; }
 		public string GuestsText { get; set; }
-		public int PriceCAD { get; set; }
-		public int CommissionCAD { get; set; }
-		public int TotalCAD { get; set; }
+		public decimal PriceCAD { get; set; }
+		public decimal CommissionCAD { get; set; }
+		public decimal TotalCAD { get; set; }
 		public string TotalTextCAD { get; set; }
-		public int PriceUSD { get; set; }
-		public int CommissionUSD { get; set; }
-		public int TotalUSD { get; set; }
+		public decimal PriceUSD { get; set; }
+		public decimal CommissionUSD { get; set; }
+		public decimal TotalUSD { get; set; }
 		public string TotalTextUSD { get; set; }
 
 		public GuideOptionalByProduct()

@@ -31,12 +31,12 @@ namespace AppMobile.Tests
 
         Phone.Phone Open()
         {
-            // Sales of the kind the selling pages record, on booking 1003: USD by Amex terminal, CAD by MasterCard, USD cash.
+            // Sales of the kind the selling pages record, on booking 1003: USD by Amex terminal, CAD with cents by MasterCard, USD cash.
             if (!sold)
             {
-                Sell(840, 2, "3", (13, 6), (13, 8));
-                Sell(124, 2, "2", (13, 7));
-                Sell(840, 1, null, (13, 6));
+                Sell(840, 2, "3", 0, (13, 6), (13, 8));
+                Sell(124, 2, "2", 0.25m, (13, 7));
+                Sell(840, 1, null, 0, (13, 6));
                 sold = true;
             }
             var phone = backend.Open("GUIDE OPTIONALS");
@@ -46,13 +46,13 @@ namespace AppMobile.Tests
             return phone;
         }
 
-        void Sell(int currency, int paymentType, string card, params (int product, int guest)[] lines)
+        void Sell(int currency, int paymentType, string card, decimal cents, params (int product, int guest)[] lines)
         {
             var body = new
             {
                 idReferenceParent = 1003, idContact = "1", idSaleCurrency = currency, idSaleType = 2, idGuest = lines[0].guest, idActivityPaymentType = paymentType,
                 creditCardType = card, idCountry = 2, email = "",
-                lOptionals = lines.Select(l => new { idProduct = l.product, idGuest = l.guest, serviceDate = DateTime.Today.ToString("yyyy-MM-dd"), price = 38, guideCommission = 4, driverCommission = 2 })
+                lOptionals = lines.Select(l => new { idProduct = l.product, idGuest = l.guest, serviceDate = DateTime.Today.ToString("yyyy-MM-dd"), price = 38 + cents, guideCommission = 4 + cents, driverCommission = 2 })
             };
             using var http = new HttpClient();
             var res = http.PostAsync(backend.Url + "api/reference/MakeSale", new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")).Result;
@@ -69,11 +69,11 @@ namespace AppMobile.Tests
             return new Row(int.Parse(c[0]), c[1], c[2], c[3], double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), m.Groups[3].Value);
         }).ToList();
 
-        /// <summary>"price+commission{sep}total" over the rows in a currency (each amount cut to an int), "-" when it totals 0.</summary>
+        /// <summary>"price+commission{sep}total" over the rows in a currency (cents kept), "-" when it totals 0.</summary>
         static string Amount(IEnumerable<Row> rows, string currency, string sep)
         {
             var r = rows.Where(x => x.Currency == currency).ToList();
-            int p = r.Sum(x => (int)x.Price), c = r.Sum(x => (int)x.Comm);
+            decimal p = r.Sum(x => (decimal)x.Price), c = r.Sum(x => (decimal)x.Comm);
             return p + c == 0 ? "-" : p + "+" + c + sep + (p + c);
         }
 
