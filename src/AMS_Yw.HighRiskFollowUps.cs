@@ -75,8 +75,8 @@ namespace AppMobile
                     // returns the exception message and nothing is saved.
                     gwRg.yz2 = Convert.ToByte(yz2);
                     gwRg.yz = yz;
-                    // When a delivery record exists, the age is counted in days since delivery.
-                    // More than 42 days is marked postpartum.
+                    // When a delivery record exists, the age is counted in days since delivery,
+                    // and the record is marked postpartum.
                     if (yzlx == "天")
                     {
                         if (gwRg.yz2 > 42)
@@ -85,7 +85,7 @@ namespace AppMobile
                         }
                         else
                         {
-                            gwRg.sjlb = "孕早期";
+                            gwRg.sjlb = "产后";
                         }
                     }
                     else
@@ -376,8 +376,8 @@ namespace AppMobile
                 StringBuilder mxjson = new StringBuilder();
                 StringBuilder gwysjson = new StringBuilder();
                 sj_ycf_gwycf gwintoModel = bSjycfgwycf.GetModel(gwycfid);
-                // In edit mode the saved visit's fields come first. The parent record's fields and
-                // today's date are then always appended.
+                // In edit mode the saved visit's fields come first. The parent record's fields are
+                // then always appended, and today's date only for a new visit.
                 if (lx == "edit")
                 {
                     sj_ycf_gwycf_sfb gwsfModel = bSjycfgwycfsfb.GetModel(sjid);
@@ -398,7 +398,7 @@ namespace AppMobile
                 }
                 mxjson.Append(JString.ModelToJson("gwycfid", gwintoModel.gwycfid));
                 mxjson.Append(JString.ModelToJson("ycfid", gwintoModel.ycfid));
-                mxjson.Append(JString.ModelToJson("rq", DateTime.Now.ToString("yyyy-MM-dd")));
+                if (lx != "edit") mxjson.Append(JString.ModelToJson("rq", DateTime.Now.ToString("yyyy-MM-dd")));
                 mxjson.Append(JString.ModelToJson("gwjb", gwintoModel.gwjb));
                 mxjson.Append(JString.ModelToJson("pfzf", gwintoModel.pfzf));
                 strCode = JString._ok;

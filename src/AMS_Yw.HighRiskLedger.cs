@@ -397,7 +397,7 @@ namespace AppMobile
                 }
                 sbMx.Append(JString.ModelToJson("gwtzid", mGwtz.gwtzid, "text", ""));
                 sbMx.Append(JString.ModelToJson("ycfid", mGwtz.ycfid, "text", ""));
-                sbMx.Append(JString.ModelToJson("rq", DateTime.Now.ToString("yyyy-MM-dd"), "text", ""));
+                if (lx != "edit") sbMx.Append(JString.ModelToJson("rq", DateTime.Now.ToString("yyyy-MM-dd"), "text", ""));
                 sbMx.Append(JString.ModelToJson("gwjb", mGwtz.gwjb, "text", ""));
                 sbMx.Append(JString.ModelToJson("pfzf", mGwtz.pfzf, "text", ""));
                 strCode = JString._ok;
